@@ -1,0 +1,9 @@
+public enum FindLocationType {
+
+    /// <summary>
+    /// Only two cases; a default value selects NonBossORNPC.
+    /// </summary>
+    NonBossORNPC,
+
+    ForBossORNPC,
+}

@@ -1,0 +1,190 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Weighted bag: each distinct item keeps a count and totalCount sums all counts.
+/// </summary>
+public class ZenmevelRandomDrawBag<T>
+{
+	private readonly List<RefPair<T, int>> internalList = new List<RefPair<T, int>>();
+
+	private int totalCount = 0;
+
+	private ZenmevelRandomDrawBag()
+	{
+	}
+
+	public static ZenmevelRandomDrawBag<T> Create()
+	{
+		ZenmevelRandomDrawBag<T> result = new ZenmevelRandomDrawBag<T>();
+		return result;
+	}
+
+	public void AddItem(T Item, int Count)
+	{
+		// Zero or negative counts are ignored, keeping totals positive.
+		if (Count <= 0)
+		{
+			return;
+		}
+		int num = GetIndexOfItem(Item);
+		if (num >= 0)
+		{
+			internalList[num].RightItem += Count;
+		}
+		else
+		{
+			internalList.Add(RefPair<T, int>.Create(Item, Count));
+		}
+		totalCount += Count;
+	}
+
+	public int InternalListSize => internalList.Count;
+
+	public T GetInternalListItemAtIndex(int Index)
+	{
+		return internalList[Index].LeftItem;
+	}
+
+	public void AddItems(int Count, params T[] Items)
+	{
+		for (int i = 0; i < Items.Length; i++)
+		{
+			AddItem(Items[i], Count);
+		}
+	}
+
+	public void CopyFrom(ZenmevelRandomDrawBag<T> OtherBag)
+	{
+		Clear();
+		for (int i = 0; i < OtherBag.internalList.Count; i++)
+		{
+			// Shares the same pair objects as the other bag, so draws without replacement in one
+			// bag change counts seen by the other.
+			internalList.Add(OtherBag.internalList[i]);
+		}
+		totalCount = OtherBag.totalCount;
+	}
+
+	public T PickRandomItemAndReplace(MersenneTwister RandomToUse)
+	{
+		if (internalList.Count == 0)
+		{
+			return default(T);
+		}
+		// With the loop stopping once num reaches zero or below, a 0 and a 1 both select the first
+		// item, giving it one extra chance in totalCount+1. E.g. counts 2 and 3: values 0-2 pick
+		// the first, 3-5 the second.
+		int num = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
+		for (int i = 0; i < internalList.Count; i++)
+		{
+			RefPair<T, int> refPair = internalList[i];
+			num -= refPair.RightItem;
+			if (num <= 0)
+			{
+				return refPair.LeftItem;
+			}
+		}
+		ZenmevelDebugging.ZenmevelDebugLog("ZenmevelRandomDrawBag.PickRandomItemAndReplace did not pick an item, returning default value", Verbosity.Silent);
+		return default(T);
+	}
+
+	public T PickRandomItemAndDoNotReplace(MersenneTwister RandomToUse)
+	{
+		if (internalList.Count == 0)
+		{
+			return default(T);
+		}
+		int num = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
+		for (int i = 0; i < internalList.Count; i++)
+		{
+			RefPair<T, int> refPair = internalList[i];
+			num -= refPair.RightItem;
+			if (num <= 0)
+			{
+				T leftItem = refPair.LeftItem;
+				// Decrements one unit; an item whose count reaches zero is removed.
+				refPair.RightItem--;
+				totalCount--;
+				if (refPair.RightItem <= 0)
+				{
+					internalList.RemoveAt(i);
+				}
+				return leftItem;
+			}
+		}
+		ZenmevelDebugging.ZenmevelDebugLog("ZenmevelRandomDrawBag.PickRandomItemAndDoNotReplace did not pick an item, returning default value", Verbosity.Silent);
+		return default(T);
+	}
+
+	public void Clear()
+	{
+		internalList.Clear();
+		totalCount = 0;
+	}
+
+	public bool GetHasItems()
+	{
+		return totalCount > 0;
+	}
+
+	public int GetIndexOfItem(T Item)
+	{
+		for (int i = 0; i < internalList.Count; i++)
+		{
+			if (internalList[i].LeftItem.Equals(Item))
+			{
+				return i;
+			}
+		}
+		return -1;
+	}
+
+	public T GetItemByIndex(int Index)
+	{
+		if (Index < 0 || Index >= internalList.Count)
+		{
+			return default(T);
+		}
+		return internalList[Index].LeftItem;
+	}
+
+	public bool GetHasItem(T Item)
+	{
+		for (int i = 0; i < internalList.Count; i++)
+		{
+			if (internalList[i].LeftItem.Equals(Item))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public int GetTotalCountOfItemInListHasItem(T Item)
+	{
+		int num = 0;
+		for (int i = 0; i < internalList.Count; i++)
+		{
+			RefPair<T, int> refPair = internalList[i];
+			if (refPair.LeftItem.Equals(Item))
+			{
+				num += refPair.RightItem;
+			}
+		}
+		return num;
+	}
+
+	public void RemoveAnyItemsMatching(T Item)
+	{
+		for (int i = 0; i < internalList.Count; i++)
+		{
+			if (internalList[i].LeftItem.Equals(Item))
+			{
+				totalCount -= internalList[i].RightItem;
+				internalList.RemoveAt(i);
+				// Steps back so the element shifted into this slot is checked too.
+				i--;
+			}
+		}
+	}
+}
