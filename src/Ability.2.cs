@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;
-using Strategy;
  
 public partial class Ability {
     private static void Helper_ResyncStrategyGameData(QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result) {

@@ -18,15 +18,11 @@ public partial class AbilityTypeData
 
 	public static readonly List<KeyBind> KeyBindsThatCanDirectlyTriggerAbilities = new List<KeyBind>();
 
-	public AbilityTypeCooldownEntry[] Cooldowns;
 
-	private float BaseAttack;
 
 	public bool ShouldSkipEntitysAttackStrength;
 
-	public MageClassType IsUsedByMageClassType;
 
-	public int IsUsedByMageClassOfTier;
 
 	public MageClassAbilityCategory MageClassAbilityCategory;
 
@@ -284,58 +280,5 @@ public partial class AbilityTypeData
 			return num;
 		}
 		return Second.GetFinalAttackQuotient().CompareTo(First.GetFinalAttackQuotient());
-	}
-
-	public class AttackInfo
-	{
-		public float BaseDPS = 0f;
-
-		public float BaseDPA = 0f;
-
-		public float MaxCooldown = 0f;
-
-		public float FinalAttackQuotient = 0f;
-
-		public int FinalNumberOfShots = 1;
-
-		public bool IsCleaving = false;
-
-		public bool SlidesAlongGround = false;
-
-		public bool IsSimpleHoming = false;
-
-		public bool IsPathingHoming = false;
-
-		public bool ReturnsToCaster = false;
-
-		public int KnockbackRate = 0;
-
-		public int ShotSize = 0;
-
-		public float TimeToLive = 1f;
-
-		public float MovementSpeed = 0f;
-
-		public float MaximumDistanceTraveled = 0f;
-
-		public float MeleeMultiplier = 1f;
-
-		public float CleavingMultiplier = 1f;
-
-		public float SlidingMultiplier = 1f;
-
-		public float HomingMultiplier = 1f;
-
-		public float AreaOfEffectMultiplier = 1f;
-
-		public float KnockbackMultiplier = 1f;
-
-		public float SpeedMultiplier = 1f;
-
-		public float RangeMultiplier = 1f;
-
-		public float ShotSizeMultiplier = 1f;
-
-		public float SelfDamagingHealthWeight = 1f;
 	}
 }

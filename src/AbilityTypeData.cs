@@ -17,13 +17,7 @@ public partial class AbilityTypeData
     public AbilityType RawType;
     public string BaseAbilityName;
     string BaseAbilityDescription;
-    public AbilityTypeCooldownEntry[] Cooldowns;
-    float BaseAttack;
-    public int AmmoRequired;
-    public int KnockbackRate;
-    public MagicElement Element;
     public bool SkipColorFromElement;
-    public GameEntityType RelatedGameEntityType;
     private string result_GetAbilityDescription;
 
     public Color GetSoftOutlineColorByElement()
@@ -136,6 +130,4 @@ public partial class AbilityTypeData
         return result_GetAbilityDescription;
     }
 
-    public AbilityTypeData.AttackInfo atk;
-    public static AbilityTypeData[] Lookup;
 }

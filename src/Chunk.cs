@@ -1,13 +1,10 @@
-using ZenmevelTypes = Zenmevel.Universal.ZenmevelTypes;
 using System.Collections.Generic;
 using System;
 using Steamworks;
 using Random = System.Random;
 
 using System.IO;
-using Lidgren.Network;
 using UnityEngine;
-using Zenmevel.Universal;
 
 public class Chunk
 {
@@ -1440,7 +1437,7 @@ public class Chunk
 	#endregion
 	
 	#region spatial access
-	public static ZenmevelTypes.ZenmevelPoint ConvertPointIntoTileCoordinates( int X, int Y )
+	public static ZenmevelPoint ConvertPointIntoTileCoordinates( int X, int Y )
 	{
 		X = X >> 6; //was divide with rounding
 		Y = Y >> 6; //was divide with rounding
@@ -1934,12 +1931,12 @@ public class Chunk
 		return null;
 	}
 
-	public GameEntity ResultGenerationOnly_AddNewEntityRandom( ZenmevelTypes.ZenmevelPoint Location, float StartingScale, MersenneTwister Random, CreationCollision CreationCollision, int CreatedByMessageID, params GameEntityType[] Types )
+	public GameEntity ResultGenerationOnly_AddNewEntityRandom( ZenmevelPoint Location, float StartingScale, MersenneTwister Random, CreationCollision CreationCollision, int CreatedByMessageID, params GameEntityType[] Types )
 	{
 		return ResultGenerationOnly_AddNewEntity( Types[Random.Next(0, Types.Length)], Location, StartingScale, Random, null, CreationCollision, CreatedByMessageID );
 	}
 
-	public GameEntity ResultGenerationOnly_AddNewEntity( GameEntityType Type, ZenmevelTypes.ZenmevelPoint Location, float StartingScale, MersenneTwister Random, CreationCollision CreationCollision, int CreatedByMessageID )
+	public GameEntity ResultGenerationOnly_AddNewEntity( GameEntityType Type, ZenmevelPoint Location, float StartingScale, MersenneTwister Random, CreationCollision CreationCollision, int CreatedByMessageID )
 	{
 		return ResultGenerationOnly_AddNewEntity( Type, Location, StartingScale, Random, null, CreationCollision, CreatedByMessageID );
 	}

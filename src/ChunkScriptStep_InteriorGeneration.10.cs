@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using ZenmevelDictionary;
 using UnityEngine;
-using Lidgren.Network;
-using Kai;
 
 public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 {

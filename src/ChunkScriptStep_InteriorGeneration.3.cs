@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenmevel.Universal;
 
 public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 {

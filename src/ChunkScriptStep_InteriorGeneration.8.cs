@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
-using Zenmevel.Universal;
-using Zenmevel.HotM.Core;
 using Zenmevel.HotM.ExternalVis;
-using Zenmevel.HotM.Dungeons;
 
 public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZenmevelTypes;
 using System;
 using System.Collections.Generic;
 using System.Xml;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZenmevelTypes;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using Zenmevel.Universal;
-using Zenmevel.HotM.Core;
 
 /// <summary>
 /// InteriorFloors uses -1 for "not set".

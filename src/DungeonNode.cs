@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenmevel.Universal;
-using Zenmevel.HotM.Core;
 using Zenmevel.HotM.ExternalVis;
 
 /// <summary>

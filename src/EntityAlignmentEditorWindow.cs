@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmevel.Universal;
-using Zenmevel.Games.Highports.Shared.UI;
-using Zenmevel.Games.Highports.Shared;
 
 public class EntityAlignmentEditorWindow : AbstractZenmevelWindow {
     private const int LABEL_WIDTH = 130;

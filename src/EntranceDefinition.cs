@@ -1,4 +1,3 @@
-using Lidgren.Network;
 
 /// <summary>
 /// An extra way into a building, given as a rectangle relative to the building's location.

@@ -1,6 +1,5 @@
 using System;
 using Ionic.Zip;
-using Lidgren.Network;
 using Steamworks;
 using System.Linq;
 using System.IO;

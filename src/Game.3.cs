@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Zenmevel.Universal;
 
 public partial class Game {
     /// <summary>

@@ -9,7 +9,6 @@ using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.Networking;
 using Ionic.Zip;
-using Lidgren.Network;
 using Steamworks;
 
 public partial class Game {

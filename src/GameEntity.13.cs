@@ -1,9 +1,6 @@
-using Zenmevel.Universal;
 using System;
 using System.Xml.Serialization;
-using Zenmevel.UniversalUnity;
 using System.IO;
-using Lidgren.Network;
 
 using System.Linq;
 

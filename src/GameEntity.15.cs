@@ -1,7 +1,4 @@
 using Ionic.Zip;
-using ExcelLibrary.BinaryFileFormat;
-using ExcelLibrary.CompoundDocumentFormat;
-using Lidgren.Network;
 using Steamworks;
 using System.IO;
 using System;

@@ -1,10 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
-using Zenmevel.Universal;
-using Zenmevel.Front.Unity;
-using Zenmevel.Front.Unity.World;
 
 
 public partial class GameEntity

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security;
 using System.Security.Permissions;
-using Lidgren.Network;
 using UnityEngine;
 using System.Xml.Serialization;
 

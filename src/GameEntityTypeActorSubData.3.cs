@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public class GameEntityTypeActorSubData
+public partial class GameEntityTypeActorSubData
 {
     public ActorImageSet ImageSet = null;
     /// <summary>

@@ -1,4 +1,3 @@
-using Lidgren.Network;
 
 public partial class GameEntityTypeStaticObjectSubData {
 

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Steamworks;
-using Lidgren.Network;
 using UnityEngine;
-using ZenmevelNetworking;
 
 /// <summary>
 /// Static Lookup is indexed by (int)GameMechanicType, so every value from None up to but not

@@ -1,4 +1,3 @@
-using Lidgren.Network;
 
 /// <summary>
 /// Maps each interior floorplan type to the generation style used for it inside one building kind.

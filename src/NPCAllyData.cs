@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmevel.Universal;
-using Zenmevel.HexGameEngine;
 
 public class NPCAllyData {
 	/// <summary>

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Zenmevel.Universal;
-using Zenmevel.HexGameEngine;
 
 public class NPCClassTypeData {
 	public NPCClassType Type;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Zenmevel.Universal;
 using System.IO;
-using Zenmevel.Constellations;
 
 public class Region
 {

@@ -1,5 +1,3 @@
-using Zenmevel.Universal;
-using Zenmevel.UniversalUnity;
 using ExcelLibrary.SpreadSheet;
 using System.Collections.Generic;
 

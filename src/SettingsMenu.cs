@@ -2,7 +2,6 @@ using Ionic.Zip;
 using System;
 using System.Xml;
 using System.Collections.Generic;
-using Lidgren.Network;
 using System.IO;
 using System.Diagnostics;
 using UnityEngine;

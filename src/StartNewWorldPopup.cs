@@ -1,6 +1,4 @@
 using System;
-using Zenmevel.Universal;
-using Zenmevel.HotM.External;
 
 /// <summary>
 /// Modal dialog for starting a new world. The caller supplies a delegate that receives the name,

@@ -1,6 +1,4 @@
 using System;
-using Zenmevel.Universal;
-using Zenmevel.HexGameEngine;
 
 public class StrategicDifficultyLevelData {
 	public StrategicDifficultyLevel Type;

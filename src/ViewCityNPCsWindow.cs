@@ -1,5 +1,3 @@
-using Zenmevel.Universal;
-using Zenmevel.UniversalUnity;
 using Zenmevel.HotM.ExternalVis;
 using System.Collections.Generic;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.Linq;
 using Ionic.Zip;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
-using Lidgren.Network;
 using Microsoft.Win32;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.CompilerServices;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Zenmevel.Universal;
 
 /// <summary>
 /// Control that draws text, an image, or both, with an optional 9-part box behind them, and can act

@@ -106,7 +106,7 @@ public enum ScrollingDirection
 
 /// <summary>
 /// A plain value struct, so copies are independent; default(QueuedLight) has a LightType of Normal,
-/// not NotALight, because Normal is 0.
+/// because Normal is 0.
 /// </summary>
 public struct QueuedLight
 {
@@ -231,18 +231,6 @@ public enum RegionFilterType
 public enum RegionDetailWindowEntryType
 {
     Normal = 0
-}
-
-public enum LightType
-{
-    /// <summary>
-    /// NotALight is -1 so that Normal keeps the value 0 and a zeroed LightType means an ordinary
-    /// light.
-    /// </summary>
-    NotALight = -1,
-    Normal = 0,
-    AffectedByDiffuseOnly = 1,
-    FlippableDiffuse = 2
 }
 
 public enum StatisticsSetType

@@ -1,5 +1,4 @@
 #region
-using Zenmevel.Universal;
 #endregion
 
 namespace Zenmevel.HotM.ExternalVis {

@@ -1,0 +1,2 @@
+global using Zenmevel.HotM.ExternalVis;
+global using Zenmevel.Front.Logic;
