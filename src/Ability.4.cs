@@ -175,7 +175,7 @@ public partial class Ability
 		// The mission type travels in Magnitude. It is range-checked before it is used as a Lookup
 		// index, so None, Count and anything outside the enum are rejected.
 		DispatchMissionType dispatchMissionType = (DispatchMissionType)QueuedAbilityUse.Magnitude;
-		if (dispatchMissionType <= DispatchMissionType.None || dispatchMissionType >= DispatchMissionType.Count)
+		if (dispatchMissionType <= DispatchMissionType.None || dispatchMissionType >= DispatchMissionType.Length)
 		{
 			return AbilityUseResultType.FailedDueToInvalidPurchaseType;
 		}

@@ -88,7 +88,7 @@ public class AbilityTypeCooldownEntry
     {
         if (Entity != null && Entity.TypeData.Category == GameEntityCategory.Actor)
         {
-            ActorInstanceSubData data = Entity.ActorInstanceSubData;
+            GameEntityInstanceActorSubData data = Entity.ActorInstanceSubData;
             if (data.aiCurrentBehavior != null && data.aiCurrentBehavior.CooldownModifier != 1f)
                 return amountOfCooldown * data.aiCurrentBehavior.CooldownModifier;
             else

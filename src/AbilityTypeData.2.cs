@@ -494,9 +494,9 @@ public partial class AbilityTypeData {
         HasInitialized = true;
 
         AbilityTypeData newEntry;
-        // One entry is created for every value from None up to, but not including, _Length, so the
+        // One entry is created for every value from None up to, but not including, Length, so the
         // lookup can be indexed directly by the enum value.
-        for ( AbilityType type = AbilityType.None; type < AbilityType._Length; type++ ) {
+        for ( AbilityType type = AbilityType.None; type < AbilityType.Length; type++ ) {
             newEntry = new AbilityTypeData( type );
             AbilityTypeData.Lookup[(int)type] = newEntry;
         }

@@ -262,7 +262,7 @@ public class BehaviorPattern {
 
 
         //also, make sure our melee/range marks are enforced. The abilities might already have this, but just make sure
-        if ( TypeData.ActorSubData != null && TypeData.ActorSubData.MonsterScale >= MonsterScale.Siege ) {
+        if ( TypeData.ActorSubData != null && TypeData.ActorSubData.MonsterScale >= MonsterScale.Large ) {
             // These flags are set on the shared AbilityTypeData entries, so they affect every
             // pattern and entity that uses the same ability.
             if ( this.MeleeAttack != null ) {

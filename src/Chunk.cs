@@ -721,7 +721,7 @@ public class Chunk
 		{
 			if( Region != null )
 			{
-				if( Region.SkyTypeData != null && Region.SkyTypeData.Type == SkyType.Clear && Region.WeatherTypeData.Type != WeatherType.SunnyBecomesRainLeft )
+				if( Region.SkyTypeData != null && Region.SkyTypeData.Type == SkyType.WarmAreaSunny && Region.WeatherTypeData.Type != WeatherType.SunnyBecomesRainLeft )
 				{
 					Region.WeatherTypeData = WeatherTypeData.Lookup[(int)WeatherType.SunnyBecomesRainLeft];
 					Region.MarkRegionAsNeedingToBeSavedToDisk();
@@ -1936,7 +1936,7 @@ public class Chunk
 		return ResultGenerationOnly_AddNewEntity( Types[Random.Next(0, Types.Length)], Location, StartingScale, Random, null, CreationCollision, CreatedByMessageID );
 	}
 
-	public GameEntity ResultGenerationOnly_AddNewEntity( GameEntityType Type, ZenmevelPoint Location, float StartingScale, MersenneTwister Random, CreationCollision CreationCollision, int CreatedByMessageID )
+	public GameEntity ResultGenerationOnly_AddNewEntity( GameEntityType Type, ZenmevelPoint Location, float StartingScale, MersenneTwister Random, CreationCollision CreationCollision, int CreatedByMessageID = -1 )
 	{
 		return ResultGenerationOnly_AddNewEntity( Type, Location, StartingScale, Random, null, CreationCollision, CreatedByMessageID );
 	}
@@ -3605,7 +3605,7 @@ public class Chunk
 
 		if ( Region != null )
 		{
-			if ( Game.Instance.RunStatus != RunStatus.MainMenu && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk == this )
+			if ( Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk == this )
 				Region.WeatherTypeData.UpdateNonSim( this );
 		}
 	}
@@ -3717,7 +3717,7 @@ public class Chunk
 				if ( Neighbor != null && Neighbor.ExtendedCollisionType == TileExtendedCollisionType.Solid )
 				{
 					Neighbor = GetTileAtTileCoordinate( col + 1, row - 1 );
-					if ( Neighbor != null && ( Neighbor.ExtendedCollisionType == TileExtendedCollisionType.None || Neighbor.ExtendedCollisionType == TileExtendedCollisionType.SlopeDir ) )
+					if ( Neighbor != null && ( Neighbor.ExtendedCollisionType == TileExtendedCollisionType.EmptyAir || Neighbor.ExtendedCollisionType == TileExtendedCollisionType.SlopeDir ) )
 						IsNextToLedge = true;
 				}
 				if ( !IsNextToLedge )
@@ -3726,7 +3726,7 @@ public class Chunk
 					if ( Neighbor != null && Neighbor.ExtendedCollisionType == TileExtendedCollisionType.Solid )
 					{
 						Neighbor = GetTileAtTileCoordinate( col - 1, row - 1 );
-						if ( Neighbor != null && ( Neighbor.ExtendedCollisionType == TileExtendedCollisionType.None || Neighbor.ExtendedCollisionType == TileExtendedCollisionType.SlopeDir ) )
+						if ( Neighbor != null && ( Neighbor.ExtendedCollisionType == TileExtendedCollisionType.EmptyAir || Neighbor.ExtendedCollisionType == TileExtendedCollisionType.SlopeDir ) )
 							IsNextToLedge = true;
 					}
 				}
@@ -3761,12 +3761,12 @@ public class Chunk
 								Tile.ExtendedCollisionType = TileExtendedCollisionType.SlopeInd;
 								break;
 							case TileExtendedCollisionType.WaterDir:
-								if ( Tile.ExtendedCollisionType != TileExtendedCollisionType.None && Tile.ExtendedCollisionType != TileExtendedCollisionType.SlopeDir )
+								if ( Tile.ExtendedCollisionType != TileExtendedCollisionType.EmptyAir && Tile.ExtendedCollisionType != TileExtendedCollisionType.SlopeDir )
 									continue;
 								Tile.ExtendedCollisionType = TileExtendedCollisionType.WaterInd;
 								break;
 							case TileExtendedCollisionType.LavaDir:
-								if ( Tile.ExtendedCollisionType != TileExtendedCollisionType.None && Tile.ExtendedCollisionType != TileExtendedCollisionType.SlopeDir )
+								if ( Tile.ExtendedCollisionType != TileExtendedCollisionType.EmptyAir && Tile.ExtendedCollisionType != TileExtendedCollisionType.SlopeDir )
 									continue;
 								Tile.ExtendedCollisionType = TileExtendedCollisionType.LavaInd;
 								break;
@@ -4028,7 +4028,7 @@ public class Chunk
 				continue;
 			if ( Entity.TypeData.CollisionProfile.AttackStance != AttackStance.IAmOnTheMonsterTeam ) //no count for players
 				continue;
-			if ( (int)Entity.TypeData.ActorSubData.MonsterScale < (int)MonsterScale.Tiny ) //no count for non monsters
+			if ( (int)Entity.TypeData.ActorSubData.MonsterScale < (int)MonsterScale.Minor ) //no count for non monsters
 				continue;
 			if ( Entity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ) ) //also no count for offscreen
 				continue;

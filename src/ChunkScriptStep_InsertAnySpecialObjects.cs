@@ -400,7 +400,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 	/// </summary>
 	private void AddMessageTombstoneToTile(Chunk Chunk, Tile T, MersenneTwister Random, string Message)
 	{
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot();
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
 		// Spots with X of 0 or less, including -1, are treated as having no placement, and nothing
 		// is added.
 		if (p.X > 0)
@@ -429,7 +429,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 
 	private void AddMessageSignpostToTile(Chunk Chunk, Tile T, MersenneTwister Random, string Message)
 	{
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot();
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
 		if (p.X > 0)
 		{
 			GameEntity entity = Chunk.ResultGenerationOnly_AddNewEntity(GameEntityType.MessageSignpost, p, 1.0f, Random, CreationCollision.DoNormalCollision);
@@ -443,7 +443,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 	/// </summary>
 	private void AddArmorySignpostToTile(GameEntityType EntityType, Chunk Chunk, Tile T, MersenneTwister Random, string Message)
 	{
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot();
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
 		if (p.X > 0)
 		{
 			GameEntity entity = Chunk.ResultGenerationOnly_AddNewEntity(EntityType, p, 1.0f, Random, CreationCollision.DoNormalCollision);
@@ -500,7 +500,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 	}
 	private void AddGameEntityToTile(Chunk Chunk, Tile T, MersenneTwister Random, params GameEntityType[] EntityTypes)
 	{
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot();
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
 		//People might search X == -1 elsewhere, this was explicitly added for it and
 		//nothing else should be showing -1 without a real reason
 		if (p.X > 0)
@@ -566,7 +566,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 		// Boss entities are created with normal collision. TransformIntoBossMonster runs only when
 		// creation returned an entity.
 		EntityType = GameEntityTypeData.Lookup[(int) EntityType].GetEffectiveEntityTypeToSeed(Chunk);
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot();
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
 		//People might search X == -1 elsewhere, this was explicitly added for it and
 		//nothing else should be showing -1 without a real reason
 		if (p.X > 0)

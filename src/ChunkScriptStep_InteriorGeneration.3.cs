@@ -1463,9 +1463,9 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                             // Mirrored slices are written from right to left inside their own
                             // column span, so their width stays the same.
                             if (data.IsMirroredX)
-                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + (data.Width - 1) - j2, i2, c, i2 != limit - 1 ? MapTile.NotYetDefined : (MapTile?)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
+                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + (data.Width - 1) - j2, i2, c, i2 != limit - 1 ? this.NotYetDefined : (ChunkScriptVariable)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
                             else
-                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + j2, i2, c, i2 != limit - 1 ? MapTile.NotYetDefined : (MapTile?)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
+                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + j2, i2, c, i2 != limit - 1 ? this.NotYetDefined : (ChunkScriptVariable)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
                         }
                     }
                     // Inner rows are copied as they are. The first and last rows are handled by
@@ -1492,9 +1492,9 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                         for (Int32 i2 = limit; i2 < this.CurrentHeight; i2++)
                         {
                             if (data.IsMirroredX)
-                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + (data.Width - 1) - j2, i2, c, i2 != limit ? this.IsInterior ? MapTile.Floor : MapTile.Ground : (MapTile?)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
+                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + (data.Width - 1) - j2, i2, c, i2 != limit ? this.IsInterior ? this.Floor : this.Ground : (ChunkScriptVariable)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
                             else
-                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + j2, i2, c, i2 != limit ? this.IsInterior ? MapTile.Floor : MapTile.Ground : (MapTile?)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
+                                ApplyCodeToTile(data.SliceFolder, data.SliceFilename, workingX + j2, i2, c, i2 != limit ? this.IsInterior ? this.Floor : this.Ground : (ChunkScriptVariable)null, data.VariableToUseForSpecial0, data.IsMirroredX, InteriorStyle);//hack for ground
                         }
                     }
                     workingX += data.Width;
@@ -1746,7 +1746,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     {
                         Char c = data.Rows[j2][0];
                         for (Int32 i2 = 0; i2 < limit; i2++)
-                            ApplyCodeToTile(data.SliceFolder, data.SliceFilename, i2, workingY + j2, c, j2 != limit - 1 ? this.IsInterior ? MapTile.Floor : MapTile.Ground : (MapTile?)null, data.VariableToUseForSpecial0, false, InteriorStyle);
+                            ApplyCodeToTile(data.SliceFolder, data.SliceFilename, i2, workingY + j2, c, j2 != limit - 1 ? this.IsInterior ? this.Floor : this.Ground : (ChunkScriptVariable)null, data.VariableToUseForSpecial0, false, InteriorStyle);
                     }
                     for (Int32 i2 = 0; i2 < data.Rows.Length; i2++)
                     {
@@ -1764,7 +1764,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                         Char c = data.Rows[j2][data.Width - 1];
                         for (Int32 i2 = limit; i2 < this.CurrentWidth; i2++)
                         {
-                            ApplyCodeToTile(data.SliceFolder, data.SliceFilename, data.Width - 2 + i2, workingY + j2, c, j2 != limit ? this.IsInterior ? MapTile.Floor : MapTile.Ground : (MapTile?)null, data.VariableToUseForSpecial0, false, InteriorStyle);
+                            ApplyCodeToTile(data.SliceFolder, data.SliceFilename, data.Width - 2 + i2, workingY + j2, c, j2 != limit ? this.IsInterior ? this.Floor : this.Ground : (ChunkScriptVariable)null, data.VariableToUseForSpecial0, false, InteriorStyle);
                         }
                     }
 
@@ -1781,9 +1781,9 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     for (Int32 x = 0; x < this.CurrentWidth; x++)
                     {
                         if (this.IsInterior)
-                            this.SetTileByIndex(x, workingY, MapTile.Floor);
+                            this.SetTileByIndex(x, workingY, this.Floor);
                         else
-                            this.SetTileByIndex(x, workingY, MapTile.Ground);
+                            this.SetTileByIndex(x, workingY, this.Ground);
                     }
                     workingY++;
                 }

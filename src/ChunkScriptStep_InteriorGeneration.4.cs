@@ -452,8 +452,8 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
     /// </summary>
     public void CleanUpAllOldData()
     {
-        this.workingCells.Clear();
-        this.workingCells2.Clear();
+        workingCells.Clear();
+        workingCells2.Clear();
         for (int i = 0; i < this.MapGrid.Count; i++)
         {
             ChunkScriptStampCell cell = this.MapGrid[i];
@@ -470,7 +470,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
     /// files, and callers must handle that.
     /// </summary>
     private SliceData LoadRandomSlice(ZenmevelRandomDrawBag<string> SliceFoldersToDrawFrom, bool IsHorizontal, MersenneTwister FilesRandom, MersenneTwister DetailRandom,
-                                      bool ForceMirror, bool IgnoreTopOrLeftConnector, bool IgnoreBottomOrRightConnector)
+                                      bool ForceMirror = false, bool IgnoreTopOrLeftConnector = false, bool IgnoreBottomOrRightConnector = false)
     {
         // Both the folder and the file are drawn from FilesRandom. Adding another draw between
         // them shifts every later pick for the same seed.

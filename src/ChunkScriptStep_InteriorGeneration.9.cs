@@ -12,16 +12,16 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         // by an earlier run.
         this.stamp.Cells = new List<List<ChunkScriptStampCell>>();
         this.CheckForInvalidSlices = false;
-        this.NotYetDefined = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.NotYetDefined = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             ""
         });
         this.EntitySeedAny = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySeedSurfaceAny, new string[0]);
-        this.EntityAndGroundBGSeedAny = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.ActiveNonDeadlyNonSolidNonBlank, new string[]
+        this.EntityAndGroundBGSeedAny = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySeedSurfaceOrUndergroundAny, new string[]
         {
             "Tileset_GroundBackground"
         });
-        this.OutdoorWorldMapEntrance = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementBackwards, new string[]
+        this.OutdoorWorldMapEntrance = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.OutdoorWorldMapEntrance, new string[]
         {
             "CopyBGFromFirstNonEmptySideThatIsNotUnderCenterWalls"
         });
@@ -101,118 +101,118 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             Context.SetTilesetOnlyIfNotAlreadySet("InteriorLadder", string.Empty, Chunk.Region.TypeData.RegionTypeData.TopSolidPlatformType.ToString());
             // Glass follows the same rule. An earlier choice wins over transparent glass.
             Context.SetTilesetOnlyIfNotAlreadySet(TilesetType.Glass.ToString(), string.Empty, TileLayerType.GlassTransparent.ToString());
-            this.BackgroundWall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.BackgroundWall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.Floor = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.None, new string[]
+            this.Floor = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_FloorPlain"
             });
-            this.FloorDestructible = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.None, new string[]
+            this.FloorDestructible = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_FloorWithDoodads"
             });
-            this.FloorWithHealth = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.None, new string[]
+            this.FloorWithHealth = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_FloorWithDoodads"
             });
-            this.FloorWithDoodads = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.None, new string[]
+            this.FloorWithDoodads = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_FloorWithDoodads"
             });
-            this.FloorAngledWithStairs = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.None, new string[]
+            this.FloorAngledWithStairs = SetNonContextVariable(Chunk, string.Empty, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_FloorAngledWithStairs",
                 "CopyBGFromFirstNonEmptySideThatIsNotUnderCenterWalls"
             });
             // Interior blocks reference "Tileset_Floor", which differs from the
             // "Tileset_FloorPlain" used by Floor above.
-            this.Blocks = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.Blocks = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_Floor"
             });
-            this.GlassTransparent = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.GlassTransparent = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "GlassTransparent"
             });
-            this.Crates = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.SpecialWithoutSpecifyingAFix, new string[]
+            this.Crates = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Crate, new string[]
             {
                 "Tileset_BGWall"
             });
             // A crate in water lists the wall before the liquid, so both tilesets sit under the
             // crate.
-            this.CrateInWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.SpecialWithoutSpecifyingAFix, new string[]
+            this.CrateInWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Crate, new string[]
             {
                 "Tileset_BGWall",
                 "Tileset_WaterOrLava"
             });
-            this.DoorLeft = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.DoorLeftType, string.Empty, TileBehaviorType.None, new string[]
+            this.DoorLeft = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.DoorLeftType, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.DoorRight = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.DoorRightType, string.Empty, TileBehaviorType.None, new string[]
+            this.DoorRight = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.DoorRightType, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.StaircaseUp = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.StaircaseUpType, string.Empty, TileBehaviorType.None, new string[]
+            this.StaircaseUp = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.StaircaseUpType, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.StaircaseDown = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.StaircaseDownType, string.Empty, TileBehaviorType.None, new string[]
+            this.StaircaseDown = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.StaircaseDownType, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.SecretPassageEntrance = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.SecretPassageEntranceType, string.Empty, TileBehaviorType.None, new string[]
+            this.SecretPassageEntrance = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.SecretPassageEntranceType, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.SecretPassageExit = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.SecretPassageExitType, string.Empty, TileBehaviorType.None, new string[]
+            this.SecretPassageExit = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.SecretPassageExitType, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.InteriorEntitySeedAny = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.ActiveNonDeadlyNonSolidNonBlank, new string[]
+            this.InteriorEntitySeedAny = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySeedUndergroundAny, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.InteriorHangingLamp = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.InteriorHangingLamp, string.Empty, TileBehaviorType.None, new string[]
+            this.InteriorHangingLamp = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.InteriorHangingLamp, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.InteriorSpikeTrap = SetNonContextVariable(Chunk, GameEntityType.Spikes, string.Empty, TileBehaviorType.None, new string[]
+            this.InteriorSpikeTrap = SetNonContextVariable(Chunk, GameEntityType.Spikes, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.None, new string[]
+            this.InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.None, new string[]
+            this.InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall"
             });
-            this.InteriorLadder = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.InteriorLadder = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall",
                 "Tileset_InteriorLadder"
             });
-            this.InteriorLadderWithNoBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.InteriorLadderWithNoBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_InteriorLadder"
             });
-            this.WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall",
                 "Tileset_WaterOrLava",
                 "Tileset_InteriorLadder"
             });
-            this.WaterOrLava = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.WaterOrLava = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall",
                 "Tileset_WaterOrLava"
             });
             // Inaccessible liquid adds transparent glass over the wall and liquid.
-            this.WaterOrLavaInaccessible = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.WaterOrLavaInaccessible = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_BGWall",
                 "Tileset_WaterOrLava",
@@ -222,24 +222,24 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         else
         {
             // Outdoor blocks keep an empty second entry after the ground background.
-            this.Blocks = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.Blocks = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_GroundBackground",
                 string.Empty
             });
-            this.BackgroundWall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.BackgroundWall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_GroundBackground"
             });
-            this.Floor = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.Floor = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_Ground"
             });
-            this.InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.None, new string[]
+            this.InteriorNPC = SetNonContextVariable(Chunk, "InvisibleNPCSeedSpot", TileBehaviorType.Normal, new string[]
             {
                 "Tileset_GroundBackground"
             });
-            this.InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.None, new string[]
+            this.InteriorSwitch = SetNonContextVariable(Chunk, "Tileset_InteriorSwitch", TileBehaviorType.Normal, new string[]
             {
                 "Tileset_GroundBackground"
             });
@@ -298,19 +298,19 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                 {
                     gameEntityType4 = GameEntityType.CavernHoleDownEscapeToMap;
                 }
-                this.DoorLeft = SetNonContextVariable(Chunk, gameEntityType, string.Empty, TileBehaviorType.None, new string[]
+                this.DoorLeft = SetNonContextVariable(Chunk, gameEntityType, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
-                this.DoorRight = SetNonContextVariable(Chunk, gameEntityType2, string.Empty, TileBehaviorType.None, new string[]
+                this.DoorRight = SetNonContextVariable(Chunk, gameEntityType2, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
-                this.StaircaseUp = SetNonContextVariable(Chunk, gameEntityType3, string.Empty, TileBehaviorType.None, new string[]
+                this.StaircaseUp = SetNonContextVariable(Chunk, gameEntityType3, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
-                this.StaircaseDown = SetNonContextVariable(Chunk, gameEntityType4, string.Empty, TileBehaviorType.None, new string[]
+                this.StaircaseDown = SetNonContextVariable(Chunk, gameEntityType4, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
@@ -319,27 +319,27 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             {
                 // Only StaircaseDown is set on this path. DoorLeft, DoorRight and StaircaseUp are
                 // not assigned here.
-                this.StaircaseDown = SetNonContextVariable(Chunk, GameEntityType.Stairs, string.Empty, TileBehaviorType.None, new string[]
+                this.StaircaseDown = SetNonContextVariable(Chunk, GameEntityType.Stairs, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
             }
-            this.WaterOrLava = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.WaterOrLava = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_WaterOrLava"
             });
-            this.WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+            this.WaterOrLavaTopSolidPlatform = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
             {
                 "Tileset_WaterOrLava",
                 "Tileset_GroundTopSolidPlatform"
             });
             // Outdoor crates copy their background from a neighbouring side, while interior crates
             // sit on the wall tileset.
-            this.Crates = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.SpecialWithoutSpecifyingAFix, new string[]
+            this.Crates = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Crate, new string[]
             {
                 "CopyBGFromFirstNonEmptySide"
             });
-            this.CrateInWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.SpecialWithoutSpecifyingAFix, new string[]
+            this.CrateInWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Crate, new string[]
             {
                 "Tileset_WaterOrLava"
             });
@@ -353,76 +353,76 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         // The top-solid platform tileset is set only if still unset. On the interior path it was
         // not set under this name, so the region's platform type normally fills it.
         Context.SetTilesetOnlyIfNotAlreadySet("GroundTopSolidPlatform", string.Empty, Chunk.Region.TypeData.RegionTypeData.TopSolidPlatformType.ToString());
-        this.Ground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.Ground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_Ground"
         });
-        this.AngledTopGround = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BlockAngled_TopDn_RightDn, new string[]
+        this.AngledTopGround = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundAngled",
             "CopyBGFromFirstNonEmptySideThatIsNotUnderCenterWalls"
         });
-        this.AngledTopGroundAndWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BlockAngled_TopDn_RightDn, new string[]
+        this.AngledTopGroundAndWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundAngled",
             "Tileset_WaterOrLava"
         });
-        this.AngledTopGroundAndBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BlockAngled_TopDn_RightUp, new string[]
+        this.AngledTopGroundAndBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundAngled",
             "Tileset_GroundBackground"
         });
-        this.AngledBottomGround = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.AngledBottomGround = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundAngled",
             "CopyBGFromFirstNonEmptySideThatIsNotUnderCenterWalls"
         });
-        this.AngledBottomGroundAndWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.AngledBottomGroundAndWater = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundAngled",
             "Tileset_WaterOrLava"
         });
-        this.AngledBottomGroundAndBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.AngledBottomGroundAndBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundAngled",
             "Tileset_GroundBackground"
         });
-        this.AngledTopBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.AngledTopBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundBackgroundAngled"
         });
-        this.AngledBottomBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.AngledBottomBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundBackgroundAngled"
         });
-        this.GroundBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.GroundBackground = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundBackground"
         });
-        this.UndergroundTopSolidPlatform = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.UndergroundTopSolidPlatform = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "Tileset_GroundBackground",
             "Tileset_GroundTopSolidPlatform"
         });
         // The three building sizes differ only in behaviour type and all copy their background
         // from a neighbour.
-        this.Building512 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BlockBuilding512, new string[]
+        this.Building512 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Building512, new string[]
         {
             "CopyBGFromFirstNonEmptySide"
         });
-        this.Building1024 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BlockBuilding1024, new string[]
+        this.Building1024 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Building1024, new string[]
         {
             "CopyBGFromFirstNonEmptySide"
         });
-        this.Building2048 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BlockBuilding2048, new string[]
+        this.Building2048 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Building2048, new string[]
         {
             "CopyBGFromFirstNonEmptySide"
         });
-        this.BuildingSecretExit = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.BuildingExteriorSecretExitType, string.Empty, TileBehaviorType.None, new string[]
+        this.BuildingSecretExit = SetNonContextVariable(Chunk, Chunk.Region.TypeData.RegionTypeData.BuildingExteriorSecretExitType, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "CopyBGFromFirstNonEmptySide"
         });
-        this.ErrorOffSideOfChunk = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.ErrorOffSideOfChunk = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             "CopyBGFromFirstNonEmptySide"
         });
@@ -436,60 +436,60 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         {
             text2 = "Tileset_GroundBackground";
         }
-        this.Special1 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster, new string[]
+        this.Special1 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie1, new string[]
         {
             text
         });
-        this.Special2 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster2x, new string[]
+        this.Special2 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie2, new string[]
         {
             text
         });
-        this.Special3 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster3x, new string[]
+        this.Special3 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie3, new string[]
         {
             text
         });
-        this.Special4 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster4x, new string[]
+        this.Special4 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie4, new string[]
         {
             text
         });
-        this.Special5 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster5x, new string[]
+        this.Special5 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie5, new string[]
         {
             text
         });
-        this.Special6 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster6x, new string[]
+        this.Special6 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie6, new string[]
         {
             text
         });
-        this.Special7 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster7x, new string[]
+        this.Special7 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie7, new string[]
         {
             text
         });
-        this.Special8 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster8x, new string[]
+        this.Special8 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie8, new string[]
         {
             text
         });
-        this.Special9 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster9x, new string[]
+        this.Special9 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie9, new string[]
         {
             text
         });
-        this.Special0 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.DestructibleUndergroundMonster10x, new string[]
+        this.Special0 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie0, new string[]
         {
             text
         });
         // The grave variables map to boss-death behaviours, not to jump or dash behaviours.
-        this.GraveDoubleJump = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BossDieContinue, new string[]
+        this.GraveDoubleJump = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveDoubleJump, new string[]
         {
             text
         });
-        this.GraveTripleJump = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BossDieFade, new string[]
+        this.GraveTripleJump = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveTripleJump, new string[]
         {
             text
         });
-        this.GraveWaterDash = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BossDieDont, new string[]
+        this.GraveWaterDash = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveWaterDash, new string[]
         {
             text
         });
-        this.GraveMinature = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.BossDieTransitionToOtherBoss, new string[]
+        this.GraveMinature = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveMinature, new string[]
         {
             text
         });
@@ -498,89 +498,89 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             text
         });
         // Slice connector hints carry an empty tileset entry and no behaviour.
-        this.SliceConnectorHintNormal = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.SliceConnectorHintNormal = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             string.Empty
         });
-        this.SliceConnectorHintMirrored = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.None, new string[]
+        this.SliceConnectorHintMirrored = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
         {
             string.Empty
         });
-        this.EnemyFlyingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementNPC, new string[]
+        this.EnemyFlyingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyFlyingSmall, new string[]
         {
             text2
         });
-        this.EnemyFlyingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementNPC2x, new string[]
+        this.EnemyFlyingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyFlyingLarge, new string[]
         {
             text2
         });
-        this.EnemyWalkingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementGroundMonster, new string[]
+        this.EnemyWalkingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyWalkingSmall, new string[]
         {
             text2
         });
-        this.EnemyWalkingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementGroundMonster2x, new string[]
+        this.EnemyWalkingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyWalkingLarge, new string[]
         {
             text2
         });
         // Swimming enemies always sit on the water-or-lava tileset, whatever text2 holds.
-        this.EnemySwimmingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementSwimmingMonster, new string[]
+        this.EnemySwimmingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemySwimmingSmall, new string[]
         {
             "Tileset_WaterOrLava"
         });
-        this.EnemySwimmingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementSwimmingMonster2x, new string[]
+        this.EnemySwimmingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemySwimmingLarge, new string[]
         {
             "Tileset_WaterOrLava"
         });
-        this.EnemyCeilingClinger = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementCeilingClinger, new string[]
+        this.EnemyCeilingClinger = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyCeilingClinger, new string[]
         {
             text2
         });
-        this.EnemyStationaryFloor = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementStationaryFloor, new string[]
+        this.EnemyStationaryFloor = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyStationaryFloor, new string[]
         {
             text2
         });
-        this.EnemyStationaryFlying = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementStationaryFlying, new string[]
+        this.EnemyStationaryFlying = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyStationaryFlying, new string[]
         {
             text2
         });
-        this.EnemyLeapingCrazy = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementLeapingCrazy, new string[]
+        this.EnemyLeapingCrazy = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyLeapingCrazy, new string[]
         {
             text2
         });
-        this.EnemyWallFloorCeilCrawler = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.PlayerPlacementWallFloorCeilCrawler, new string[]
+        this.EnemyWallFloorCeilCrawler = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyWallFloorCeilCrawler, new string[]
         {
             text2
         });
-        this.TreasureMediumRare = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySeedTreasureMediumRare, new string[]
+        this.TreasureMediumRare = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.TreasureMediumRare, new string[]
         {
             text
         });
-        this.WindstormGenerator = SetNonContextVariable(Chunk, GameEntityType.WindstormGenerator, string.Empty, TileBehaviorType.None, new string[]
+        this.WindstormGenerator = SetNonContextVariable(Chunk, GameEntityType.WindstormGenerator, string.Empty, TileBehaviorType.Normal, new string[]
         {
             text
         });
-        this.ResistanceHidingSpot = SetNonContextVariable(Chunk, GameEntityType.EnemyResistanceHideSpotGeneratorOneTime, string.Empty, TileBehaviorType.None, new string[]
+        this.ResistanceHidingSpot = SetNonContextVariable(Chunk, GameEntityType.EnemyResistanceHideSpotGeneratorOneTime, string.Empty, TileBehaviorType.Normal, new string[]
         {
             text
         });
-        this.SpikeTrap = SetNonContextVariable(Chunk, "SpikeTrap", TileBehaviorType.None, new string[]
+        this.SpikeTrap = SetNonContextVariable(Chunk, "SpikeTrap", TileBehaviorType.Normal, new string[]
         {
             text
         });
         // Dangerfall uses the wall tileset for interior steps and the ground background otherwise.
         // This goes by IsInterior, not by the flag chosen above.
-        this.Dangerfall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Dangerfall, new string[]
+        this.Dangerfall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntityDangerfall, new string[]
         {
             (!this.IsInterior) ? "Tileset_GroundBackground" : "Tileset_BGWall"
         });
         // The repeats in this comma list set relative counts: 3 Normal, 2 Slow and 1 Fast out of 6
         // entries.
-        this.BladeTrapVertical = SetNonContextVariable(Chunk, "BladeTrapVerticalNormal,BladeTrapVerticalNormal,BladeTrapVerticalNormal,BladeTrapVerticalSlow,BladeTrapVerticalSlow,BladeTrapVerticalFast", TileBehaviorType.None, new string[]
+        this.BladeTrapVertical = SetNonContextVariable(Chunk, "BladeTrapVerticalNormal,BladeTrapVerticalNormal,BladeTrapVerticalNormal,BladeTrapVerticalSlow,BladeTrapVerticalSlow,BladeTrapVerticalFast", TileBehaviorType.Normal, new string[]
         {
             text
         });
         // Horizontal blade traps use the same 3/2/1 split as vertical ones.
-        this.BladeTrapHorizontal = SetNonContextVariable(Chunk, "BladeTrapHorizontalNormal,BladeTrapHorizontalNormal,BladeTrapHorizontalNormal,BladeTrapHorizontalSlow,BladeTrapHorizontalSlow,BladeTrapHorizontalFast", TileBehaviorType.None, new string[]
+        this.BladeTrapHorizontal = SetNonContextVariable(Chunk, "BladeTrapHorizontalNormal,BladeTrapHorizontalNormal,BladeTrapHorizontalNormal,BladeTrapHorizontalSlow,BladeTrapHorizontalSlow,BladeTrapHorizontalFast", TileBehaviorType.Normal, new string[]
         {
             text
         });
@@ -588,14 +588,14 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         // and 1 moving.
         if (this.IsExterior)
         {
-            this.FloatingMines = SetNonContextVariable(Chunk, "MineStationary", TileBehaviorType.None, new string[]
+            this.FloatingMines = SetNonContextVariable(Chunk, "MineStationary", TileBehaviorType.Normal, new string[]
             {
                 text
             });
         }
         else
         {
-            this.FloatingMines = SetNonContextVariable(Chunk, "MineStationary,MineStationary,MineMoving", TileBehaviorType.None, new string[]
+            this.FloatingMines = SetNonContextVariable(Chunk, "MineStationary,MineStationary,MineMoving", TileBehaviorType.Normal, new string[]
             {
                 text
             });

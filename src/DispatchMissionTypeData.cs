@@ -821,7 +821,7 @@ public class DispatchMissionTypeData
 		{
 			return AbilityUseResultType.FailedDueToNotBeingAbleToFindNPC;
 		}
-		WorkingNPCMissionStats workingNPCMissionStats = WorkingNPCMissionStats.Create(NPCsToDoMission, this, TargetRegion, FromPreview: false);
+		WorkingNPCMissionStats workingNPCMissionStats = WorkingNPCMissionStats.Create(NPCsToDoMission, this, TargetRegion, CareAboutCosmetics: false);
 		if (workingNPCMissionStats == null)
 		{
 			return AbilityUseResultType.FailedDueToUnableToCreateNPCDispatchMissionData;
@@ -1205,7 +1205,7 @@ public class DispatchMissionTypeData
 		{
 			list[index].IsCorrupted = false;
 		}
-		World.Instance.CheckAllRegionsForAutoPurification(ForceRecalculateAllAdjacentRegions: false);
+		World.Instance.CheckAllRegionsForAutoPurification(IsDuringWorldGenOrLoad: false);
 		World.Instance.CheckAllRegionsForAutoScouting();
 		if (!FromCheat)
 		{
@@ -1219,7 +1219,7 @@ public class DispatchMissionTypeData
 			bool levelUpTowerIsPurified = levelUpTowerWasPurified || null != World.Instance.GetFirstRegionThatMeets((Region RegionToEvaluate) => RegionToEvaluate.TypeData.TileType == WorldMapTileType.LevelUpTower && !RegionToEvaluate.IsCorrupted);
 			if (!levelUpTowerWasPurified && levelUpTowerIsPurified)
 			{
-				Ability.QueueTextInterjectionForAllPlayers(TextInterjectionType.JustPurifiedLevelUpTower);
+				Ability.QueueTextInterjectionForAllPlayers(TextInterjectionType.JustPurifiedLevelUpTower, "");
 			}
 		}
 	}
@@ -1263,9 +1263,9 @@ public class DispatchMissionTypeData
 		}
 		else
 		{
-			recruitedNPC = Result.GetNextNewlyCreatedNPCAndAddToWorldAndChunkIfNotNull();
+			recruitedNPC = Result.GetNextNewlyCreatedNPCAndAddToWorldAndChunkIfNotNull(null);
 		}
-		World.Instance.DisplaceNPC(recruitedNPC);
+		World.Instance.DisplaceNPC(recruitedNPC, null);
 		World.Instance.CurrentMorale += World.Instance.CurrentStrategicDifficulty.MoraleGainedPerRescue;
 		if (!FromCheat)
 		{

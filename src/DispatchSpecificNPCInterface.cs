@@ -86,7 +86,7 @@ public class DispatchSpecificNPCInterface : AbstractZenmevelWindow
                         // second pick shows a popup and is rejected.
                         if (this.selectedItems.Count > 0 && World.Instance.GetCurrentTutorialRequirement().TileType != WorldMapTileType.None)
                         {
-                            Popup.Instance.Show( Language.Current.GetValue( "CannotDispatchMultipleMembersAtOnceForTutorialStep_Header" ), Language.Current.GetValue( "CannotDispatchMultipleMembersAtOnceForTutorialStep_Description" ) );
+                            Popup.Instance.Show( Language.Current.GetValue( "CannotDispatchMultipleMembersAtOnceForTutorialStep_Header" ), Language.Current.GetValue( "CannotDispatchMultipleMembersAtOnceForTutorialStep_Description" ), false, OptOutType.None );
                             return false;
                         }
                         this.selectedItems.Add( Item );
@@ -399,7 +399,7 @@ public class DispatchSpecificNPCInterface : AbstractZenmevelWindow
             if (ResultTypes.Count > 0)
             { //there are errors, so explain them to the player in a pop-up.
 				ZenmevelGUIManager.Instance.PlayInputRejectedSound();
-				Popup.Instance.Show( "", ForMissionTypeData.GetErrorExplanationMessage( ResultTypes ) ); 
+				Popup.Instance.Show( "", ForMissionTypeData.GetErrorExplanationMessage( ResultTypes ), false, OptOutType.None ); 
                 //yeah, we're done then. Don't send this one off.
             }
             else

@@ -35,7 +35,7 @@ public class EntityAlignmentEditorWindow : AbstractZenmevelWindow {
 
         // With no run in progress, or no controlled entity in a chunk, the list is set to empty.
         // In that case the selection is left untouched and no change event fires.
-        if ( Game.Instance.RunStatus == RunStatus.None ) {
+        if ( Game.Instance.RunStatus == RunStatus.GameStart ) {
             //nothing to do here
         } else if ( Game.Instance.LocalPlayerAccount == null || 
                     Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == null ||

@@ -288,7 +288,7 @@ public class EscapeMenu : AbstractZenmevelWindow
 	/// </summary>
 	static bool GetShouldNotShow()
 	{
-		bool result = Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || Game.Instance.RunStatus == RunStatus.None ||
+		bool result = Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || Game.Instance.RunStatus == RunStatus.GameStart ||
 			Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
 
 		return result;
@@ -724,7 +724,7 @@ public class EscapeMenu : AbstractZenmevelWindow
 
         // Needs a controlled entity; its key identifies who queues the exit.
         QueuedAbilityUse quit = QueuedAbilityUse.Create( Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID,
-            Ability.Create( ExitToOS ? AbilityType.SoloExitAndClose : AbilityType.SoloExitToTitle ) );
+            Ability.Create( ExitToOS ? AbilityType.QuitGameAndExitToOS : AbilityType.QuitGame ) );
         // Pending ability uses are cancelled first so the exit ability runs next.
         Game.Instance.CancelAllQueuedAbilityUses();
         Game.Instance.QueueAbilityUse( quit );

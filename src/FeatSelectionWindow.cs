@@ -98,7 +98,7 @@ public class FeatSelectionWindow : AbstractZenmevelWindow
         // nothing to show.
         bool closeBecauseFeatsLocked = Game.Instance.ProcessMode == ProcessMode.MultiplayerServer ||
                                         Game.Instance.RunStatus == RunStatus.GameStart ||
-                                        Game.Instance.CurrentMultiStageProcess != MultiStageProcess.None ||
+                                        Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None ||
                                         World.Instance.GetFeatOfIndex(0) == FeatType.None;
         bool closeIfConfigSaysFeatsAreLocked = closeBecauseFeatsLocked;
 
@@ -239,9 +239,9 @@ public class FeatSelectionWindow : AbstractZenmevelWindow
             }
 
             unlockedFeat = World.Instance.GetFeatOfIndex(i);
-            // Only the range Crypto_a through VirusResist is looked up; focused feats outside it
+            // Only the range Powerslide through Miniature is looked up; focused feats outside it
             // show no description.
-            if (unlockedFeat >= FeatType.Crypto_a && unlockedFeat <= FeatType.VirusResist)
+            if (unlockedFeat >= FeatType.Powerslide && unlockedFeat <= FeatType.Miniature)
             {
                 return FeatTypeData.Lookup[(int)unlockedFeat];
             }

@@ -383,10 +383,10 @@ public class FindInternetGames : AbstractZenmevelWindow {
                             int temp;
                             // Difficulty fields that do not parse fall back to Normal.
                             if (!int.TryParse(componentArray[9], out temp))
-                                temp = (int)CombatDifficultyLevel.Normal;
+                                temp = (int)CombatDifficultyLevel.d3_Adept;
                             CombatDifficultyLevel actionDifficulty = (CombatDifficultyLevel)temp;
                             if (!int.TryParse(componentArray[10], out temp))
-                                temp = (int)StrategicDifficultyLevel.Normal;
+                                temp = (int)StrategicDifficultyLevel.d3_Rook;
                             StrategicDifficultyLevel strategicDifficulty = (StrategicDifficultyLevel)temp;
 
                             Game.Instance.PlaySound("CraftingRecipeLearned", SoundType.Interface);

@@ -348,7 +348,7 @@ public partial class Game {
             if (MainMenuImageLayer3UVX < 1024f) MainMenuImageLayer3UVX += 1024f;
             if (MainMenuImageLayer4UVX < 1024f) MainMenuImageLayer4UVX += 1024f;
 
-            sky = SkyTypeData.Lookup[(int)SkyType.CrystalCaverns];
+            sky = SkyTypeData.Lookup[(int)SkyType.DesertBurning];
             sky.SetRenderVariables( true, -23434, 0, 0, 100000, 10000, 11, 1 );
             sky.PreloadAllImages();
             SkyTypeData.UpdateNonSim( null );
@@ -498,7 +498,7 @@ public partial class Game {
                     // Entities in no chunk are updated here, and so are non-common-scale monsters,
                     // which show on the map even while in a chunk. Player characters are excluded
                     // because the loop above handles them.
-                    if ((s.Entity.CurrentChunk == null || (s.Entity.TypeData.ActorSubData != null && s.Entity.TypeData.ActorSubData.MonsterScale != MonsterScale.Common)) && s.Entity.PlayerCharacterInstanceSubData == null)
+                    if ((s.Entity.CurrentChunk == null || (s.Entity.TypeData.ActorSubData != null && s.Entity.TypeData.ActorSubData.MonsterScale != MonsterScale.Normal)) && s.Entity.PlayerCharacterInstanceSubData == null)
                         s.Entity.UpdateNonSim(true);
                 }
                 WorldMapMonsterTypeData.UpdateNonSim();
@@ -610,7 +610,7 @@ public partial class Game {
                 if (Cutscene.CurrentScene != null && Cutscene.CurrentScene.CurrentSegment != null && Cutscene.CurrentScene.CurrentSegment.OverrideMusicTrackName != null && Cutscene.CurrentScene.CurrentSegment.OverrideMusicTrackName != "")
                     currentMusicTypeData = MusicTypeData.Lookup[(int)Enum.Parse( typeof( MusicType ), Cutscene.CurrentScene.CurrentSegment.OverrideMusicTrackName, true )];
                 else if (this.RunStatus == global::RunStatus.GameStart)
-                    currentMusicTypeData = MusicTypeData.Lookup[(int)MusicType.TitleMusic];
+                    currentMusicTypeData = MusicTypeData.Lookup[(int)MusicType.TitleTheme];
                 else if (this.LocalPlayerAccount != null && this.LocalPlayerAccount.CurrentlyControlledEntity != null) {
                     if (this.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null) { //has a chunk! So in the world as normal
                         currentMusicTypeData = this.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk.MusicForChunk;
@@ -618,7 +618,7 @@ public partial class Game {
                         paused = LocalPlayerAccount.IsThisPlayerPaused;
                     } else if (this.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData != null &&
                              this.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly) { //on the overworld map some other place!
-                        currentMusicTypeData = MusicTypeData.Lookup[(int)MusicType.TakingABreakYoungSoldier];
+                        currentMusicTypeData = MusicTypeData.Lookup[(int)MusicType.WorldMap];
                         paused = LocalPlayerAccount.IsThisPlayerPaused;
                     }
                 }

@@ -102,7 +102,7 @@ public partial class Game {
                 // multi-stage process running and every layer image loaded. Failing any condition
                 // resets the logo fade to 0, so the logos fade in again from transparent next
                 // time.
-                if (Instance.RunStatus == RunStatus.MainMenu && !LoadingWindow.Instance.ShouldBeDrawnNextGUIFrame && Instance.CurrentMultiStageProcess == MultiStageProcessType.None &&
+                if (Instance.RunStatus == RunStatus.GameStart && !LoadingWindow.Instance.ShouldBeDrawnNextGUIFrame && Instance.CurrentMultiStageProcess == MultiStageProcessType.None &&
                     !imgMainMenuLayer1.CheckIfNeedsToLoad() && !imgMainMenuLayer2.CheckIfNeedsToLoad() && !imgMainMenuLayer2.CheckIfNeedsToLoad() && !imgMainMenuLayer3.CheckIfNeedsToLoad() &&
                     Instance.RemainingItems <= 0 && Instance.CurrentMultiStageProcess == MultiStageProcessType.None) {
 
@@ -1021,14 +1021,14 @@ public partial class Game {
                                         renderer.DrawLineVertical(trueSize.Right, trueSize.Top, trueSize.Bottom, 0.5f, ColorMath.Yellow, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                     }
                                     if (ge.TypeData.ActorSubData.MonsterScale != MonsterScale.None || ge.TypeData.ActorSubData.GetCanBeNPC(false, false, false)) {
-                                        ZenmevelPoint com = ge.CalculateForwardFacingCenterOfMass();
+                                        ZenmevelPoint com = ge.CalculateForwardFacingCenterOfMass(0, 0);
                                         renderer.DrawLineHorizontal(com.X - 2, com.X + 2, com.Y, 4f, ColorMath.Yellow, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                     }
                                 }
 
                                 if (ge.ActorInstanceSubData != null) {
                                     if (ge.ActorInstanceSubData.PathToTargetEntity != null) {
-                                        ZenmevelPoint com = ge.CalculateCenterOfMass();
+                                        ZenmevelPoint com = ge.CalculateCenterOfMass(0);
 
                                         for (int j = 0; j < ge.ActorInstanceSubData.PathToTargetEntity.Count; j++) {
                                             Tile pathTile = ge.ActorInstanceSubData.PathToTargetEntity[j];
@@ -1043,20 +1043,20 @@ public partial class Game {
                                     } else {
                                         // The origin point stands for no wander target.
                                         if (ge.ActorInstanceSubData.aiWanderPoint != ZenmevelPoint.ZeroZeroPoint) {
-                                            ZenmevelPoint com = ge.CalculateCenterOfMass();
+                                            ZenmevelPoint com = ge.CalculateCenterOfMass(0);
                                             ZenmevelPoint wanderPoint = ge.ActorInstanceSubData.aiWanderPoint;
                                             renderer.DrawLineAngled(com.X, com.Y, wanderPoint.X, wanderPoint.Y, 1f, ColorMath.LightBlue, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                         }
 
                                         if (ge.ActorInstanceSubData.PursuingTarget != null) {
-                                            ZenmevelPoint com = ge.CalculateCenterOfMass();
-                                            ZenmevelPoint targPoint = ge.ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass();
+                                            ZenmevelPoint com = ge.CalculateCenterOfMass(0);
+                                            ZenmevelPoint targPoint = ge.ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass(0);
                                             renderer.DrawLineAngled(com.X, com.Y, targPoint.X, targPoint.Y, 2f, ColorMath.LightBlue, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                         }
 
                                         if (ge.ActorInstanceSubData.FiringAtTarget != null) {
-                                            ZenmevelPoint com = ge.CalculateCenterOfMass();
-                                            ZenmevelPoint targPoint = ge.ActorInstanceSubData.FiringAtTarget.CalculateCenterOfMass();
+                                            ZenmevelPoint com = ge.CalculateCenterOfMass(0);
+                                            ZenmevelPoint targPoint = ge.ActorInstanceSubData.FiringAtTarget.CalculateCenterOfMass(0);
                                             renderer.DrawLineAngled(com.X, com.Y, targPoint.X, targPoint.Y, 1f, ColorMath.LightRed, DrawIn.GameUnits, DrawLayer.PreGUI_BlackBarsForOffChunkUnsorted);
                                         }
                                     }
@@ -1268,8 +1268,8 @@ public partial class Game {
                                 // cast is held, if the type allows it. A tick sound plays each
                                 // frame the visible count grows.
                                 int rate = 60;
-                                if ((Instance.ActiveKeyBinds[(int)ZenmevelKeyBind.JoyOrKeyAction] != KeyInputState.Released ||
-                                     Instance.ActiveKeyBinds[(int)ZenmevelKeyBind.JoyOrKeyCastOrActivateObject] != KeyInputState.Released) && typeData.CanTextScrollingBeSpedUp)
+                                if ((Instance.ActiveKeyBinds[(int)KeyBind.Confirm] != InputSource.None ||
+                                     Instance.ActiveKeyBinds[(int)KeyBind.Interact] != InputSource.None) && typeData.CanTextScrollingBeSpedUp)
                                     rate = 180;
 
                                 TextInterjectionCharactersToShow += Instance.GameDeltaTime * rate;

@@ -310,7 +310,7 @@ public partial class Game {
             } else
                 break;
 
-            if ( Instance.ProcessMode == ProcessMode.NotSet ) { //only parse this on the main menu
+            if ( Instance.RunStatus == RunStatus.GameStart ) { //only parse this on the main menu
                 if ( ZenmevelCharacterBuffers.GenericBuffer.HasAnotherSegment() ) {
                     hadData = true;
                     imageURLorIDorHTML = ZenmevelCharacterBuffers.GenericBuffer.GetCurrentSegmentOrEmptyStringIfBlank();
@@ -365,11 +365,11 @@ public partial class Game {
             }
         }
 
-        if ( Instance.ProcessMode == ProcessMode.NotSet ) {
+        if ( Instance.RunStatus == RunStatus.GameStart ) {
             Instance.HasDownloadedRunStatusYet = true;
-            if ( runStatusAsString == "RED" ) Instance.RunStatus = RunStatus.Red;
-            else if ( runStatusAsString == "YELLOW" ) Instance.RunStatus = RunStatus.Yellow;
-            else Instance.RunStatus = RunStatus.Green;
+            if ( runStatusAsString == "RED" ) Instance.ServerRunStatus = ServerRunStatus.Red;
+            else if ( runStatusAsString == "YELLOW" ) Instance.ServerRunStatus = ServerRunStatus.Yellow;
+            else Instance.ServerRunStatus = ServerRunStatus.Green;
         }
 
         if ( eligibilityAsString == "DISABLED" ) {
@@ -432,7 +432,7 @@ public partial class Game {
 
         if ( textAsString.StartsWith( "V" ) ) {
             ParseUpdatesIntoList( textAsString.Substring( 1 ) );
-            if ( Instance.ProcessMode == ProcessMode.NotSet && ( OfficialUpdates.Count > 0 || BetaUpdates.Count > 0 ) ) {
+            if ( Instance.RunStatus == RunStatus.GameStart && ( OfficialUpdates.Count > 0 || BetaUpdates.Count > 0 ) ) {
 				if ( OfficialUpdates.Count > 0 ) {
                     NewerStuffExists = true;
 
@@ -819,7 +819,7 @@ public partial class Game {
                         ZenmevelDeserializationBuffer readBuffer = ZenmevelDeserializationBuffer.AcquireTemporaryBuffer();
                         try {
                             readBuffer.ClearAndSwitchTo( Message );
-                            ActorFacingDirection FacingDirection = readBuffer.ReadBool() ? ActorFacingDirection.Left : ActorFacingDirection.Right;
+                            ActorFacingDirection FacingDirection = readBuffer.ReadBool() ? ActorFacingDirection.East : ActorFacingDirection.West;
                             int x = readBuffer.ReadInt32();
                             int y = readBuffer.ReadInt32();
                             int MoveInputY = readBuffer.ReadInt32();

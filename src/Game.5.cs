@@ -95,7 +95,7 @@ public partial class Game
                     LocalPlayerNumber = Convert.ToInt32( Split[0] );
                     // A negative player number is stored but never echoed back to the server.
                     if ( LocalPlayerNumber >= 0 )
-                        NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_ReceivePlayerID, LocalPlayerNumber.ToString() );
+                        NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_RememberPlayerConnection, LocalPlayerNumber.ToString() );
                     break;
                 }
                 case NetworkMessageType.C_NotifyOfRefusedLoginDueToLackOfRoom:
@@ -298,8 +298,8 @@ public partial class Game
                                 {
                                     long theID = deserializer.ReadInt64();
                                     EntityUpdateType type = (EntityUpdateType)deserializer.ReadInt32();
-                                    // A true bool means facing left, false means facing right.
-                                    ActorFacingDirection facing = ( deserializer.ReadBool() ? ActorFacingDirection.Left : ActorFacingDirection.Right );
+                                    // A true bool means facing east, false means facing west (as the sender writes it).
+                                    ActorFacingDirection facing = ( deserializer.ReadBool() ? ActorFacingDirection.East : ActorFacingDirection.West );
                                     int oldX = deserializer.ReadInt32();
                                     int oldY = deserializer.ReadInt32();
                                     float previousShooterTurretRotationDegrees = deserializer.ReadFloat();
@@ -492,7 +492,7 @@ public partial class Game
         {
             ZenmevelSerializationBuffer.ReleaseTemporaryBuffer();
         }
-        NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_ReportCredentials, Output );
+        NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_SendCredentials, Output );
         return true;
     }
 

@@ -164,7 +164,7 @@ using UnityEngine;
 				if ( UpdatesToDownload.Count > 0 && UpdateWWW == null ) {
 					VersionData data = UpdatesToDownload[0];
 					UpdatesToDownload.RemoveAt( 0 );
-					using ( UpdateWWW = new WWW( data.DownloadLocation ) ) {
+					using ( WWW UpdateWWW = new WWW( data.DownloadLocation ) ) {
 						Game.Instance.inProgressWWWCount++;
 						yield return UpdateWWW;
 

@@ -134,7 +134,7 @@ public partial class Game {
                             if (line.StartsWith("http"))
                                 VendorURL = line;
                             else if (line.StartsWith("Steamworks"))
-                                Game.Instance.IsSteamVersion = true;
+                                Game.IS_STEAM_VERSION = true;
                         }
                 }
                 catch

@@ -62,16 +62,16 @@ public partial class GameEntity
     public float CalculateTargetAngleFromKeybinds()
     {
         int dirH = 0;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveLeft] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Left_UKB2] != InputSource.None)
             dirH = -1;
         // Right is checked after left, so holding both gives dirH = 1. Down likewise wins over up.
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveRight] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Right_UKB2] != InputSource.None)
             dirH = 1;
 
         int dirV = 0;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveUp] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Up_UKB2] != InputSource.None)
             dirV = -1;
-        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveDown] != InputSource.None)
+        if (Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Down_UKB2] != InputSource.None)
             dirV = 1;
 
         // This only cancels straight-up aim. Holding a horizontal key while ducking still allows
@@ -221,8 +221,8 @@ public partial class GameEntity
         if (ZenmevelGUIManager.Instance.WindowTakingKeyboardInput != null ||
             Game.Instance.AmountOfTimeSinceWindowOpen < 0.2f)
         {
-            Game.Instance.ActiveKeyBinds[(int)KeyBind.GoGhostMode] = InputSource.None;
-            Game.Instance.ActiveKeyBinds[(int)KeyBind.GoNonGhostMode] = InputSource.None;
+            Game.Instance.ActiveKeyBinds[(int)KeyBind.SwitchToGhostMode_UKB1] = InputSource.None;
+            Game.Instance.ActiveKeyBinds[(int)KeyBind.SwitchToNonGhostMode_UKB1] = InputSource.None;
 
             Game.Instance.ActiveKeyBinds[(int)KeyBind.WorldMap_ZoomIn] = InputSource.None;
             Game.Instance.ActiveKeyBinds[(int)KeyBind.WorldMap_ZoomOut] = InputSource.None;
@@ -282,26 +282,26 @@ public partial class GameEntity
 
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedXMultiplierNonSim = 0;
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedYMultiplierNonSim = 0;
-            wantsUp = Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveUp] != InputSource.None;
-            wantsDown = Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveDown] != InputSource.None;
+            wantsUp = Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Up_UKB2] != InputSource.None;
+            wantsDown = Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Down_UKB2] != InputSource.None;
             // Down wins over up, and right wins over left. On the world map, up is +1 on Y, the
             // opposite sign from the aim code.
             if (wantsDown) PlayerCharacterInstanceSubData.WorldMapMovementSpeedYMultiplierNonSim = -1;
             else if (wantsUp) PlayerCharacterInstanceSubData.WorldMapMovementSpeedYMultiplierNonSim = 1;
 
-            wantsRight = Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveRight] != InputSource.None;
-            wantsLeft = Game.Instance.ActiveKeyBinds[(int)KeyBind.MoveLeft] != InputSource.None;
+            wantsRight = Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Right_UKB2] != InputSource.None;
+            wantsLeft = Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_Left_UKB2] != InputSource.None;
             if (wantsRight) PlayerCharacterInstanceSubData.WorldMapMovementSpeedXMultiplierNonSim = 1;
             else if (wantsLeft) PlayerCharacterInstanceSubData.WorldMapMovementSpeedXMultiplierNonSim = -1;
 
             if (World.Instance.IsTestWorld || Game.Instance.IsDeveloperMode)
             {
-                if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.GoGhostMode] != InputSource.None)
+                if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToGhostMode_UKB1] != InputSource.None)
                 {
                     TryToUseAbility(Ability.Create(AbilityType.SwitchToGhostMode), null);
                     //no need to set this to None because we set it to none a bit down anyway
                 }
-                if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.GoNonGhostMode] != InputSource.None)
+                if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToNonGhostMode_UKB1] != InputSource.None)
                 {
                     TryToUseAbility(Ability.Create(AbilityType.SwitchToNonGhostMode), null);
                     //no need to set this to None because we set it to none a bit down anyway
@@ -311,12 +311,12 @@ public partial class GameEntity
 
             // Both ghost-mode presses are consumed on every pass, including when ghost switching
             // isn't allowed, so a press can't fire later once it becomes allowed.
-            Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.GoGhostMode] = InputSource.None;
-            Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.GoNonGhostMode] = InputSource.None;
+            Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToGhostMode_UKB1] = InputSource.None;
+            Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.SwitchToNonGhostMode_UKB1] = InputSource.None;
 
-            if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.WorldMapBonkClosest] != InputSource.None)
+            if (Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Interact] != InputSource.None)
             {
-                Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.WorldMapBonkClosest] = InputSource.None;
+                Game.Instance.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.Interact] = InputSource.None;
                 // The bonk key acts only while the player is standing still on the map. With a
                 // helper selected it confirms that helper's move order, and otherwise it opens the
                 // world-map reference section.
@@ -360,7 +360,7 @@ public partial class GameEntity
             {
                 bool isSpecificlyEligible;
                 int dispatchRange;
-                AbilityUseResultType useResult = DispatchMissionTypeData.Lookup[(int)DispatchMissionType.MoveAndScout].GetIsEligibleToExecute(espd, true, localRegion, null, out isSpecificlyEligible, out dispatchRange, null);
+                AbilityUseResultType useResult = DispatchMissionTypeData.Lookup[(int)DispatchMissionType.RallySurvivors].GetIsEligibleToExecute(espd, true, localRegion, null, out isSpecificlyEligible, out dispatchRange, null);
                 // Unknown is the success value here. Any other result is a refusal.
                 if (useResult != AbilityUseResultType.Unknown)
                 {
@@ -401,7 +401,7 @@ public partial class GameEntity
         // The order is queued as an ability use by the locally controlled entity. Magnitude
         // carries the mission type and NPCIDs carries the single helper being moved.
         QueuedAbilityUse queuedAbilityUse = QueuedAbilityUse.Create(Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID, Ability.Create(AbilityType.SendNPCOnDispatchMission));
-        queuedAbilityUse.Magnitude = (int)DispatchMissionType.MoveAndScout;
+        queuedAbilityUse.Magnitude = (int)DispatchMissionType.RallySurvivors;
         queuedAbilityUse.TargetPoint = localRegion.GetWorldCoordinatesAsZenmevelPoint();
         queuedAbilityUse.NPCIDs = new List<long>();
         queuedAbilityUse.NPCIDs.Add(World.Instance.MovingNPCID);
@@ -475,7 +475,7 @@ public partial class GameEntity
         if (Mat.VeryBasicWrongRange(CurrentLocation, PursuitTargetEntity.CurrentLocation) > PursuitRange) return false; //not pursuing if too distant
         // The line-of-sight check is skipped for subbosses and above, and for monsters of scale 1
         // or less. Those creatures pursue through walls as long as the target is within range.
-        if (TypeData.CollisionProfile.BossType < EntityBossType.Subboss)
+        if (TypeData.CollisionProfile.BossType < BossType.Henchman)
         { //don't do this for bosses, but do it for regular enemies
             if ((int)TypeData.ActorSubData.MonsterScale > 1)
             { //only do this for non-tiny monsters

@@ -56,7 +56,7 @@ public partial class GameEntity {
 
             // Only non-boss creatures larger than Medium give up on an unseen target. Everything
             // else keeps its target however long it stays hidden.
-            if ( this.TypeData.CollisionProfile.BossType <= BossType.NotABoss && this.TypeData.ActorSubData.MonsterScale > MonsterScale.Medium )
+            if ( this.TypeData.CollisionProfile.BossType <= BossType.NotABoss && this.TypeData.ActorSubData.MonsterScale > MonsterScale.Normal )
             {
                 bool hasLoS = this.CurrentChunk.GetIsThereLineOfSightBetweenPoints( this.CalculateCenterOfMass( 0 ), this.ActorInstanceSubData.PursuingTarget.CalculateCenterOfMass( 0 ) );
                 if ( !hasLoS )

@@ -72,7 +72,7 @@ public partial class GameEntity
                 // Only the locally controlled entity on a non-server process checks for the
                 // windstorm generator hint, and only until that one-time interjection has been
                 // recorded as encountered.
-                if( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.NotStarted &&
+                if( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart &&
                     Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID == this.PrimaryKeyID && CurrentChunk != null &&
                     !Game.Instance.LocalPlayerAccount.EncounteredOneTimeInterjectionTypes.Contains( TextInterjectionType.FirstTimeNearWindstormGenerator ) )
                 {
@@ -610,7 +610,7 @@ public partial class GameEntity
                                         }
                                         if( type != TextInterjectionType.None )
                                         {
-                                            if( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.NotStarted &&
+                                            if( Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart &&
                                                 Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID == this.PrimaryKeyID &&
                                                 !Game.Instance.LocalPlayerAccount.EncounteredOneTimeInterjectionTypes.Contains( type ) )
                                             {

@@ -142,7 +142,7 @@ public partial class GameEntity
             {
                     if (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer)
                     {
-                        if (Game.Instance.RunStatus != RunStatus.Mainmenu)
+                        if (Game.Instance.RunStatus != RunStatus.GameStart)
                         {
                             if (Game.Instance.LocalPlayerAccount != null)
                             {
@@ -322,7 +322,7 @@ public partial class GameEntity
         // outside the main menu. Pending fade-ins are discarded, but fade-outs already running are
         // kept, and then a single new transition to the target is queued.
         if (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer &&
-            Game.Instance.RunStatus != RunStatus.Mainmenu &&
+            Game.Instance.RunStatus != RunStatus.GameStart &&
             Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this &&
             UseCrossChunkFadesAndLoadingIfNeeded)
         {
@@ -396,7 +396,7 @@ public partial class GameEntity
 
         if (this.currentChunk != null &&
             Game.Instance.ProcessMode != ProcessMode.MultiplayerServer &&
-            Game.Instance.RunStatus != RunStatus.Mainmenu &&
+            Game.Instance.RunStatus != RunStatus.GameStart &&
             Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this)
         {
             this.currentChunk.PreloadChunkImages();
@@ -526,7 +526,7 @@ public partial class GameEntity
         this.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly = ShouldGoToWorldMap;
 
         if (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer &&
-            Game.Instance.RunStatus != RunStatus.Mainmenu &&
+            Game.Instance.RunStatus != RunStatus.GameStart &&
             Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this &&
             ShouldGoToWorldMap)
         {
@@ -892,7 +892,7 @@ public partial class GameEntity
         // When skipping is requested, or the type skips collisions on creation, no collision check
         // runs on placement. Otherwise the type's starting world collision is used.
         entity.SetCurrentLocation(Location, 
-            (CreationCollision == CreationCollision.SkipCollisionCheck ? CollisionType.SkipCollision : 
+            (CreationCollision == CreationCollision.SkipBecauseAlreadyTested ? CollisionType.SkipCollision : 
                 (entity.TypeData.SkipsAllCollisionsWhenCreatedOnly ? CollisionType.SkipCollision : entity.TypeData.WithWorldStartingCollisionType)), 
             true);
 

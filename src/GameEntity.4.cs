@@ -210,7 +210,7 @@ public partial class GameEntity
         }
         // The server neither has nor centres a local camera.
         if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer ) return;
-        if ( CanCenterCamera && Game.Instance.RunStatus != RunStatus.Initializing && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this && this.CurrentChunk != null )
+        if ( CanCenterCamera && Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == this && this.CurrentChunk != null )
             Game.Instance.CenterOnDirectlyControlledEntity();
     }
 

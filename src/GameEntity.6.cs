@@ -363,7 +363,7 @@ public partial class GameEntity
     /// </summary>
     private void TellLocalPlayerAboutBlockedByNotTelegraphing( TextInterjectionType TellLocalPlayerAboutBlockedByNotTelegraphingType )
     {
-        if ( Game.Instance.RunStatus == RunStatus.NoRun )
+        if ( Game.Instance.RunStatus == RunStatus.GameStart )
             return;
         if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer )
             return;
@@ -377,7 +377,7 @@ public partial class GameEntity
     }
     private void TellLocalPlayerAboutBlockedByShieldingWeakspot( GameEntity CreatingEntity )
     {
-        if ( Game.Instance.RunStatus == RunStatus.NoRun )
+        if ( Game.Instance.RunStatus == RunStatus.GameStart )
             return;
         if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer )
             return;

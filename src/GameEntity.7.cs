@@ -42,7 +42,7 @@ public partial class GameEntity {
 		//then we should make sure that those latter checks apply to how this works too.  Which means, we just blocked
 		//the die-explosion and didn't hit the target at all.  Needed for the overworld ranged pet trying to hit something
 		//over a wall, for instance.
-		if(OtherEntity != null && OtherEntity.TypeData.ActorSubData != null && OtherEntity.TypeData.ActorSubData.CanOnlyBeStruckWhileTelegraphing != KillTelegraphQuality.DoNotCare && OtherEntity.ActorInstanceSubData != null && OtherEntity.ActorInstanceSubData.RemainingTelegraphingTime <= 0f) {
+		if(OtherEntity != null && OtherEntity.TypeData.ActorSubData != null && OtherEntity.TypeData.ActorSubData.CanOnlyBeStruckWhileTelegraphing != TextInterjectionType.None && OtherEntity.ActorInstanceSubData != null && OtherEntity.ActorInstanceSubData.RemainingTelegraphingTime <= 0f) {
 			// The tooltip shows at most once per 1300 ms per target. The block itself still
 			// happens every time, and only the timestamp update is throttled. All four block
 			// branches below share this one LastBlockedSpellWhenNotTelegraphing timestamp, so a

@@ -193,7 +193,7 @@ public partial class GameEntity
 	{
 		// Result 0.2 or below is treated as no wind; FourDirection.Length is the "not blown"
 		// value.
-		if (this.TypeData.ActorSubData == null || this.GetEffectiveIsImmuneToWindstorms() || !this.TypeData.CollisionProfile.IsSpellActorForCollisions || this.TypeData.ActorSubData.MonsterScale > MonsterScale.Regular || this.GetIntensityOfWindstormForMe() <= 0.2f)
+		if (this.TypeData.ActorSubData == null || this.GetEffectiveIsImmuneToWindstorms() || !this.TypeData.CollisionProfile.IsSpellActorForCollisions || this.TypeData.ActorSubData.MonsterScale > MonsterScale.Normal || this.GetIntensityOfWindstormForMe() <= 0.2f)
 		{
 			return FourDirection.Length;
 		}

@@ -13,7 +13,7 @@ public partial class GameEntity
         {
             case AbilityType.ScanHit:
 
-                if ( TypeData.ActorSubData != null && TypeData.ActorSubData.MonsterScale >= MonsterScale.MinorAdversal )
+                if ( TypeData.ActorSubData != null && TypeData.ActorSubData.MonsterScale >= MonsterScale.Minor )
                 {
                     
                     if ( !World.Instance.GetHasMonsterTypeEverBeenScanned( TypeData.FinalType ) )
@@ -38,7 +38,7 @@ public partial class GameEntity
 
                     //if there is a weakspot, but it is only specific to an element, and then the element does not match...  then don't use the weakspot
                     if ( AffectedWeakspot != null )
-                        if ( AffectedWeakspot.TypeData.TriggeredByElement != SpellElement.None
+                        if ( AffectedWeakspot.TypeData.TriggeredByElement != MagicElement.None
                              && Ability.TypeData.Element != AffectedWeakspot.TypeData.TriggeredByElement )
                             AffectedWeakspot = null;
             
@@ -800,7 +800,7 @@ public partial class GameEntity
 
         
         //concentration boost, first                    
-        if ( TypeData.ActorSubData != null && TypeData.ActorSubData.MonsterScale >= MonsterScale.MinorAdversal && TypeData.ActorSubData.MonsterAllyType == MonsterAllyType.None )
+        if ( TypeData.ActorSubData != null && TypeData.ActorSubData.MonsterScale >= MonsterScale.Minor && TypeData.ActorSubData.MonsterAllyType == MonsterAllyType.None )
         {
             int ConcentrationToAdd = 1;
             if ( TypeData.CollisionProfile.BossType > BossType.None )
@@ -896,7 +896,7 @@ public partial class GameEntity
                     // drop.
                     if ( RandomLocation.X <= 0 ) continue; //clipped off the map
 
-                    GameEntity Result2 = CurrentChunk.ResultGenerationOnly_AddNewEntity(TypeOfDrops, RandomLocation, 1, Configuration.PermanentRandom);
+                    GameEntity Result2 = CurrentChunk.ResultGenerationOnly_AddNewEntity(TypeOfDrops, RandomLocation, 1, Configuration.PermanentRandom, CreationCollision.SkipBecauseAlreadyTested, -1);
                     Result.AddDroppedItemEntity( Result2, Result2.CurrentLocation );
                 }
             }

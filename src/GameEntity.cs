@@ -748,7 +748,7 @@ public partial class GameEntity
     // This happens before the character check, so it also applies to entities without character
     // data. A scale of zero would divide by zero.
     if( this.TypeData.ActorSubData != null &&
-        this.TypeData.ActorSubData.MonsterScale >= MonsterScale.CenterBig )
+        this.TypeData.ActorSubData.MonsterScale >= MonsterScale.Large )
       IncomingDamage = IncomingDamage / this.CurrentScaleSim;
     if (this.CharacterInstanceSubData == null)
       return IncomingDamage;

@@ -449,7 +449,7 @@ public partial class GameEntity
                 if ( this.PlayerCharacterInstanceSubData.AmountOfTimeSinceLastGravitationalPopup < 20f )
                     this.PlayerCharacterInstanceSubData.AmountOfTimeSinceLastGravitationalPopup += Game.Instance.GameDeltaTime;
 
-            if ( this.CharacterInstanceSubData != null && this.TypeData.ActorSubData != null && ( this.TypeData.ActorSubData.GetCanBeNPC() || this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.None || this.TypeData.ActorSubData.MonsterScale >= MonsterScale.MINION ) )
+            if ( this.CharacterInstanceSubData != null && this.TypeData.ActorSubData != null && ( this.TypeData.ActorSubData.GetCanBeNPC() || this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.None || this.TypeData.ActorSubData.MonsterScale >= MonsterScale.Minor ) )
             {
                 if ( World.Instance.CurrentWorldwidePlayerConditions.Count > 0 && this.GetIsDirectlyControlledByAnyPlayer() )
                 {
@@ -483,7 +483,7 @@ public partial class GameEntity
                 }
                 // Chunk conditions go to different groups by hostility and boss type; minions use
                 // hostility to the monster team, enemies use hostility to the player team.
-                if (this.CurrentChunk.ConditionsAppliedToAlliedMinionsInChunk.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.BASIC && this.GetIsHostileTo(AttackStance.IAmOnTheMonsterTeam))
+                if (this.CurrentChunk.ConditionsAppliedToAlliedMinionsInChunk.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.None && this.GetIsHostileTo(AttackStance.IAmOnTheMonsterTeam))
                 {
                     for (int i = 0; i < this.CurrentChunk.ConditionsAppliedToAlliedMinionsInChunk.Count; i++)
                     {
@@ -493,7 +493,7 @@ public partial class GameEntity
                         this.AddOngoingCondition(OngoingCondition.Create(type));
                     }
                 }
-                if (this.CurrentChunk.ConditionsAppliedToEnemyNonBossMonstersInChunk.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.BASIC && this.TypeData.CollisionProfile.BossType == 0 && this.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam))
+                if (this.CurrentChunk.ConditionsAppliedToEnemyNonBossMonstersInChunk.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.None && this.TypeData.CollisionProfile.BossType == 0 && this.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam))
                 {
                     for (int i = 0; i < this.CurrentChunk.ConditionsAppliedToEnemyNonBossMonstersInChunk.Count; i++)
                     {
@@ -503,7 +503,7 @@ public partial class GameEntity
                         this.AddOngoingCondition(OngoingCondition.Create(type));
                     }
                 }
-                if (this.CurrentChunk.ConditionsAppliedToEnemyBossMonstersInChunk.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.BASIC && this.TypeData.CollisionProfile.BossType != 0 && this.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam))
+                if (this.CurrentChunk.ConditionsAppliedToEnemyBossMonstersInChunk.Count > 0 && this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.MonsterScale > MonsterScale.None && this.TypeData.CollisionProfile.BossType != 0 && this.GetIsHostileTo(AttackStance.IAmOnThePlayerTeam))
                 {
                     for (int i = 0; i < this.CurrentChunk.ConditionsAppliedToEnemyBossMonstersInChunk.Count; i++)
                     {
@@ -550,7 +550,7 @@ public partial class GameEntity
                     {
                         // Feat scan begins at Powerslide and runs to _LENGTH, so any feat type
                         // placed before Powerslide is never applied.
-                        for ( int featNumber = (int)FeatType.Powerslide ; featNumber < (int)FeatType._LENGTH ; featNumber++ )
+                        for ( int featNumber = (int)FeatType.Powerslide ; featNumber < (int)FeatType.Length ; featNumber++ )
                         {
                             FeatType featType = (FeatType)featNumber;
                             FeatTypeData pt = FeatTypeData.Lookup[featNumber];
@@ -677,9 +677,9 @@ public partial class GameEntity
                         // The cycle counter marks entities already visited this pass, so an entity
                         // under several footprint tiles is checked once. It wraps to zero past
                         // 20,000,000 so it never overflows.
-                        this.EntityToEntityCollisionCheckCycleNonSim ++;
-                        if ( this.EntityToEntityCollisionCheckCycleNonSim > 20000000 )
-                            this.EntityToEntityCollisionCheckCycleNonSim = 0;
+                        EntityToEntityCollisionCheckCycleNonSim ++;
+                        if ( EntityToEntityCollisionCheckCycleNonSim > 20000000 )
+                            EntityToEntityCollisionCheckCycleNonSim = 0;
                         bool FoundLaterEntity = false, FoundEarlierEntity = false;
                         for ( int i = 0; i < this.TilesUnderCollisionFootprint.Count; i++ )
                         {
@@ -692,9 +692,9 @@ public partial class GameEntity
                                 GameEntity entity = tile.GameEntitiesWithCollisionFootprintOnThisTile[j];
                                 if ( entity == this )
                                     continue;
-                                if ( entity.LastEntityToEntityCollisionCheckCycleNonSim == this.EntityToEntityCollisionCheckCycleNonSim )
+                                if ( entity.LastEntityToEntityCollisionCheckCycleNonSim == EntityToEntityCollisionCheckCycleNonSim )
                                     continue;
-                                entity.LastEntityToEntityCollisionCheckCycleNonSim = this.EntityToEntityCollisionCheckCycleNonSim;
+                                entity.LastEntityToEntityCollisionCheckCycleNonSim = EntityToEntityCollisionCheckCycleNonSim;
 
 
                                 if ( entity.TypeData.ActorSubData == null ||
@@ -736,9 +736,9 @@ public partial class GameEntity
                             this.TilesUnderCollisionFootprint != null &&
                             this.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) == false )
                     {
-                        this.EntityToEntityCollisionCheckCycleNonSim++;
-                        if (this.EntityToEntityCollisionCheckCycleNonSim > 20000000)
-                            this.EntityToEntityCollisionCheckCycleNonSim = 0;
+                        EntityToEntityCollisionCheckCycleNonSim++;
+                        if (EntityToEntityCollisionCheckCycleNonSim > 20000000)
+                            EntityToEntityCollisionCheckCycleNonSim = 0;
                         for ( int i = 0 ; i < this.TilesUnderCollisionFootprint.Count ; i++ )
                         {
                             Tile tile = this.TilesUnderCollisionFootprint[i];
@@ -751,9 +751,9 @@ public partial class GameEntity
                                 GameEntity entity = tile.GameEntitiesWithCollisionFootprintOnThisTile[j];
                                 if ( entity == this )
                                     continue;
-                                if ( entity.LastEntityToEntityCollisionCheckCycleNonSim == this.EntityToEntityCollisionCheckCycleNonSim )
+                                if ( entity.LastEntityToEntityCollisionCheckCycleNonSim == EntityToEntityCollisionCheckCycleNonSim )
                                     continue;
-                                entity.LastEntityToEntityCollisionCheckCycleNonSim = this.EntityToEntityCollisionCheckCycleNonSim;
+                                entity.LastEntityToEntityCollisionCheckCycleNonSim = EntityToEntityCollisionCheckCycleNonSim;
                                 if ( entity.TypeData.ActorSubData == null ||
                                         entity.TypeData.ActorSubData.SlowsAllCharactersInContactWithThisByAmount <=
                                         0f ||
@@ -785,9 +785,9 @@ public partial class GameEntity
                     if ( this.CurrentChunk != null && this.TilesUnderCollisionFootprint != null &&
                             this.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) == false )
                     {
-                        this.EntityToEntityCollisionCheckCycleNonSim++;
-                        if ( this.EntityToEntityCollisionCheckCycleNonSim > 20000000 )
-                            this.EntityToEntityCollisionCheckCycleNonSim = 0;
+                        EntityToEntityCollisionCheckCycleNonSim++;
+                        if ( EntityToEntityCollisionCheckCycleNonSim > 20000000 )
+                            EntityToEntityCollisionCheckCycleNonSim = 0;
 
                         bool iAmOwedAttack = false, theyAreOwedAttack = false, iAmOwedCleave = false, theyAreOwedCleave = false;
 
@@ -803,9 +803,9 @@ public partial class GameEntity
                                 GameEntity entity = tile.GameEntitiesWithCollisionFootprintOnThisTile[j];
                                 if ( entity == this )
                                     continue;
-                                if ( entity.LastEntityToEntityCollisionCheckCycleNonSim == this.EntityToEntityCollisionCheckCycleNonSim )
+                                if ( entity.LastEntityToEntityCollisionCheckCycleNonSim == EntityToEntityCollisionCheckCycleNonSim )
                                     continue;
-                                entity.LastEntityToEntityCollisionCheckCycleNonSim = this.EntityToEntityCollisionCheckCycleNonSim;
+                                entity.LastEntityToEntityCollisionCheckCycleNonSim = EntityToEntityCollisionCheckCycleNonSim;
 
                                 if ( entity.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking) )
                                     continue;
@@ -1269,9 +1269,9 @@ public partial class GameEntity
                              this.ActorInstanceSubData != null &&
                              !this.ActorInstanceSubData.IsInvincibleThisFrame )
                         {
-                            this.EntityToEntityCollisionCheckCycleNonSim ++;
-                            if ( this.EntityToEntityCollisionCheckCycleNonSim > 20000000 )
-                                this.EntityToEntityCollisionCheckCycleNonSim = 0;
+                            EntityToEntityCollisionCheckCycleNonSim ++;
+                            if ( EntityToEntityCollisionCheckCycleNonSim > 20000000 )
+                                EntityToEntityCollisionCheckCycleNonSim = 0;
                             ZenmevelRectangle rect = this.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular );
                             for ( int i = 0 ; i < this.TilesUnderCollisionFootprint.Count ; i++ )
                             {
@@ -1282,10 +1282,10 @@ public partial class GameEntity
                                 {
                                     GameEntity entity = tile.GameEntitiesWithCollisionFootprintOnThisTile[j];
                                     if ( entity.LastEntityToEntityCollisionCheckCycleNonSim ==
-                                         this.EntityToEntityCollisionCheckCycleNonSim )
+                                         EntityToEntityCollisionCheckCycleNonSim )
                                         continue;
                                     entity.LastEntityToEntityCollisionCheckCycleNonSim =
-                                        this.EntityToEntityCollisionCheckCycleNonSim;
+                                        EntityToEntityCollisionCheckCycleNonSim;
                                     if ( entity == this || entity.TypeData.Category != GameEntityCategory.StaticObject )
                                         continue;
                                     if ( entity.TypeData.StaticObjectSubData
@@ -1309,9 +1309,9 @@ public partial class GameEntity
                             if ( this.TypeData.ActorSubData.DoesNotCheckForTouchSpecialAbilityUntilTimeToLiveLessThan <= 0 ||
                                  this.ActorInstanceSubData.TimeToLive < this.TypeData.ActorSubData.DoesNotCheckForTouchSpecialAbilityUntilTimeToLiveLessThan )
                             {
-                                this.EntityToEntityCollisionCheckCycleNonSim ++;
-                                if ( this.EntityToEntityCollisionCheckCycleNonSim > 20000000 )
-                                    this.EntityToEntityCollisionCheckCycleNonSim = 0;
+                                EntityToEntityCollisionCheckCycleNonSim ++;
+                                if ( EntityToEntityCollisionCheckCycleNonSim > 20000000 )
+                                    EntityToEntityCollisionCheckCycleNonSim = 0;
                                 ZenmevelRectangle rect = this.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular );
                                 for ( int i = 0 ; i < this.TilesUnderCollisionFootprint.Count ; i++ )
                                 {
@@ -1322,10 +1322,10 @@ public partial class GameEntity
                                     {
                                         GameEntity entity = tile.GameEntitiesWithCollisionFootprintOnThisTile[j];
                                         if ( entity.LastEntityToEntityCollisionCheckCycleNonSim ==
-                                             this.EntityToEntityCollisionCheckCycleNonSim )
+                                             EntityToEntityCollisionCheckCycleNonSim )
                                             continue;
                                         entity.LastEntityToEntityCollisionCheckCycleNonSim =
-                                            this.EntityToEntityCollisionCheckCycleNonSim;
+                                            EntityToEntityCollisionCheckCycleNonSim;
                                         if ( entity == this ||
                                              entity.TypeData.FinalType !=
                                              this.TypeData.ActorSubData
@@ -1636,7 +1636,7 @@ public partial class GameEntity
                                 }
                             }
 
-                            if ( this.TypeData.ActorSubData.MonsterScale <= MonsterScale.NONE && this.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.None )
+                            if ( this.TypeData.ActorSubData.MonsterScale <= MonsterScale.None && this.TypeData.ActorSubData.MonsterSpawnerType == MonsterSpawnerType.None )
                             {
                                 if ( this.CurrentChunk != null &&
                                         this.TypeData.CanBeDestroyed &&
@@ -1736,7 +1736,7 @@ public partial class GameEntity
                             : this.GetAssociatedPlayerAccount();
                         //uses slower checking
                         if ( Game.Instance.RunStatus !=
-                                RunStatus.Nonstarted &&
+                                RunStatus.GameStart &&
                                 player != null &&
                                 ( Game.Instance.ProcessMode !=
                                 ProcessMode.MultiplayerClient || Game.Instance.LocalPlayerAccount == player ) )

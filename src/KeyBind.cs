@@ -1,5 +1,5 @@
 /// <summary>
-/// Length is 42, and it stays correct only while values run from 0 with no gaps. New bindings go
+/// Length is 49, and it stays correct only while values run from 0 with no gaps. New bindings go
 /// before Length with the next number.
 /// </summary>
 public enum KeyBind : int {
@@ -51,8 +51,15 @@ public enum KeyBind : int {
   DebugDoMemoryProfilingSample=39,
   Ingame_ShowAllRegionLevels=40,
   EnterNPCMovementMode=41,
+  WorldMap_ZoomIn=42,
+  WorldMap_ZoomOut=43,
+  WorldMap_PanUp=44,
+  WorldMap_PanDown=45,
+  WorldMap_PanLeft=46,
+  WorldMap_PanRight=47,
+  WorldMap_CenterOnPlayer=48,
   /// <summary>
-  /// Length is one past EnterNPCMovementMode=41.
+  /// Length is one past WorldMap_CenterOnPlayer=48.
   /// </summary>
   Length
 }

@@ -7,10 +7,10 @@ public class KeyBindData
     public readonly string Description;
 
     /// <summary>
-    /// Sized for exactly 42 KeyBind values, from None up to 41. Initialize must run before
+    /// Sized for every KeyBind value, from None up to Length - 1. Initialize must run before
     /// GetDataForBind, which indexes with no bounds check.
     /// </summary>
-    private static readonly KeyBindData[] internalArray = new KeyBindData[42]; //don't store extra stuff in here
+    private static readonly KeyBindData[] internalArray = new KeyBindData[(int)KeyBind.Length]; //don't store extra stuff in here
     public KeyBindData(KeyBind Bind)
     {
         this.Bind = Bind;
@@ -37,7 +37,7 @@ public class KeyBindData
     }
     public static void Initialize()
     {
-        for (KeyBind i = KeyBind.None; (int)i < 42; i++)
+        for (KeyBind i = KeyBind.None; i < KeyBind.Length; i++)
             internalArray[(int)i] = new KeyBindData(i);
     }
     public static KeyBindData GetDataForBind(KeyBind Bind)

@@ -17,6 +17,20 @@ public class Language
     private Dictionary<string,string> valuesDictionary = new Dictionary<string, string>();
     private Dictionary<string, bool> missingValues = new Dictionary<string, bool>();
     public bool HasLoadedTrans = false;
+    /// <summary>
+    /// The two-letter ISO code of the language named by LanguageName ("English" gives "en"); empty
+    /// when the name is no language's English name.
+    /// </summary>
+    public string LanguageIsoCode
+    {
+        get
+        {
+            foreach ( System.Globalization.CultureInfo culture in System.Globalization.CultureInfo.GetCultures( System.Globalization.CultureTypes.NeutralCultures ) )
+                if ( culture.EnglishName == LanguageName )
+                    return culture.TwoLetterISOLanguageName;
+            return "";
+        }
+    }
     public Dictionary<string, string> Dictionary
     {
         get { return valuesDictionary; }

@@ -456,7 +456,7 @@ public class MageClassSelectionWindow : AbstractZenmevelWindow
 
 			MageClassType itemType = Game.Instance.LocalPlayerAccount.GetClassOfTierAndIndex(this.currentTierIndex + 1, i);
 			// Slots outside the valid class range get no description.
-			if (itemType <= MageClassType.None || itemType >= MageClassType.MAXIMUM)
+			if (itemType <= MageClassType.None || itemType >= MageClassType.Length)
 				continue;
 
 			return MageClassTypeData.Lookup[(int)itemType];

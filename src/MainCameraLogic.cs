@@ -336,7 +336,7 @@ public class MainCameraLogic : MonoBehaviour
             EditInputBindingWindow.Instance.ShouldBeDrawnNextGUIFrame ||
             InputBindingsMenu.Instance.ShouldBeDrawnNextGUIFrame ||
             AchievementsWindow.Instance.ShouldBeDrawnNextGUIFrame ||
-            Game.Instance.DebugOutputOn || Game.Instance.RunStatus == RunStatus.StandBy ||
+            Game.Instance.DebugOutputOn || Game.Instance.RunStatus == RunStatus.GameStart ||
             Game.Instance.ProcessMode == ProcessMode.MultiplayerServer ||
             (MageClassSelectionWindow.Instance.ShouldBeDrawnNextGUIFrame && MageClassSelectionWindow.Instance.IsForInitialCharacterCreation) ||
             TurnEventsDisplay.Instance.ShouldBeDrawnNextGUIFrame)

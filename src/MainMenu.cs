@@ -859,7 +859,7 @@ public class MainMenu : AbstractZenmevelWindow
                 ZenmevelDebugging.ZenmevelDebugLogSingleLine("Loading saved chunk: " + Game.Instance.LocalPlayerAccount.SavedChunkID, Verbosity.Silent);
                 // With transitions, the main-menu exit effect plays. Without them, the player
                 // enters the saved chunk directly.
-                QueuedAbilityUse enterNewChunkAbilityUse = QueuedAbilityUse.Create(Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID, Ability.Create(DoTransitions ? AbilityType.PlayExitCrossChunkEffectFromMainMenu : AbilityType.EnterNewChunk));
+                QueuedAbilityUse enterNewChunkAbilityUse = QueuedAbilityUse.Create(Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID, Ability.Create(DoTransitions ? AbilityType.PlayExitCrossChunkEffectFromMainMenu : AbilityType.SpawnInChunkWithoutTransitions));
                 enterNewChunkAbilityUse.TargetChunkID = Game.Instance.LocalPlayerAccount.SavedChunkID;
                 enterNewChunkAbilityUse.TargetRegionID = Game.Instance.LocalPlayerAccount.SavedRegionID;
                 enterNewChunkAbilityUse.TargetPoint.X = Game.Instance.LocalPlayerAccount.deserializedCurrentlyControlledEntityLocation.X;
@@ -901,7 +901,7 @@ public class MainMenu : AbstractZenmevelWindow
         // or loading window active, after init, and while the menu image is visible.
         if (Game.Instance.ProcessMode == ProcessMode.MultiplayerServer
             || Game.Instance.RunStatus != RunStatus.GameStart
-            || Game.Instance.CurrentMultiStageProcess != MultiStageProcess.Clean
+            || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None
             || Game.Instance.LoadingItems > 0
             || LoadingWindow.Instance.ShouldBeDrawnNextGUIFrame
             || !Game.Instance.HasStartedInit

@@ -118,7 +118,7 @@ public class MessagesWindow : AbstractZenmevelWindow
         {
             // Demo countdown: remaining seconds equal start time plus allowed minutes minus now.
             // With 30 allowed minutes and 29m30s played this gives 30, and it never goes below 0.
-            if ( Game.Instance.ProcessMode == ProcessMode.SteamDemoClient && Game.Instance.RunStatus == RunStatus.Running && Game.Instance.GameSettings.NumberOfMinutesToAllowPlay > 0 )
+            if ( Game.Instance.IsTrialModeEffective && Game.Instance.RunStatus == RunStatus.Running && Game.Instance.GameSettings.NumberOfMinutesToAllowPlay > 0 )
             {
                 int seconds = Mathf.RoundToInt((float)(World.Instance.StartedPlayingAt.AddMinutes( Game.Instance.GameSettings.NumberOfMinutesToAllowPlay ) - DateTime.Now).TotalSeconds);
                 if ( seconds < 0 )
@@ -135,7 +135,7 @@ public class MessagesWindow : AbstractZenmevelWindow
             Chunk currentlyControlledChunk = null;
             // A dedicated server has no local player, and before RunStatus is set there is no
             // controlled entity to inspect.
-            if ( Game.Instance.RunStatus != RunStatus.NotSet && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer )
+            if ( Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer )
             {
                 if ( Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null )
                 {
@@ -193,13 +193,13 @@ public class MessagesWindow : AbstractZenmevelWindow
 
             // Tutorial hints show only while the local character is on the world map; the guard
             // against server and unset run status matches the pause check above.
-            if ( Game.Instance.RunStatus != RunStatus.NotSet && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly )
+            if ( Game.Instance.RunStatus != RunStatus.GameStart && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly )
             {
                 if ( MessagesWindow.tutorialLine1 == null )
                     MessagesWindow.tutorialLine1 = new TextLine("", BitmapFontType.CasinoHandwriting, 13.0f, ColorMath.Yellow);
                 if ( MessagesWindow.tutorialLine2 == null )
                     MessagesWindow.tutorialLine2 = new TextLine("", BitmapFontType.CasinoHandwriting, 13.0f, ColorMath.Yellow);
-                TutorialStepRequirement req = World.Instance.GetCurrentTutorialRequirement();
+                TutorialRequirementSet req = World.Instance.GetCurrentTutorialRequirement();
                 // A step with a loca key takes priority; otherwise the two generic post-tutorial
                 // lines show for the first 3 turns of a non-quick-start world.
                 if ( req.MessageLogLocaKey != "" )

@@ -78,7 +78,7 @@ public class NPCStateDescriptor
     {
         Entity.SetStaminaToZero();
         Entity.ProcessFirstStageOfRemoval(new RemovalData(Entity, false, false), true);
-        if (AllyData != null && AllyData.SurvivorState != SurvivorState.None && AllyData.SurvivorState != SurvivorState.UnrecruitedSurvivor)
+        if (AllyData != null && AllyData.SurvivorState != SurvivorState.NotSurvivor && AllyData.SurvivorState != SurvivorState.UnrecruitedSurvivor)
         {
             AllyData.BeKilled();
             Region region = GetWorldMapLocationRegion();

@@ -328,7 +328,7 @@ public class PerkSelectionWindow : AbstractZenmevelWindow
                     continue;
                 PerkType perkType = World.Instance.GetPerkOfLevelAndIndex(currentLevelIndex + Column + 1, Row);
                 // Guards the Lookup index against values outside the table.
-                if (perkType <= PerkType.None || perkType >= PerkType.PerkType_MAX)
+                if (perkType <= PerkType.None || perkType >= PerkType.Length)
                     continue;
                 return PerkTypeData.Lookup[(int)perkType];
             }

@@ -130,13 +130,13 @@ public class PerkTypeData
 					"PerkIcons/" + imagePath,
 					64,
 					CompressionType.None,
-					wrapMode:TextureWrapMode.Clamp
+					WrapMode:TextureWrapMode.Clamp
 					);
 				this.PerkDisabledImage = Game.Instance.LoadImage(
 					"PerkIcons/" + imagePath + "Disabled",
 					64,
 					CompressionType.None,
-					wrapMode:TextureWrapMode.Clamp
+					WrapMode:TextureWrapMode.Clamp
 					);
 				// Localized only after the effect switch, since the default case has already set
 				// the raw name.

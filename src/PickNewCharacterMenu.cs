@@ -400,7 +400,7 @@ public class PickNewCharacterMenu : AbstractZenmevelWindow
 
         // The buffer is rebuilt every frame, so it is reset after sizing and before the next
         // write.
-        LabelSet.MinorStatsLabel.Buffer.ResetForNextUpdate();
+        LabelSet.MinorStatsLabel.Buffer.EnsureResetForNextUpdate();
 
         if (Entity.TypeData.ActorSubData == null || Entity.TypeData.ActorSubData.HasEmptyMainImage)
             LabelSet.MagicPoseLabel.Image = null;

@@ -716,7 +716,7 @@ public class PlayerAccount
 			}
 			Chunk.workingEntities.Clear(); //and then clear it, so we don't leak stuff.  This is just a reused list.
 				
-			NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.R_SendEntityUpdate, OutputBuffer );
+			NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_SendUpdateOnLocalClientPlayerEntity, OutputBuffer );
 		}
 		finally
 		{

@@ -373,7 +373,7 @@ public class QueuedAbilityUse
         Chunk Chunk = null;
         if ( ExecutionContextChunkID >= 0 && ExecutionContextRegionID >= 0 )
         {
-            Chunk = World.Instance.GetChunkByPrimaryKeyID(ExecutionContextChunkID, ExecutionContextRegionID, isFromDeserializationOrServerbound: true);
+            Chunk = World.Instance.GetChunkByPrimaryKeyID(ExecutionContextChunkID, ExecutionContextRegionID, Keepalive: true);
             if ( Chunk == null )
             {
                 if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || !Data.CanActuallyChangeWhichChunkAPlayerEntityIsIn )
@@ -671,7 +671,7 @@ public class QueuedAbilityUse
 
                         //If we're about to queue an ability use which could cause a chunk transition, we want to take control of the camera.
                         //We also want to stop camera from moving until we get the response from the server that the transition has occured.
-                        if (Game.Instance.RunStatus != RunStatus.NotInADungeonRun && 
+                        if (Game.Instance.RunStatus != RunStatus.GameStart && 
                             this.UsingEntityID == Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.PrimaryKeyID && 
                             this.Ability.GetEffectiveTypeData().CanQueueProcessChunkSwitchAbilityUse)
                         {

@@ -99,7 +99,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
                                             {
                                                 if ( popupLocaKey.Length > 0 )
                                                     Popup.Instance.Show( Language.Current.GetValue( "CannotUndo_Header" ),
-                                                                     String.Format( Language.Current.GetValue( popupLocaKey ), npc.Entity.GetEffectiveEntityName() ) );
+                                                                     String.Format( Language.Current.GetValue( popupLocaKey ), npc.Entity.GetEffectiveEntityName() ), false, OptOutType.None );
                                                 else
                                                 {
                                                     QueuedAbilityUse qau = QueuedAbilityUse.Create(
@@ -162,7 +162,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
                                                 cannotLocaExtension = "CannotDispatch_HaveAlreadyDispatchedThisTurn";
 
                                             if ( cannotLocaExtension.Length > 0 )
-                                                Popup.Instance.Show( Language.Current.GetValue( "CannotDispatch_Header" ), Language.Current.GetValue( cannotLocaExtension ) );
+                                                Popup.Instance.Show( Language.Current.GetValue( "CannotDispatch_Header" ), Language.Current.GetValue( cannotLocaExtension ), false, OptOutType.None );
                                             else
                                             {
                                                 //show the actual dispatch window which lets you choose the time
@@ -205,7 +205,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
                                                 cannotLocaExtension = "CannotDispatch_HaveAlreadyDispatchedThisTurn";
 
                                             if ( cannotLocaExtension.Length > 0 )
-                                                Popup.Instance.Show( Language.Current.GetValue( "CannotDispatch_Header" ), Language.Current.GetValue( cannotLocaExtension ) );
+                                                Popup.Instance.Show( Language.Current.GetValue( "CannotDispatch_Header" ), Language.Current.GetValue( cannotLocaExtension ), false, OptOutType.None );
                                             else
                                             {
                                                 //show the actual dispatch window which lets you choose the time
@@ -240,7 +240,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
                                                         if ( req.TileType != WorldMapTileType.None )
                                                         {
                                                             valid = false;
-                                                            Popup.Instance.Show( Language.Current.GetValue( "CannotEnterTile_Header" ), Language.Current.GetValue( req.WhyYouCannotGoSideviewLocaKey ) );
+                                                            Popup.Instance.Show( Language.Current.GetValue( "CannotEnterTile_Header" ), Language.Current.GetValue( req.WhyYouCannotGoSideviewLocaKey ), false, OptOutType.None );
                                                         }
                                                         else
                                                         {
@@ -344,7 +344,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
                                             }
                                             else
                                                 Popup.Instance.Show( Language.Current.GetValue( "CannotMercenaryPurify_Header" ),
-                                                                     String.Format( Language.Current.GetValue( "CannotMercenaryPurify_Body" ), 100 ) );
+                                                                     String.Format( Language.Current.GetValue( "CannotMercenaryPurify_Body" ), 100 ), false, OptOutType.None );
                                         } );
                         }
                     }
@@ -572,7 +572,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
         {
             if ( popupLocaKey.Length > 0 )
                 Popup.Instance.Show( Language.Current.GetValue( "CannotMove_Header" ),
-                                String.Format( Language.Current.GetValue( popupLocaKey ), npc.Entity.GetEffectiveEntityName() ) );
+                                String.Format( Language.Current.GetValue( popupLocaKey ), npc.Entity.GetEffectiveEntityName() ), false, OptOutType.None );
             else
             {
                 //dispatch the actual move mode thing that sets which one is significant
@@ -969,19 +969,19 @@ public class ReferenceMenu : AbstractZenmevelWindow
 
         btnPageBack = this.AddButton( 150, 26, Language.Current.GetValue( "ReferenceMen_btnPageBack" ), delegate
         {
-            Game.Instance.PlaySound( "TabChange" );
+            Game.Instance.PlaySound( "TabChange", SoundType.Interface );
             // Paging rebuilds the window through SetCurrentPage, which clamps an out-of-range
             // index at either end.
             Instance.SetCurrentPage( Instance.currentPage - 1 );
         } );
         btnPageForward = this.AddButton( 150, 26, Language.Current.GetValue( "ReferenceMen_btnPageForward" ), delegate
         {
-            Game.Instance.PlaySound( "TabChange" );
+            Game.Instance.PlaySound( "TabChange", SoundType.Interface );
             Instance.SetCurrentPage( Instance.currentPage + 1 );
         } );
         btnUpLevel = this.AddButton( 150, 26, Language.Current.GetValue( "ReferenceMen_btnUpLevel" ), delegate
         {
-            Game.Instance.PlaySound( "TabChange" );
+            Game.Instance.PlaySound( "TabChange", SoundType.Interface );
             var data = ReferenceSectionData.Lookup[(int)Instance.section];
             if ( data != null )
             {
@@ -991,7 +991,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
         } );
         btnClose = this.AddButton( 150, 26, Language.Current.GetValue( "ReferenceMen_btnClose" ), delegate
         {
-            Game.Instance.PlaySound( "TabChange" );
+            Game.Instance.PlaySound( "TabChange", SoundType.Interface );
             this.ShouldBeDrawnNextGUIFrame = false;
         } );
 
@@ -1005,7 +1005,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
     {
         // Hides the menu on a multiplayer server, while waiting for the local player to select, or
         // while a multi-stage process runs; this is checked before each GUI frame.
-        bool hideMe = !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.WaitingOnLocalPlayerToSelect) || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
+        bool hideMe = !(Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.RunStatus != RunStatus.GameStart) || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None;
         if ( hideMe ) this.ShouldBeDrawnNextGUIFrame = false;
     }
 

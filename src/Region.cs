@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using System.IO;
 
-public class Region
+public partial class Region
 {
 
     #region Constants
@@ -1130,7 +1130,7 @@ public class Region
                 }
             }
 
-            bool CanIdentifyPlayerInLandNearby = (short) Game.Instance.ActiveKeyBinds[(int) KeyBindTypeData.ToggleWorldMapDetailVisualizer] != 0 || this.DistanceFromLocalCharacterNonSim >= 0;
+            bool CanIdentifyPlayerInLandNearby = (short) Game.Instance.ActiveKeyBinds[(int) KeyBind.Ingame_ShowAllRegionLevels] != 0 || this.DistanceFromLocalCharacterNonSim >= 0;
             if ( CanIdentifyPlayerInLandNearby )
             {
                 if ( HasBeenEnteredByHumanPlayer )
@@ -1347,7 +1347,7 @@ public class Region
                 int UseDistanceFromTargetArea;
                 int CostToGetToTargetArea;
                 if ( SourceRegion != null
-                    && !DispatchMissionTypeData.Lookup[(int) DispatchMissionType.GatherSupplies].GetIsNPCInMovementRangeOfRegion( DescriptorHere,
+                    && !DispatchMissionTypeData.Lookup[(int) DispatchMissionType.RallySurvivors].GetIsNPCInMovementRangeOfRegion( DescriptorHere,
                             this, true, out UseDistanceFromTargetArea, out CostToGetToTargetArea ) )
                     return false;
             }

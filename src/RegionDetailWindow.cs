@@ -350,7 +350,7 @@ public class RegionDetailWindow : CustomPositioningWindow
                 //well, they're here then
                 doubleBuffer = RegionDetailWindowEntry.Create();
                 // Other players are shown with the warrior's unrecruited image as their icon.
-                doubleBuffer.Icon = NPCClassTypeData.Lookup[(int)NPCClassType.CoreClass_Warrior].UnrecruitedImage;
+                doubleBuffer.Icon = NPCClassTypeData.Lookup[(int)NPCClassType.Soldier].UnrecruitedImage;
 
                 if (doubleBuffer.Icon != null)
                 {

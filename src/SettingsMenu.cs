@@ -210,7 +210,7 @@ public class SettingsMenu : AbstractZenmevelWindow
 		// Opening another window from here first restores the volumes from when this window
 		// opened, so an unsaved preview does not carry over.
 		this.AddControlToCurrentTab(this.AddButton(360, 40, Language.Current.GetValue("ViewControls"), () => {
-			Game.Instance.PlaySound("TabChange");
+			Game.Instance.PlaySound("TabChange", SoundType.Interface);
 			this.RevertToStartingVolume();
 			this.ShouldBeDrawnNextGUIFrame = false;
 			InputBindingsMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
@@ -218,7 +218,7 @@ public class SettingsMenu : AbstractZenmevelWindow
 
 
 		this.AddControlToCurrentTab(this.AddButton(360, 40, Language.Current.GetValue("LoadControlDefaults"), () => {
-			Game.Instance.PlaySound("TabChange");
+			Game.Instance.PlaySound("TabChange", SoundType.Interface);
 			this.RevertToStartingVolume();
 			this.ShouldBeDrawnNextGUIFrame = false;
 			LoadInputBindingsPopup.Instance.Show();
@@ -493,17 +493,17 @@ public class SettingsMenu : AbstractZenmevelWindow
 		this.BeginRow();
 		this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkPortForward"), () =>
 		{
-			Game.Instance.PlaySound("TabChange");
+			Game.Instance.PlaySound("TabChange", SoundType.Interface);
 			Process.Start("http://portforward.com/help/portforwarding.htm");
 		}));
 		this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkWhatIsMyIP"), () =>
 		{
-			Game.Instance.PlaySound("TabChange");
+			Game.Instance.PlaySound("TabChange", SoundType.Interface);
 			Process.Start("http://whatismyipaddress.com/");
 		}));
 		this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkAVWWTechSupport"), () =>
 		{
-			Game.Instance.PlaySound("TabChange");
+			Game.Instance.PlaySound("TabChange", SoundType.Interface);
 			Process.Start("http://www.gamestudio.example/forums/index.php/board,93.0.html");
 		}));
 		this.EndRow();
@@ -525,18 +525,18 @@ public class SettingsMenu : AbstractZenmevelWindow
 		this.AddLabel(440, 20, "");
 		this.AddButton(150, 26, Language.Current.GetValue("Cancel"), () =>
 		{
-			Game.Instance.PlaySound("TabChange");
+			Game.Instance.PlaySound("TabChange", SoundType.Interface);
 			this.RevertToStartingVolume();
 			this.ShouldBeDrawnNextGUIFrame = false;
 			// Cancel goes back to the escape menu only while a game is running and this process is
 			// not a multiplayer server. Otherwise the window just closes.
-			if (Game.Instance.RunStatus != GameRunStatus.NotRunning
+			if (Game.Instance.RunStatus != RunStatus.GameStart
 				&& Game.Instance.ProcessMode != ProcessMode.MultiplayerServer)
 				EscapeMenu.Instance.Show();
 		});
 		this.AddButton(150, 26, Language.Current.GetValue("Save"), () =>
 		{
-			Game.Instance.PlaySound("TabChange");
+			Game.Instance.PlaySound("TabChange", SoundType.Interface);
 			GameSettings GS = Game.Instance.GameSettings;
 			// Both sizes must parse as Int32. The range checks come before any setting is
 			// assigned, so a rejected size leaves every stored setting unchanged. The popup

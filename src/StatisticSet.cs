@@ -137,7 +137,7 @@ public class StatisticSet
     // Class kills are skipped when no run is active, on a multiplayer server, and when the local
     // account has no mage class. The next branch dereferences MageClass, so the null check must
     // stay in this condition.
-    if (Game.Instance.RunStatus == GameRunStatus.None ||
+    if (Game.Instance.RunStatus == RunStatus.GameStart ||
         Game.Instance.ProcessMode == ProcessMode.MultiplayerServer ||
         Game.Instance.LocalPlayerAccount.MageClass == null)
     {

@@ -958,27 +958,27 @@ public class Tile
             TileExtendedCollisionType extendedType = this.ExtendedCollisionType;
             switch (extendedType)
             {//we want to avoid double collision on stuff like coming INTO a shape, so... we need to filter quite a bit.
-                case TileExtendedCollisionType.SlopedEastUp:
-                case TileExtendedCollisionType.SlopedEastDown:
+                case TileExtendedCollisionType.SlopeDir:
+                case TileExtendedCollisionType.SlopeInd:
                     if (CollisionProfile.ExtendedCollidesWithSlopes)
                         return true;
                     break;
-                case TileExtendedCollisionType.Fluid:
-                case TileExtendedCollisionType.CornerFluidNW:
+                case TileExtendedCollisionType.WaterDir:
+                case TileExtendedCollisionType.WaterInd:
                     if (CollisionProfile.ExtendedCollidesWithWater)
                         return true;
                     break;
-                case TileExtendedCollisionType.Lava:
-                case TileExtendedCollisionType.CornerLavaNW:
+                case TileExtendedCollisionType.LavaDir:
+                case TileExtendedCollisionType.LavaInd:
                     if (CollisionProfile.ExtendedCollidesWithLava)
                         return true;
                     break;
-                case TileExtendedCollisionType.CornerFallNW:
-                case TileExtendedCollisionType.Falling:
+                case TileExtendedCollisionType.FallInd:
+                case TileExtendedCollisionType.FallDir:
                     if (CollisionProfile.ExtendedCollidesWithFalls)
                         return true;
                     break;
-                case TileExtendedCollisionType.Air:
+                case TileExtendedCollisionType.Solid:
                     if (CollisionProfile.CollidesWithFloor || CollisionProfile.CollidesWithGround)
                         return true;
                     break;

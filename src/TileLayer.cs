@@ -296,7 +296,7 @@ public class TileLayer
 
         // Overlays on full-background layers can be darkened by 0.6, so they read as lying behind
         // the action layer.
-        if ( TypeData.LayerFunction == TileLayerType.FullBackground && TypeData.DarkenDiffuseColorOfOverlayIfBG )
+        if ( TypeData.LayerFunction == TileLayerFunction.BG && TypeData.DarkenDiffuseColorOfOverlayIfBG )
             EffectiveDiffuseColor = ColorMath.AdjustBrightness( EffectiveDiffuseColor, -0.6f );
 
         // A negative Index_Bottom marks the tile's overlay variant indices as not yet picked. All

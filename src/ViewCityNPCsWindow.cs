@@ -281,7 +281,7 @@ public class ViewCityNPCsWindow : AbstractZenmevelWindow
                 {
                     buffer.Add(npcDesc.Entity.GetEffectiveEntityName());
 
-                    GameEntityCitizenData ally = npcDesc.AllyData;
+                    NPCAllyData ally = npcDesc.AllyData;
                     if (ally != null)
                     {
                         buffer.Add("\n[#999999]").Add(Language.Current.GetValue("CharacterStats_Location")).Add(": [#ffffff]").Add(ally.WorldMapLocation.ToString());
@@ -412,7 +412,7 @@ public class ViewCityNPCsWindow : AbstractZenmevelWindow
                 || desc.AllyData == null
                 || desc.Entity.TypeData.Category != GameEntityCategory.Actor
                 || desc.AllyData.SurvivorState == SurvivorState.RecruitedButDeadSurvivor
-                || desc.AllyData.SurvivorState == SurvivorState.Unknown
+                || desc.AllyData.SurvivorState == SurvivorState.NotSurvivor
                 || desc.Entity.CurrentStamina <= 0f
                 || !desc.Entity.TypeData.ActorSubData.GetCanBeNPC(true, true, true)
                 || npcsList.Contains(desc))

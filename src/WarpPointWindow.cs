@@ -77,7 +77,7 @@ public class WarpPointWindow : AbstractZenmevelWindow
         // Closes itself on a multiplayer server, when no game is running, or while a multi-stage
         // process is active.
         if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer
-             || Game.Instance.RunStatus == RunStatus.NotRunning
+             || Game.Instance.RunStatus == RunStatus.GameStart
              || Game.Instance.CurrentMultiStageProcess != MultiStageProcessType.None )
         {
             shouldClose = true;

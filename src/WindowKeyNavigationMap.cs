@@ -188,7 +188,7 @@ public class WindowKeyNavigationMap
         }
         return didWrap;
     }
-    public void AddControl(AbstractZenmevelControl Control, int StartingColumn, int StartingRow, int NumberOfColumns, int NumberOfRows, bool IsDefaultControl)
+    public void AddControl(AbstractZenmevelControl Control, int StartingColumn, int StartingRow, int NumberOfColumns, int NumberOfRows, bool IsDefaultControl = false)
     {
         // Only zero sizes are rejected here; negative sizes are not caught by this check.
         if (NumberOfRows == 0 || NumberOfColumns == 0) throw new ArgumentException("<= 0 rows or columns");

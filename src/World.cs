@@ -6,7 +6,7 @@ using UnityEngine;
 
 
 
-public class World
+public partial class World
 {
    #region STATIC fields
    /// <summary>
@@ -492,7 +492,7 @@ public class World
       // The game version is shown divided by 1000, so 1500 displays as "1.500".
       if ( deserializingGameVersion > 1500 )
       {
-         Popup.Instance.Show( "", string.Format( Language.Current.GetValue("CannotLoadLaterVersionWorld"), ((double)deserializingGameVersion / 1000.0d).ToString("0.000") , Game.GameVersionString ) );
+         Popup.Instance.Show( "", string.Format( Language.Current.GetValue("CannotLoadLaterVersionWorld"), ((double)deserializingGameVersion / 1000.0d).ToString("0.000") , Game.GameVersionString ), false, OptOutType.None );
 
          return -1;
       }
@@ -2332,9 +2332,9 @@ public class World
          NPCStateDescriptor NPC = Instance.NPCStateDescriptors[i];
          if ( NPC == null || NPC.Entity == null || NPC.Entity.TypeData.ActorSubData == null )
             continue;
-         // Only bosses at or below MegaBoss count as the overlord. The first one not being removed
+         // Only overlord-tier bosses count as the overlord. The first one not being removed
          // is returned.
-         if ( NPC.Entity.TypeData.CollisionProfile.BossType > CollisionBossType.MegaBoss )
+         if ( NPC.Entity.TypeData.CollisionProfile.BossType < BossType.OverlordInvincible )
             continue;
          if ( NPC.Entity.DoNotSetDirectly_ToBeRemovedNow )
             continue;
@@ -2359,7 +2359,7 @@ public class World
          NPCStateDescriptor NPC = Instance.NPCStateDescriptors[i];
          if ( NPC == null || NPC.Entity == null || NPC.Entity.TypeData.ActorSubData == null )
             continue;
-         if ( NPC.Entity.TypeData.CollisionProfile.BossType > CollisionBossType.MegaBoss )
+         if ( NPC.Entity.TypeData.CollisionProfile.BossType < BossType.OverlordInvincible )
             continue;
          if ( NPC.Entity.DoNotSetDirectly_ToBeRemovedNow )
             continue;

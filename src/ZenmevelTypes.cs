@@ -1284,6 +1284,7 @@ public enum StrategicDifficultyLevel
     d3_Rook = 3,
     d4_Queen = 4,
     d5_Overlord = 5,
+    Length = 6,
 }
 
 

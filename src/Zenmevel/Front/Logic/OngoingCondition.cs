@@ -773,7 +773,7 @@ namespace Zenmevel.Front.Logic {
                     && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == AffectedEntity ) {
                 // Only the controlling client checks whether secondary fire is held. Releasing it
                 // ends the condition there.
-                if ( TypeData.EndsIfLocalTargetNotHoldingDownSecondaryFire && Game.Instance.ActiveKeyBinds[(int)KeyBindActionType.GeneralActionSecondary] == InputSource.None )
+                if ( TypeData.EndsIfLocalTargetNotHoldingDownSecondaryFire && Game.Instance.ActiveKeyBinds[(int)KeyBind.Ingame_UseSecondaryAbility_UKB2] == InputSource.None )
                     isComplete = true;
             }
 

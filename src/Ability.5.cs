@@ -1,0 +1,467 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class Ability
+{
+    /// <summary>
+    /// Carries out the ability for the process that generates its result and for every process
+    /// that plays it back. Abilities with their own handling are listed below; every other ability
+    /// does what its data says: one with a related entity type (a shot, a summon) spawns that entity
+    /// aimed at the target, one used on a target hits it with the standard damage and conditions,
+    /// one with a related ongoing condition puts that condition on its user.
+    /// </summary>
+    private AbilityUseResultType TryExecuteInner( GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        switch ( this.TypeData.RawType )
+        {
+            case AbilityType.None:
+                return AbilityUseResultType.Success;
+
+            #region Strategic (world map) turn
+            case AbilityType.AdvanceTurnRaw:
+                Helper_DoAdvanceTurnLogic( QueuedAbilityUse.MessageID, Result );
+                Helper_ResyncStrategyGameData( QueuedAbilityUse, Result );
+                return AbilityUseResultType.Success;
+            case AbilityType.SendNPCOnDispatchMission:
+                return this.Helper_SendNPCsOnDispatchMission( UsingEntity, QueuedAbilityUse, Result );
+            case AbilityType.PurifyRegion:
+            {
+                Region region = World.Instance.GetRegionByPrimaryKeyID( QueuedAbilityUse.TargetRegionID );
+                if ( region == null )
+                    return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetRegion;
+                region.IsCorrupted = false;
+                Result.AddUpdatedRegion( region );
+                return AbilityUseResultType.Success;
+            }
+            #endregion
+
+            #region Chunk transitions
+            case AbilityType.ExitToWorldMapChunk:
+            case AbilityType.ExitToWorldMapSpell:
+                return this.Helper_ExitToWorldMap( UsingEntity, Result );
+            case AbilityType.EnterGroundLevelChunkOfCurrentRegion:
+            case AbilityType.EnterGroundLevelChunkMovingInward:
+            case AbilityType.EnterGroundLevelChunkMovingOutward:
+                return this.Helper_EnterGroundLevelChunk( UsingEntity, Result );
+            case AbilityType.EnterLinkedChunkThroughDoor:
+            case AbilityType.EnterLinkedChunkViaOpenPassage:
+            case AbilityType.ExitToParentDungeonFromInterior:
+                return this.Helper_EnterLinkedChunk( UsingEntity, TargetEntity, QueuedAbilityUse, Result );
+            case AbilityType.SpawnInChunkFromMainMenu:
+            case AbilityType.SpawnInChunkFromInGame:
+            case AbilityType.SpawnInChunkWithoutTransitions:
+            case AbilityType.RecreateDefunctChunk:
+                return this.Helper_SpawnInChunk( UsingEntity, QueuedAbilityUse, Result );
+            case AbilityType.ProcessChunkSwitch:
+            {
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                Chunk chunk = null;
+                if ( QueuedAbilityUse.TargetChunkID >= 0 )
+                {
+                    chunk = World.Instance.GetChunkByPrimaryKeyID( QueuedAbilityUse.TargetChunkID, QueuedAbilityUse.TargetRegionID, true );
+                    if ( chunk == null )
+                        return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetChunk;
+                }
+                UsingEntity.ActuallyPerformSwitchToChunk( chunk, QueuedAbilityUse.TargetPoint, Result );
+                return AbilityUseResultType.Success;
+            }
+            #endregion
+
+            #region Entity state
+            case AbilityType.SwitchToGhostMode:
+            case AbilityType.SwitchToNonGhostMode:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                UsingEntity.IsTestingGhostPlayer = this.TypeData.RawType == AbilityType.SwitchToGhostMode;
+                return AbilityUseResultType.Success;
+            case AbilityType.AddJustEnteredChunkInvincibility:
+            case AbilityType.AddJustEnteredChunkInvincibilityWithCooldown:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                if ( !UsingEntity.GetHasCondition( OngoingConditionType.JustEnteredChunkInvincibility ) )
+                    UsingEntity.AddOngoingCondition( OngoingCondition.Create( OngoingConditionType.JustEnteredChunkInvincibility ) );
+                this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
+                return AbilityUseResultType.Success;
+            case AbilityType.RemoveJustEnteredChunkInvincibilityFromPlayerEntity:
+            case AbilityType.RemoveJustEnteredChunkInvincibilityFromPlayerEntityFromServer:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                UsingEntity.RemoveAnyInstancesOfCondition( OngoingConditionType.JustEnteredChunkInvincibility );
+                return AbilityUseResultType.Success;
+            case AbilityType.StopUsingOngoingCondition:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                UsingEntity.RemoveAnyInstancesOfCondition( QueuedAbilityUse.OngoingConditionTypeToRemove );
+                return AbilityUseResultType.Success;
+            case AbilityType.BeginTelegraphingForAbilityType:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                UsingEntity.BeginTelegraphingAbility( QueuedAbilityUse.AbilityTypeToTelegraph, TargetEntity );
+                return AbilityUseResultType.Success;
+            case AbilityType.NonPlayerChangeForm:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                if ( QueuedAbilityUse.TargetEntityType != GameEntityType.None )
+                    UsingEntity.NonPlayerActorEntityOnly_MetamorphoseDueToChangeFormAbility( QueuedAbilityUse.TargetEntityType );
+                return AbilityUseResultType.Success;
+            case AbilityType.AnnounceChangeInWorldMapPosition:
+                if ( UsingEntity == null || UsingEntity.PlayerCharacterInstanceSubData == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                UsingEntity.PlayerCharacterInstanceSubData.SetWorldMapLocation( QueuedAbilityUse.TargetPoint, QueuedAbilityUse.Magnitude != 0 );
+                return AbilityUseResultType.Success;
+            case AbilityType.RenameNPC:
+            case AbilityType.RenamePlayerCharacter:
+            case AbilityType.RenameStartingCharacter:
+            {
+                GameEntity toRename = TargetEntity ?? UsingEntity;
+                if ( toRename == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                toRename.RenameCharacter( QueuedAbilityUse.StringValueToActOn );
+                return AbilityUseResultType.Success;
+            }
+            #endregion
+
+            #region Removal and death
+            case AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration:
+            case AbilityType.SelfDestructNonImmediately:
+            case AbilityType.PostOutOfControlSelfDestruct:
+            case AbilityType.EntityStuckAndSelfDestructed:
+            case AbilityType.SelfImplodeNoisy:
+            case AbilityType.DebugDestroy:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), this.TypeData.RawType == AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration );
+                return AbilityUseResultType.Success;
+            case AbilityType.SelfDestructImmediatelyWithoutExplosions:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, false, false ), true );
+                return AbilityUseResultType.Success;
+            case AbilityType.ProcessDeathInChunkConsequences:
+            case AbilityType.Macrogame_ProcessPreDeathConsequences:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                if ( this.TypeData.RawType == AbilityType.ProcessDeathInChunkConsequences )
+                    UsingEntity.CheckForDroppingItemsOnDeath( Result );
+                UsingEntity.SecondsSinceDeathByProcessedByServer = 0f;
+                return AbilityUseResultType.Success;
+            #endregion
+        }
+
+        return this.Helper_ExecuteFromTypeData( UsingEntity, TargetEntity, QueuedAbilityUse, Result );
+    }
+
+    #region Handling implied by the type data
+    private AbilityUseResultType Helper_ExecuteFromTypeData( GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        if ( this.TypeData.RelatedGameEntityType != GameEntityType.None )
+            return this.Helper_SpawnRelatedEntities( UsingEntity, TargetEntity, QueuedAbilityUse, Result );
+
+        if ( TargetEntity != null )
+        {
+            this.Helper_HitTarget( UsingEntity, TargetEntity, QueuedAbilityUse, Result );
+            this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
+            return AbilityUseResultType.Success;
+        }
+
+        if ( UsingEntity != null && this.TypeData.RelatedOngoingConditionType != OngoingConditionType.None )
+            UsingEntity.AddOngoingCondition( OngoingCondition.Create( this.TypeData.RelatedOngoingConditionType ) );
+        if ( UsingEntity != null )
+            this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
+        return AbilityUseResultType.Success;
+    }
+
+    /// <summary>
+    /// The standard hit: damage (or healing) and on-hit conditions through
+    /// ProcessBeingSubjectToStandardAbility, knockback for abilities that use it, then death.
+    /// </summary>
+    private void Helper_HitTarget( GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        bool wasAlreadyDead = TargetEntity.CurrentStamina <= 0;
+        StaminaChangeType changeType = UsingEntity == TargetEntity ? StaminaChangeType.SelfDamage : StaminaChangeType.NormalEnemyAtack;
+        TargetEntity.ProcessBeingSubjectToStandardAbility( this, UsingEntity, wasAlreadyDead, QueuedAbilityUse.AffectedWeakspotIndex, 0, changeType, Result );
+        if ( this.TypeData.UsesKnockback && this.TypeData.KnockbackRate > 0 && TargetEntity.ActorInstanceSubData != null && UsingEntity != TargetEntity )
+        {
+            TargetEntity.ActorInstanceSubData.KnockbackRate = this.TypeData.KnockbackRate;
+            TargetEntity.ActorInstanceSubData.KnockbackAngle = QueuedAbilityUse.FloatMagnitude;
+        }
+        TargetEntity.ProcessPotentialDeathAfterBeingSubjectToAbility( UsingEntity );
+    }
+
+    /// <summary>
+    /// Spawns the ability's entity (its shot, explosion, summon) from the user's emission point,
+    /// moving towards the target point at the entity type's speed: several at once for multi-shot
+    /// abilities and fan patterns. Playback takes the entities the generating process made.
+    /// </summary>
+    private AbilityUseResultType Helper_SpawnRelatedEntities( GameEntity UsingEntity, GameEntity TargetEntity, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        Chunk chunk = UsingEntity != null ? UsingEntity.CurrentChunk : null;
+        if ( chunk == null && TargetEntity != null )
+            chunk = TargetEntity.CurrentChunk;
+        if ( chunk == null && QueuedAbilityUse.ExecutionContextChunkID >= 0 )
+            chunk = World.Instance.GetChunkByPrimaryKeyID( QueuedAbilityUse.ExecutionContextChunkID, QueuedAbilityUse.ExecutionContextRegionID, true );
+        if ( chunk == null )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetChunk;
+
+        if ( !Result.IsBeingGeneratedByThisProcess )
+        {
+            while ( Result.GetHasMoreNewlySpawnedEntities() )
+                Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+            if ( UsingEntity != null ) this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
+            return AbilityUseResultType.Success;
+        }
+
+        GameEntityType typeToSpawn = this.TypeData.RelatedGameEntityType;
+        GameEntityTypeData spawnTypeData = GameEntityTypeData.Lookup[(int)typeToSpawn];
+
+        ZenmevelPoint targetPoint = QueuedAbilityUse.TargetPoint;
+        if ( targetPoint == ZenmevelPoint.ZeroZeroPoint )
+        {
+            if ( TargetEntity != null )
+                targetPoint = TargetEntity.CalculateCenterOfMass( 0 );
+            else if ( UsingEntity != null )
+            {
+                targetPoint = UsingEntity.CalculateCenterOfMass( 0 );
+                targetPoint.X += UsingEntity.GetFacing() == ActorFacingDirection.West ? -1000 : 1000;
+            }
+        }
+
+        ZenmevelPoint origin = QueuedAbilityUse.OriginPoint;
+        ActorFacingDirection facing = ActorFacingDirection.East;
+        if ( UsingEntity != null )
+        {
+            facing = UsingEntity.GetFacing();
+            if ( targetPoint.X < UsingEntity.CurrentLocation.X ) facing = ActorFacingDirection.West;
+            else if ( targetPoint.X > UsingEntity.CurrentLocation.X ) facing = ActorFacingDirection.East;
+            if ( UsingEntity.TypeData.ActorSubData != null )
+                origin = UsingEntity.TypeData.ActorSubData.GetEffectiveMagicEmissionPointOffset( facing, UsingEntity.CurrentScaleSim, UsingEntity.CurrentHeightOnlyScaleSim, UsingEntity.CurrentLocation, targetPoint );
+            else
+                origin = UsingEntity.CalculateCenterOfMass( 0 );
+        }
+        if ( facing == ActorFacingDirection.Length ) facing = ActorFacingDirection.East;
+
+        double baseAngle = Math.Atan2( targetPoint.Y - origin.Y, targetPoint.X - origin.X );
+        List<double> angles = new List<double>();
+        if ( this.TypeData.FiringPattern_DegreesPerShift > 0 )
+        {
+            for ( int loop = 0; loop < Math.Max( 1, this.TypeData.FiringPattern_NumberOfLoops ); loop++ )
+                for ( int degrees = this.TypeData.FiringPattern_StartingAngle; degrees < this.TypeData.FiringPattern_MaximumAngle; degrees += this.TypeData.FiringPattern_DegreesPerShift )
+                    angles.Add( degrees * Mathf.Deg2Rad );
+        }
+        else
+        {
+            int shots = Math.Max( 1, this.TypeData.NumberOfStraightShotProjectiles );
+            if ( UsingEntity != null && UsingEntity.CharacterInstanceSubData != null )
+                shots += UsingEntity.CharacterInstanceSubData.TotalExtraShotsFromOngoingConditions;
+            // Extra straight shots fan out five degrees apart around the aim.
+            for ( int i = 0; i < shots; i++ )
+                angles.Add( baseAngle + ( i - ( shots - 1 ) / 2.0 ) * 5.0 * Mathf.Deg2Rad );
+        }
+
+        float speed = spawnTypeData.ActorSubData != null ? spawnTypeData.ActorSubData.MaximumMovementRate : 0f;
+        GameEntity homingTarget = TargetEntity;
+        int messageID = this.GetMessageIDForEntityCreation( UsingEntity, QueuedAbilityUse );
+        for ( int i = 0; i < angles.Count; i++ )
+        {
+            float dx = (float)Math.Cos( angles[i] ) * speed;
+            float dy = (float)Math.Sin( angles[i] ) * speed;
+            GameEntity shot;
+            if ( spawnTypeData.Category == GameEntityCategory.Actor )
+                shot = chunk.ResultGenerationOnly_AddNewEntity( typeToSpawn, origin, 1f, UsingEntity, dx < 0f ? ActorFacingDirection.West : facing, ActorImageStance.Standing,
+                    dx, dy, homingTarget, Configuration.PermanentRandom, CreationCollision.SkipCollisionCheck, messageID );
+            else
+                shot = chunk.ResultGenerationOnly_AddNewEntity( typeToSpawn, origin, 1f, Configuration.PermanentRandom, UsingEntity, CreationCollision.DoNormalCollision, messageID );
+            if ( shot.ActorInstanceSubData != null )
+            {
+                shot.ActorInstanceSubData.OriginalDXForSineMovementCalculation = dx;
+                shot.ActorInstanceSubData.OriginalDYForSineMovementCalculation = dy;
+                if ( UsingEntity != null )
+                {
+                    this.ApplyCreatorTimeToLiveModifiers( UsingEntity, shot );
+                    this.PassAlongAppropriateProjectileModifiers( UsingEntity, shot );
+                    this.ApplyCreatorShotSpeedModifiers( UsingEntity, shot );
+                }
+            }
+            Result.AddNewlySpawnedEntity( shot );
+        }
+
+        if ( UsingEntity != null )
+        {
+            this.PassAlongAppropriateModifiersToCaster( UsingEntity );
+            if ( UsingEntity.ActorInstanceSubData != null && this.TypeData.UsesMeleeStyleFiring == false )
+                UsingEntity.ActorInstanceSubData.Stance = ActorImageStance.Magic;
+            if ( this.TypeData.AmountToSelfDamageCaster > 0 )
+                UsingEntity.AddToStamina( -this.TypeData.AmountToSelfDamageCaster, StaminaChangeType.SelfDamage );
+            this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
+        }
+        return AbilityUseResultType.Success;
+    }
+
+    /// <summary>
+    /// The cost of a use that went ahead: the ability's cooldowns start and its ammo is spent.
+    /// </summary>
+    private void Helper_StartCooldownsAndSpendAmmo( GameEntity UsingEntity )
+    {
+        if ( UsingEntity == null ) return;
+        if ( this.TypeData.Cooldowns != null && this.TypeData.Cooldowns.Length > 0 )
+            UsingEntity.StartCooldownFor( this, 1f );
+        if ( this.TypeData.AmmoRequired > 0 && UsingEntity.CharacterInstanceSubData != null && !UsingEntity.IsTestingGhostPlayer )
+        {
+            UsingEntity.CharacterInstanceSubData.CurrentAmmo -= this.TypeData.AmmoRequired;
+            if ( UsingEntity.CharacterInstanceSubData.CurrentAmmo < 0 )
+                UsingEntity.CharacterInstanceSubData.CurrentAmmo = 0;
+        }
+    }
+    #endregion
+
+    #region Chunk transitions
+    /// <summary>
+    /// Records the spawn point when generating, and reads it back when playing the result back, so
+    /// every process puts the entity in the same place.
+    /// </summary>
+    private static ZenmevelPoint Helper_ShareSpawnPoint( ZenmevelPoint Point, AbilityUseResult Result )
+    {
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            Result.EnterChunkLocationX = Point.X;
+            Result.EnterChunkLocationY = Point.Y;
+            return Point;
+        }
+        return ZenmevelPoint.Create( Result.EnterChunkLocationX, Result.EnterChunkLocationY );
+    }
+
+    private AbilityUseResultType Helper_ExitToWorldMap( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( UsingEntity == null )
+            return AbilityUseResultType.FailedDueToMissingTargetEntity;
+        if ( !this.HasFadedOut( UsingEntity, false, false, Result ) )
+            return AbilityUseResultType.DeferExecution;
+        UsingEntity.EnqueueSwitchToChunk( null, ZenmevelPoint.ZeroZeroPoint );
+        return AbilityUseResultType.Success;
+    }
+
+    private AbilityUseResultType Helper_EnterGroundLevelChunk( GameEntity UsingEntity, AbilityUseResult Result )
+    {
+        if ( UsingEntity == null || UsingEntity.PlayerCharacterInstanceSubData == null )
+            return AbilityUseResultType.FailedDueToMissingTargetEntity;
+        Region region = World.Instance.FindRegionAtWorldMapLocationOnlyAfterGenerated( UsingEntity.PlayerCharacterInstanceSubData.WorldMapLocationSim );
+        if ( region == null )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetRegion;
+        if ( !this.HasFadedOut( UsingEntity, false, false, Result ) )
+            return AbilityUseResultType.DeferExecution;
+        int chunkID = region.GetGroundLevelChunkIDToSpawnIn( false, false, Result );
+        AbilityUseResultType earlyOut;
+        Chunk chunk = GetChunkIfExistsOrGenerateItOnServerOrNullOnClient( UsingEntity, chunkID, Result, region, true, out earlyOut );
+        if ( chunk == null )
+            return earlyOut;
+        ZenmevelPoint spawn = ZenmevelPoint.ZeroZeroPoint;
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            TileBehaviorType entrance = this.TypeData.RawType == AbilityType.EnterGroundLevelChunkMovingOutward ? TileBehaviorType.OutdoorCrossChunkOutward : TileBehaviorType.OutdoorCrossChunkInward;
+            spawn = chunk.FindOutdoorPointToSpawnAt( entrance, true, Result );
+            if ( spawn == ZenmevelPoint.ZeroZeroPoint )
+                spawn = chunk.FindFallbackSpawnPoint();
+        }
+        spawn = Helper_ShareSpawnPoint( spawn, Result );
+        UsingEntity.EnqueueSwitchToChunk( chunk, spawn );
+        return AbilityUseResultType.Success;
+    }
+
+    private AbilityUseResultType Helper_EnterLinkedChunk( GameEntity UsingEntity, GameEntity Door, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        if ( UsingEntity == null || UsingEntity.CurrentChunk == null )
+            return AbilityUseResultType.FailedDueToMissingTargetEntity;
+        Region region = UsingEntity.CurrentChunk.Region;
+        DungeonNode node;
+        if ( Door != null )
+        {
+            int entranceIndexToFind;
+            node = Door.GetLinkedDungeonNodeBehindDoorSim( QueuedAbilityUse.TargetEntranceIndex, false, out entranceIndexToFind, Result );
+        }
+        else
+        {
+            // No door: leave the interior for the first chunk of the dungeon it belongs to.
+            DungeonNode current = UsingEntity.CurrentChunk.Metadata == null ? null : UsingEntity.CurrentChunk.Metadata.DungeonNode;
+            DungeonMetadata parent = current == null || current.Dungeon == null ? null : region.FindDungeonByID( current.Dungeon.ParentDungeonID );
+            if ( parent == null && current != null && current.Dungeon != null )
+                parent = current.Dungeon;
+            node = parent == null || parent.DungeonNodeList.Count == 0 ? null : parent.DungeonNodeList[0];
+        }
+        if ( node == null )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetChunkMetadata;
+        if ( !this.HasFadedOut( UsingEntity, false, false, Result ) )
+            return AbilityUseResultType.DeferExecution;
+        if ( Result.IsBeingGeneratedByThisProcess )
+            ChunkMetadata.CreateFromDungeonNodeIfNotExists( node, region );
+        AbilityUseResultType earlyOut;
+        Chunk chunk = GetChunkIfExistsOrGenerateItOnServerOrNullOnClient( UsingEntity, node.ChunkID, Result, region, true, out earlyOut );
+        if ( chunk == null )
+            return earlyOut;
+        ZenmevelPoint spawn = ZenmevelPoint.ZeroZeroPoint;
+        if ( Result.IsBeingGeneratedByThisProcess )
+        {
+            GameEntity otherSide = Door == null ? null : chunk.GetEntityWithEntranceToSpawnAt( Door );
+            if ( otherSide != null && otherSide.TypeData.StaticObjectSubData.EntranceDefinitions != null && otherSide.TypeData.StaticObjectSubData.EntranceDefinitions.Length > 0 )
+                spawn = otherSide.TypeData.StaticObjectSubData.EntranceDefinitions[0].GetSpawnPoint( otherSide );
+            else
+                spawn = chunk.FindFallbackSpawnPoint();
+        }
+        spawn = Helper_ShareSpawnPoint( spawn, Result );
+        UsingEntity.EnqueueSwitchToChunk( chunk, spawn );
+        return AbilityUseResultType.Success;
+    }
+
+    private AbilityUseResultType Helper_SpawnInChunk( GameEntity UsingEntity, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        if ( UsingEntity == null )
+            return AbilityUseResultType.FailedDueToMissingTargetEntity;
+        int regionID = QueuedAbilityUse.TargetRegionID;
+        int chunkID = QueuedAbilityUse.TargetChunkID;
+        if ( regionID < 0 && UsingEntity.CurrentChunk != null )
+        {
+            regionID = UsingEntity.CurrentChunk.RegionPrimaryKeyID;
+            chunkID = UsingEntity.CurrentChunk.ChunkPrimaryKeyID;
+        }
+        Region region = World.Instance.GetRegionByPrimaryKeyID( regionID );
+        if ( region == null )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetRegion;
+        if ( this.TypeData.RawType != AbilityType.SpawnInChunkWithoutTransitions && !this.HasFadedOut( UsingEntity, this.TypeData.RawType == AbilityType.SpawnInChunkFromMainMenu, false, Result ) )
+            return AbilityUseResultType.DeferExecution;
+        AbilityUseResultType earlyOut;
+        Chunk chunk = GetChunkIfExistsOrGenerateItOnServerOrNullOnClient( UsingEntity, chunkID, Result, region, true, out earlyOut );
+        if ( chunk == null )
+            return earlyOut;
+        ZenmevelPoint spawn = QueuedAbilityUse.TargetPoint;
+        if ( Result.IsBeingGeneratedByThisProcess && ( spawn == ZenmevelPoint.ZeroZeroPoint || this.TypeData.RawType == AbilityType.RecreateDefunctChunk ) )
+            spawn = chunk.FindFallbackSpawnPoint();
+        spawn = Helper_ShareSpawnPoint( spawn, Result );
+        UsingEntity.EnqueueSwitchToChunk( chunk, spawn );
+        return AbilityUseResultType.Success;
+    }
+    #endregion
+
+    #region Strategic
+    private AbilityUseResultType Helper_SendNPCsOnDispatchMission( GameEntity UsingEntity, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        Region targetRegion = World.Instance.FindRegionAtWorldMapLocationInWorldMapCoordinates( QueuedAbilityUse.TargetPoint );
+        if ( targetRegion == null )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetRegion;
+        if ( QueuedAbilityUse.NPCIDs == null || QueuedAbilityUse.NPCIDs.Count == 0 )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindNPC;
+        for ( int i = 0; i < QueuedAbilityUse.NPCIDs.Count; i++ )
+        {
+            NPCStateDescriptor npc = World.Instance.FindDescriptorForNPC( QueuedAbilityUse.NPCIDs[i] );
+            if ( npc == null )
+                return AbilityUseResultType.FailedDueToNotBeingAbleToFindNPC;
+            string resultsMessage;
+            AbilityUseResultType resultType = TryExecuteInner_SendNPCOnDispatchMissionHelper( UsingEntity, npc, targetRegion, QueuedAbilityUse, Result, out resultsMessage );
+            if ( resultType != AbilityUseResultType.Unknown )
+                return resultType;
+        }
+        Helper_ResyncStrategyGameData( QueuedAbilityUse, Result );
+        return AbilityUseResultType.Success;
+    }
+    #endregion
+}

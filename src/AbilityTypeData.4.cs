@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+
+public partial class AbilityTypeData
+{
+    #region Chunk transitions and player-entity changes
+    /// <summary>
+    /// The ability may queue a ProcessChunkSwitch for its user (GameEntity.EnqueueSwitchToChunk).
+    /// </summary>
+    public bool CanQueueProcessChunkSwitchAbilityUse;
+    /// <summary>
+    /// The ability itself moves its user into another chunk (GameEntity.ActuallyPerformSwitchToChunk).
+    /// </summary>
+    public bool CanActuallyChangeWhichChunkAPlayerEntityIsIn;
+    /// <summary>
+    /// The ability may hand a player account a different entity to control.
+    /// </summary>
+    public bool CanResultInLocalPlayerAccountControllingEntityHavingDifferentID;
+    #endregion
+
+    #region Networking
+    public bool MustBeProcessedByAllClients;
+    public bool ShouldBeSentToAllPlayersInRegion;
+    public bool ShouldNotBeSentToRemoteClients;
+    public bool DoesNotRequireTargetingPermissionNetworkingPurposes;
+    public bool IsMonsterMeleeAttackForNetworkingPurposes;
+    public bool SuppressRejectedAbilityUseMessages;
+    public bool CanHaveMacrogameConsequences;
+    public bool CanBeUsedToTargetNPC;
+    public bool IsUsedToTargetTalkingToNPC;
+    /// <summary>
+    /// Result types a replaying process may get back where the generating process got another,
+    /// without that being a fault.
+    /// </summary>
+    public readonly List<AbilityUseResultType> ResultTypesThatDoNotRepresentBugsIfPlaybackReturnsThemInsteadOfWhatGenerationReturned = new List<AbilityUseResultType>();
+    #endregion
+
+    #region Use and timing
+    /// <summary>
+    /// The key bind that fires this ability for the player; None when no key does.
+    /// </summary>
+    public KeyBind CanBeTriggeredByKeyBind = KeyBind.None;
+    public bool CanBeTriggeredByDoubleJump;
+    public bool OnlyTriggeredByFirstKeyPress;
+    public bool ExplcitlyDoesNotCheckCooldowns;
+    /// <summary>
+    /// Seconds before the same user may send the ability again; also the floor of its cooldowns.
+    /// </summary>
+    public float ResendThresholdInSeconds = 0f;
+    /// <summary>
+    /// How strongly the combat difficulty scales the ability's cooldowns; 1 is fully.
+    /// </summary>
+    public float CooldownDifficultyEffectiveness = 1f;
+    #endregion
+
+    #region Attack shape
+    public bool IsConsideredMeleeAttack;
+    public bool IsConsideredRangedAttack;
+    public bool CanOnlyHitAMonsterOnce;
+    /// <summary>
+    /// Where the shot leaves the user, relative to the aimed-at point.
+    /// </summary>
+    public ZenmevelPoint TargetEmissionOffset = ZenmevelPoint.Create( 0, 0 );
+    public int PercentageAdditionalShotSpeed;
+    /// <summary>
+    /// Scales the height of the knockback's centre on the target; 1 leaves it as it is.
+    /// </summary>
+    public float KnockbackHeightOffsetMultiplier = 1f;
+    public GameEntityType TransmogrifiesUserInto = GameEntityType.None;
+    #endregion
+
+    /// <summary>
+    /// Every entry starts as the plain ability of its type: its own root, no cooldowns, no
+    /// projectile. The switch sets what the ability's name and its callers require: the chunk
+    /// transitions may move their user between chunks, and the abilities that start or swap a
+    /// player's character may change the entity the account controls.
+    /// </summary>
+    public AbilityTypeData( AbilityType Type )
+    {
+        this.RawType = Type;
+        this.BaseType = Type;
+        this.Cooldowns = EmptyCooldownSet;
+        this.RelatedGameEntityType = GameEntityType.None;
+        this.BaseAbilityName = Type.ToString();
+
+        switch ( Type )
+        {
+            // Chunk transitions: they queue the switch, which ProcessChunkSwitch then performs.
+            case AbilityType.ExitToWorldMapChunk:
+            case AbilityType.ExitToWorldMapSpell:
+            case AbilityType.EnterGroundLevelChunkOfCurrentRegion:
+            case AbilityType.EnterGroundLevelChunkMovingInward:
+            case AbilityType.EnterGroundLevelChunkMovingOutward:
+            case AbilityType.EnterLinkedChunkThroughDoor:
+            case AbilityType.EnterLinkedChunkViaOpenPassage:
+            case AbilityType.ExitToParentDungeonFromInterior:
+            case AbilityType.SpawnInChunkFromInGame:
+            case AbilityType.PutPlayerAtRespawnPointWithoutFadeOut:
+            case AbilityType.RecreateDefunctChunk:
+            case AbilityType.DevOnly_JumpToOblivionCrystalRoom:
+            case AbilityType.DevOnly_JumpToLastChunkInCurrentDungeon:
+                this.CanQueueProcessChunkSwitchAbilityUse = true;
+                break;
+
+            // These also put a (possibly new) character into its chunk.
+            case AbilityType.SpawnInChunkFromMainMenu:
+            case AbilityType.SelectNewCharacter:
+            case AbilityType.ProcessPlayerRespawn:
+            case AbilityType.BringBackIntoTime:
+                this.CanQueueProcessChunkSwitchAbilityUse = true;
+                this.CanResultInLocalPlayerAccountControllingEntityHavingDifferentID = true;
+                break;
+
+            // The switch itself, and the spawn that skips the transition.
+            case AbilityType.ProcessChunkSwitch:
+            case AbilityType.SpawnInChunkWithoutTransitions:
+                this.CanActuallyChangeWhichChunkAPlayerEntityIsIn = true;
+                this.CanResultInLocalPlayerAccountControllingEntityHavingDifferentID = true;
+                break;
+
+            // Leaving or swapping the character the account plays.
+            case AbilityType.StartNewCharacterSelection:
+            case AbilityType.AbandonCharacter:
+            case AbilityType.TransmogrifyIntoBat:
+            case AbilityType.TransmogrifyIntoDeinonychus:
+            case AbilityType.UntransformPlayer:
+                this.CanResultInLocalPlayerAccountControllingEntityHavingDifferentID = true;
+                break;
+
+            // Macrogame actions on NPCs, who may be on the world map rather than in a chunk.
+            case AbilityType.SendNPCOnDispatchMission:
+            case AbilityType.UndoNPCMove:
+            case AbilityType.RenameNPC:
+                this.CanHaveMacrogameConsequences = true;
+                this.CanBeUsedToTargetNPC = true;
+                break;
+
+            // Melee hits of monsters.
+            case AbilityType.MonsterMeleeHitBasic:
+            case AbilityType.MonsterMeleeHitSetOnFire:
+            case AbilityType.MonsterMeleeHitSlowing:
+            case AbilityType.MonsterMeleeHitVampiric:
+            case AbilityType.MonsterMeleeHitSelfDestruct:
+                this.IsMonsterMeleeAttackForNetworkingPurposes = true;
+                this.IsConsideredMeleeAttack = true;
+                break;
+        }
+
+        // A spell of a mage class fires from the key bind of its slot, as the HUD pairs them.
+        switch ( this.MageClassAbilityCategory )
+        {
+            case MageClassAbilityCategory.Primary:
+                this.CanBeTriggeredByKeyBind = KeyBind.Ingame_UsePrimaryAbility_UKB1;
+                break;
+            case MageClassAbilityCategory.Secondary:
+                this.CanBeTriggeredByKeyBind = KeyBind.Ingame_UseSecondaryAbility_UKB2;
+                break;
+            case MageClassAbilityCategory.Special:
+                this.CanBeTriggeredByKeyBind = KeyBind.Ingame_UseSpecialAbility_UKB1;
+                break;
+            case MageClassAbilityCategory.Ammo:
+                this.CanBeTriggeredByKeyBind = KeyBind.Ingame_UseAmmoAbility_UKB1;
+                break;
+        }
+        if ( this.CanBeTriggeredByKeyBind != KeyBind.None && !KeyBindsThatCanDirectlyTriggerAbilities.Contains( this.CanBeTriggeredByKeyBind ) )
+            KeyBindsThatCanDirectlyTriggerAbilities.Add( this.CanBeTriggeredByKeyBind );
+
+        if ( this.IsUsedByMageClassType != MageClassType.None )
+        {
+            this.BaseAbilityName = Language.Current.GetValue( "AbilityType_Name_" + Type.ToString() );
+            this.BaseAbilityDescription = Language.Current.GetValue( "AbilityType_Description_" + Type.ToString() );
+        }
+    }
+}

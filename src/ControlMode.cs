@@ -1,0 +1,7 @@
+/// <summary>
+/// Control scheme (GameSettings.CurrentControlMode).
+/// </summary>
+public enum ControlMode {
+    KeyboardMode,
+    GamepadAction,
+}

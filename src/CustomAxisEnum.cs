@@ -1,0 +1,63 @@
+/// <summary>
+/// Input axis directions that can be bound (CustomAxisData); each reads one CustomAxisInternal axis.
+/// </summary>
+public enum CustomAxis {
+    /// <summary>
+    /// Unbound.
+    /// </summary>
+    None,
+    LeftGamepad1,
+    RightGamepad1,
+    UpGamepad1,
+    DownGamepad1,
+    Positive3rdGamepad1,
+    Negative3rdGamepad1,
+    Positive4thGamepad1,
+    Negative4thGamepad1,
+    Positive5thGamepad1,
+    Negative5thGamepad1,
+    Positive6thGamepad1,
+    Negative6thGamepad1,
+    Positive7thGamepad1,
+    Negative7thGamepad1,
+    Positive8thGamepad1,
+    Negative8thGamepad1,
+    LeftGamepad2,
+    RightGamepad2,
+    UpGamepad2,
+    DownGamepad2,
+    Positive3rdGamepad2,
+    Negative3rdGamepad2,
+    Positive4thGamepad2,
+    Negative4thGamepad2,
+    Positive5thGamepad2,
+    Negative5thGamepad2,
+    Positive6thGamepad2,
+    Negative6thGamepad2,
+    Positive7thGamepad2,
+    Negative7thGamepad2,
+    Positive8thGamepad2,
+    Negative8thGamepad2,
+    LeftGamepad3,
+    RightGamepad3,
+    UpGamepad3,
+    DownGamepad3,
+    Positive3rdGamepad3,
+    Negative3rdGamepad3,
+    Positive4thGamepad3,
+    Negative4thGamepad3,
+    Positive5thGamepad3,
+    Negative5thGamepad3,
+    Positive6thGamepad3,
+    Negative6thGamepad3,
+    Positive7thGamepad3,
+    Negative7thGamepad3,
+    Positive8thGamepad3,
+    Negative8thGamepad3,
+    ScrollwheelUp,
+    ScrollwheelDown,
+    /// <summary>
+    /// Count sentinel; sizes CustomAxisData.Lookup. Keep it last.
+    /// </summary>
+    MAX,
+}

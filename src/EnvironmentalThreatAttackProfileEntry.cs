@@ -1,0 +1,12 @@
+/// <summary>
+/// One shot of an environmental threat's attack: the ability it fires.
+/// </summary>
+public class EnvironmentalThreatAttackProfileEntry
+{
+    public AbilityType AbilityType;
+
+    public EnvironmentalThreatAttackProfileEntry( AbilityType AbilityType )
+    {
+        this.AbilityType = AbilityType;
+    }
+}

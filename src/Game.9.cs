@@ -1,0 +1,139 @@
+using System;
+using UnityEngine;
+
+public partial class Game {
+    #region Input
+    /// <summary>
+    /// What holds each KeyBind down this frame, indexed by (int)KeyBind; None when nothing does.
+    /// </summary>
+    public readonly InputSource[] ActiveKeyBinds = new InputSource[(int)KeyBind.Length];
+    /// <summary>
+    /// Set on the frame a bind is first pressed and kept until the directly controlled entity
+    /// handles it (or its chunk clears it while paused).
+    /// </summary>
+    public readonly InputSource[] DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress = new InputSource[(int)KeyBind.Length];
+    public float AmountOfTimeSinceWindowOpen = 0f;
+    public bool HasIssuedPauseCommandSinceFocusWasLost = false;
+
+    /// <summary>
+    /// Once per frame: the binds held last frame are let go, the axes are read again, and the
+    /// mouse buttons report what they hold.
+    /// </summary>
+    public void CheckInput() {
+        for ( int i = 0; i < ActiveKeyBinds.Length; i++ )
+            ActiveKeyBinds[i] = InputSource.None;
+        CustomAxisInternalData.CheckAllAxes();
+        ProcessMouseButtons();
+    }
+
+    /// <summary>
+    /// The first frame a bind goes down; remembered until the controlled entity handles it.
+    /// </summary>
+    public void OnKeyDownFirst( KeyBind Bind, InputSource Source ) {
+        if ( Bind <= KeyBind.None || Bind >= KeyBind.Length )
+            return;
+        DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)Bind] = Source;
+    }
+
+    public void LogKeyDown( KeyBind Bind, InputSource Source ) {
+        LogKeyDown( Bind, Source, 1f );
+    }
+
+    /// <summary>
+    /// A bind held this frame. The magnitude only says how far an axis was pushed; a bind is held
+    /// or not.
+    /// </summary>
+    public void LogKeyDown( KeyBind Bind, InputSource Source, float Magnitude ) {
+        if ( Bind <= KeyBind.None || Bind >= KeyBind.Length )
+            return;
+        if ( Magnitude <= 0f )
+            return;
+        ActiveKeyBinds[(int)Bind] = Source;
+    }
+
+    /// <summary>
+    /// Everything held or waiting is dropped, so keys pressed while the window was away do not act
+    /// once it is back.
+    /// </summary>
+    public void ClearAllInputDueToHavingRecentlyRegainedFocus() {
+        for ( int i = 0; i < ActiveKeyBinds.Length; i++ ) {
+            ActiveKeyBinds[i] = InputSource.None;
+            DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[i] = InputSource.None;
+        }
+        mouseButtonsDownFromGUI[MOUSE_BUTTON_LEFT] = false;
+        mouseButtonsDownFromGUI[MOUSE_BUTTON_RIGHT] = false;
+        mouseButtonsDownFromGUI[MOUSE_BUTTON_MIDDLE] = false;
+    }
+
+    private readonly bool[] mouseButtonsDownFromGUI = new bool[3];
+    private bool mouseEventWasUsedByGUI = false;
+
+    /// <summary>
+    /// Before the windows draw: a mouse press or release in this GUI event is noted, so the game
+    /// can act on it if no window takes it.
+    /// </summary>
+    public void CheckMouseInputFromGUIBeforeDrawGUI() {
+        mouseEventWasUsedByGUI = false;
+        Event e = Event.current;
+        if ( e == null || !e.isMouse )
+            return;
+        if ( e.button < 0 || e.button >= mouseButtonsDownFromGUI.Length )
+            return;
+        if ( e.type == EventType.MouseDown )
+            mouseButtonsDownFromGUI[e.button] = true;
+        else if ( e.type == EventType.MouseUp )
+            mouseButtonsDownFromGUI[e.button] = false;
+    }
+
+    /// <summary>
+    /// After the windows draw: a press that a window used belongs to that window, not the game.
+    /// </summary>
+    public void CheckMouseInputFromGUIAfterDrawGUI() {
+        Event e = Event.current;
+        if ( e == null )
+            return;
+        if ( e.type == EventType.Used ) {
+            mouseEventWasUsedByGUI = true;
+            for ( int i = 0; i < mouseButtonsDownFromGUI.Length; i++ )
+                mouseButtonsDownFromGUI[i] = false;
+        }
+    }
+
+    /// <summary>
+    /// The left and right buttons fire the primary and secondary abilities while they are down
+    /// outside any window.
+    /// </summary>
+    private void ProcessMouseButtons() {
+        if ( mouseEventWasUsedByGUI || !GetIsMouseCursorInsideGameWindow() )
+            return;
+        if ( mouseButtonsDownFromGUI[MOUSE_BUTTON_LEFT] ) {
+            if ( ActiveKeyBinds[(int)KeyBind.Ingame_UsePrimaryAbility_UKB1] == InputSource.None )
+                OnKeyDownFirst( KeyBind.Ingame_UsePrimaryAbility_UKB1, InputSource.Mouse );
+            LogKeyDown( KeyBind.Ingame_UsePrimaryAbility_UKB1, InputSource.Mouse );
+        }
+        if ( mouseButtonsDownFromGUI[MOUSE_BUTTON_RIGHT] ) {
+            if ( ActiveKeyBinds[(int)KeyBind.Ingame_UseSecondaryAbility_UKB2] == InputSource.None )
+                OnKeyDownFirst( KeyBind.Ingame_UseSecondaryAbility_UKB2, InputSource.Mouse );
+            LogKeyDown( KeyBind.Ingame_UseSecondaryAbility_UKB2, InputSource.Mouse );
+        }
+    }
+
+    public bool GetIsMouseCursorInsideGameWindow() {
+        Vector3 mouse = Input.mousePosition;
+        return mouse.x >= 0 && mouse.y >= 0 && mouse.x < Screen.width && mouse.y < Screen.height;
+    }
+
+    /// <summary>
+    /// Runs even without focus: a single-player game that loses focus pauses once, and
+    /// only once until focus returns.
+    /// </summary>
+    public void CheckPauseStatus() {
+        if ( ApplicationHasFocus || HasIssuedPauseCommandSinceFocusWasLost )
+            return;
+        if ( ProcessMode != ProcessMode.SinglePlayer || RunStatus != RunStatus.Running )
+            return;
+        HasIssuedPauseCommandSinceFocusWasLost = true;
+        IsPausing = true;
+    }
+    #endregion
+}

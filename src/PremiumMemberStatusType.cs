@@ -1,0 +1,7 @@
+/// <summary>
+/// Premium membership status of this copy (Configuration.PremiumMemberStatus).
+/// </summary>
+public enum PremiumMemberStatusType {
+    Disabled,
+    Casual,
+}

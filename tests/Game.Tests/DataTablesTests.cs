@@ -1,0 +1,43 @@
+using Xunit;
+
+namespace Game.Tests;
+
+public class DataTablesTests
+{
+	[Fact]
+	public void OngoingConditionTableHasAnEntryForEveryTypeWithTheEffectItsNameCarries()
+	{
+		// Equipment, perks and feats apply their conditions through OngoingConditionTypeData.Lookup.
+		OngoingConditionTypeData.Initialize();
+		for (int i = 0; i < (int)OngoingConditionType.Length; i++)
+			Assert.Equal((OngoingConditionType)i, OngoingConditionTypeData.Lookup[i].Type);
+
+		OngoingConditionTypeData reduction = OngoingConditionTypeData.Lookup[(int)OngoingConditionType.MaxHealthPercentReduction_Equipment_25];
+		Assert.Equal(-25, reduction.MaxHealthModifierPercent);
+		Assert.True(reduction.ComesFromEquipment);
+		Assert.Equal(2, OngoingConditionTypeData.Lookup[(int)OngoingConditionType.ExtraJumps_Feat_2].AddedNumberOfJumps);
+	}
+
+	[Fact]
+	public void DungeonKeepsItsNodeTreeThroughSavingAndLoading()
+	{
+		DungeonMetadata dungeon = new DungeonMetadata(3, DungeonGenerationStyle.GroundLevel, 1234, true);
+		dungeon.CreationData.AddHubChunk(DungeonNodeType.GroundLevel, FourDirection.West);
+		dungeon.CreationData.AddAndLinkToLastHubChunk(DungeonNodeType.InteriorVertical, FourDirection.North, false);
+		dungeon.CreationData.AddAndLinkToLastHubChunk(DungeonNodeType.InteriorTreasureChestReward, FourDirection.East, true);
+
+		ZenmevelSerializationBuffer buffer = new ZenmevelSerializationBuffer();
+		dungeon.SerializeTo(buffer);
+		DungeonMetadata loaded = DungeonMetadata.DeserializeFrom(ZenmevelDeserializationBuffer.Create(buffer.ToString()), false, 60);
+		loaded.ProcessAfterDeserializationLogic(null);
+
+		Assert.Equal(3, loaded.DungeonID);
+		Assert.Equal(1234, loaded.MapRandomSeed);
+		Assert.Equal(3, loaded.DungeonNodeList.Count);
+		DungeonNode root = loaded.DungeonNodeList[0];
+		Assert.Null(root.ParentNode);
+		Assert.Equal(2, root.SubChunks.Count);
+		Assert.Same(root, loaded.FindNodeByID(2).ParentNode);
+		Assert.Equal(DungeonNodeType.InteriorTreasureChestReward, loaded.FindNodeByID(2).NodeType);
+	}
+}

@@ -1,0 +1,14 @@
+using Xunit;
+
+namespace Game.Tests;
+
+public class GameEntityTypeDataTests
+{
+	[Fact]
+	public void ParseFromStringGivesTheTypeAChunkScriptNamesAndNoneForAnUnknownName()
+	{
+		// Chunk scripts name entity types in their entity lists (ChunkScript.ParseStringIntoEntityPossibility).
+		Assert.Equal(GameEntityType.BirchA, GameEntityTypeData.ParseFromString("BirchA"));
+		Assert.Equal(GameEntityType.None, GameEntityTypeData.ParseFromString("NoSuchEntityType"));
+	}
+}
