@@ -53,6 +53,22 @@ public partial class Ability
             case AbilityType.SpawnInChunkWithoutTransitions:
             case AbilityType.RecreateDefunctChunk:
                 return this.Helper_SpawnInChunk( UsingEntity, QueuedAbilityUse, Result );
+            case AbilityType.PlayExitCrossChunkEffectFromMainMenu:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                if ( !this.HasFadedOut( UsingEntity, true, false, Result ) )
+                    return AbilityUseResultType.DeferExecution;
+                // With a saved place the character goes back into it; otherwise it stays on the
+                // world map.
+                if ( QueuedAbilityUse.TargetChunkID >= 0 && QueuedAbilityUse.TargetRegionID >= 0 )
+                    return this.Helper_SpawnInChunk( UsingEntity, QueuedAbilityUse, Result );
+                return AbilityUseResultType.Success;
+            case AbilityType.ProcessDisconnectionOfPlayerControllingEntity:
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                if ( UsingEntity.CurrentChunk != null )
+                    UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, false, true ), true );
+                return AbilityUseResultType.Success;
             case AbilityType.ProcessChunkSwitch:
             {
                 if ( UsingEntity == null )
@@ -123,6 +139,30 @@ public partial class Ability
             }
             #endregion
 
+            #region Damage from the surroundings (the user takes it)
+            case AbilityType.PlayerEntityTakeLavaDamage1Over5:
+            case AbilityType.NonPlayerEntityTakeLavaDamage1Over5:
+            case AbilityType.PlayerEntityTakeAmbientHeatDamage:
+            case AbilityType.PlayerEntityTakeAmbientColdDamage:
+            case AbilityType.PlayerEntityTakeAmbientWindDamage:
+            {
+                if ( UsingEntity == null )
+                    return AbilityUseResultType.FailedDueToMissingTargetEntity;
+                // Lava takes a fifth of the entity's health; cold, heat and wind take the excess
+                // of the chunk's severity over the entity's resistance, carried in Magnitude.
+                int damage = QueuedAbilityUse.Magnitude;
+                if ( this.TypeData.RawType == AbilityType.PlayerEntityTakeLavaDamage1Over5 || this.TypeData.RawType == AbilityType.NonPlayerEntityTakeLavaDamage1Over5 )
+                    damage = Mathf.CeilToInt( UsingEntity.GetEffectiveMaxStamina( HealthMaxType.Normal ) / 5f );
+                if ( damage <= 0 )
+                    return AbilityUseResultType.Success;
+                bool wasAlreadyDead = UsingEntity.CurrentStamina <= 0;
+                UsingEntity.ProcessBeingSubjectToStandardAbility( this, null, wasAlreadyDead, -1, damage, StaminaChangeType.AmbientOrLavaDamage, Result );
+                UsingEntity.ReportOnDamageDealtAllProcesses( this, null, -1, Result );
+                UsingEntity.ProcessPotentialDeathAfterBeingSubjectToAbility( null );
+                return AbilityUseResultType.Success;
+            }
+            #endregion
+
             #region Removal and death
             case AbilityType.SelfDestructImmediatelyFromTimeToLiveExpiration:
             case AbilityType.SelfDestructNonImmediately:
@@ -150,6 +190,9 @@ public partial class Ability
             #endregion
         }
 
+        AbilityUseResultType outcome;
+        if ( this.TryExecuteInner_PlayerCharacterAbility( UsingEntity, TargetEntity, QueuedAbilityUse, Result, out outcome ) )
+            return outcome;
         return this.Helper_ExecuteFromTypeData( UsingEntity, TargetEntity, QueuedAbilityUse, Result );
     }
 
@@ -159,10 +202,24 @@ public partial class Ability
         if ( this.TypeData.RelatedGameEntityType != GameEntityType.None )
             return this.Helper_SpawnRelatedEntities( UsingEntity, TargetEntity, QueuedAbilityUse, Result );
 
+        // Interacting with something that changes when a player uses it (a lock, a cage...).
+        if ( TargetEntity != null && TargetEntity.TypeData.TransformsIntoUponPlayerInteraction != GameEntityType.None &&
+             TargetEntity.TypeData.AbilityTypeToUseWhenTransforming == this.TypeData.RawType )
+        {
+            if ( TargetEntity.TypeData.Category == GameEntityCategory.StaticObject )
+                TargetEntity.StaticEntityOnly_MetamorphoseInto( TargetEntity.TypeData.TransformsIntoUponPlayerInteraction, Result );
+            else
+                TargetEntity.ActorEntityOnly_MetamorphoseInto_Replace( TargetEntity.TypeData.TransformsIntoUponPlayerInteraction );
+            return AbilityUseResultType.Success;
+        }
+
         if ( TargetEntity != null )
         {
             this.Helper_HitTarget( UsingEntity, TargetEntity, QueuedAbilityUse, Result );
             this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
+            // A monster whose hit is its end goes with it.
+            if ( this.TypeData.RawType == AbilityType.MonsterMeleeHitSelfDestruct && UsingEntity != null && UsingEntity != TargetEntity )
+                UsingEntity.ProcessFirstStageOfRemoval( new RemovalData( UsingEntity, true, false ), false );
             return AbilityUseResultType.Success;
         }
 
@@ -182,6 +239,7 @@ public partial class Ability
         bool wasAlreadyDead = TargetEntity.CurrentStamina <= 0;
         StaminaChangeType changeType = UsingEntity == TargetEntity ? StaminaChangeType.SelfDamage : StaminaChangeType.NormalEnemyAtack;
         TargetEntity.ProcessBeingSubjectToStandardAbility( this, UsingEntity, wasAlreadyDead, QueuedAbilityUse.AffectedWeakspotIndex, 0, changeType, Result );
+        TargetEntity.ReportOnDamageDealtAllProcesses( this, UsingEntity, QueuedAbilityUse.AffectedWeakspotIndex, Result );
         if ( this.TypeData.UsesKnockback && this.TypeData.KnockbackRate > 0 && TargetEntity.ActorInstanceSubData != null && UsingEntity != TargetEntity )
         {
             TargetEntity.ActorInstanceSubData.KnockbackRate = this.TypeData.KnockbackRate;

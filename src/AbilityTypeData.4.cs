@@ -81,6 +81,7 @@ public partial class AbilityTypeData
         this.Cooldowns = EmptyCooldownSet;
         this.RelatedGameEntityType = GameEntityType.None;
         this.BaseAbilityName = Type.ToString();
+        this.BaseAbilityDescription = string.Empty;
 
         switch ( Type )
         {

@@ -99,9 +99,52 @@ public abstract class AbstractZenmevelWindow
     private float layoutOuterSectionMaxBottom = 0;
     #endregion
 
+    private readonly WindowDragHandle dragHandle;
+
     public AbstractZenmevelWindow()
     {
+        this.dragHandle = new WindowDragHandle( this );
         ZenmevelGUIManager.Instance.AllWindows.Add( this );
+    }
+
+    /// <summary>
+    /// Takes a press on the window that none of its controls took, and moves the window with the
+    /// mouse until the button is let go.
+    /// </summary>
+    private class WindowDragHandle : AbstractZenmevelControl
+    {
+        private readonly AbstractZenmevelWindow window;
+        private bool isDragging = false;
+        private Vector3 lastMousePosition;
+
+        public WindowDragHandle( AbstractZenmevelWindow Window )
+        {
+            this.window = Window;
+        }
+
+        public override void OnPreShow()
+        {
+            this.isDragging = false;
+        }
+
+        public override void OnInput( Vector3 MousePositionFromTopLeft )
+        {
+            Event e = ZenmevelMouseInput.Instance.ExtendedUseEvent;
+            if ( e.type == EventType.MouseDown && e.button == 0 && this.window.windowBoxBounds.Contains( MousePositionFromTopLeft ) )
+            {
+                ZenmevelMouseInput.Instance.ConsumeMouseDownEvent();
+                this.isDragging = true;
+                this.lastMousePosition = MousePositionFromTopLeft;
+            }
+            else if ( e.type == EventType.MouseUp )
+                this.isDragging = false;
+            if ( this.isDragging && this.window.AllowsDragging )
+            {
+                this.window.SetPosition( this.window.Bounds.x + MousePositionFromTopLeft.x - this.lastMousePosition.x,
+                                         this.window.Bounds.y + MousePositionFromTopLeft.y - this.lastMousePosition.y );
+                this.lastMousePosition = MousePositionFromTopLeft;
+            }
+        }
     }
 
     #region Override points
@@ -141,8 +184,8 @@ public abstract class AbstractZenmevelWindow
     }
 
     /// <summary>
-    /// A key bind newly pressed while this window takes the keyboard; true means it was handled
-    /// here and the default navigation does nothing with it.
+    /// A key bind newly pressed while this window is shown; true means it was used here, so no
+    /// other window and not the default navigation does anything with it.
     /// </summary>
     protected virtual bool CustomHandleKeyboard( KeyBind Bind )
     {
@@ -189,6 +232,7 @@ public abstract class AbstractZenmevelWindow
     {
         this.Init();
         this.FadeInAmount = 0f;
+        this.dragHandle.OnPreShow();
         for ( int i = 0; i < this.controls.Count; i++ )
             this.controls[i].OnPreShow();
         this.SubclassPreShow();
@@ -683,6 +727,10 @@ public abstract class AbstractZenmevelWindow
             R.DrawSpriteText( this.ToolbarText, Mathf.RoundToInt( this.Bounds.x ), Mathf.RoundToInt( this.Bounds.y - TOOLBAR_HEIGHT ), 16f,
                 ColorMath.MenuTextColor * drawColor, BitmapFontType.SommetBlackOutline, DrawIn.ScreenUnits, this.DrawLayer );
 
+        // Registered before the controls, so it gets the mouse only after all of them.
+        if ( this.AllowsDragging && this.CanReceiveMouseInput )
+            DelayedRenderer.RegisterControlForInputInLayer( this.DrawLayer, this.dragHandle );
+
         for ( int i = 0; i < this.controls.Count; i++ )
         {
             AbstractZenmevelControl control = this.controls[i];
@@ -708,13 +756,19 @@ public abstract class AbstractZenmevelWindow
     }
 
     /// <summary>
-    /// A newly pressed bind: the subclass may take it; otherwise the navigation binds move the
-    /// keyboard cursor and Confirm presses the control under it.
+    /// Offers a newly pressed bind to the subclass; true means it was used.
     /// </summary>
-    internal bool HandleKeyboard( KeyBind Bind )
+    internal bool OfferKeyBind( KeyBind Bind )
     {
-        if ( this.CustomHandleKeyboard( Bind ) )
-            return true;
+        return this.CustomHandleKeyboard( Bind );
+    }
+
+    /// <summary>
+    /// The default keyboard handling: the navigation binds move the keyboard cursor and Confirm
+    /// presses the control under it.
+    /// </summary>
+    internal bool HandleNavigationKeyBind( KeyBind Bind )
+    {
         if ( !this.AllowsKeyboardNavigation || this.KeyboardNavigationMap == null )
             return false;
         switch ( Bind )

@@ -178,7 +178,7 @@ public class AchievementsWindow: AbstractZenmevelWindow
     }
 
     this.closeButton = this.AddButton( 200, 26, Language.Current.GetValue( "OK" ),
-      delegate(ZenmevelButton Button)
+      delegate
       {
         this.ShouldBeDrawnNextGUIFrame = false;
       } );

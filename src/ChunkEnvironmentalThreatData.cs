@@ -26,9 +26,8 @@ public class ChunkEnvironmentalThreatData
     /// </summary>
     public void PreloadAllImages()
     {
-        if ( !Threat.TypeData.ShouldBeDrawnInChunkBackdrop || Threat.TypeData.Animator == null || Threat.TypeData.Animator.Images == null )
+        if ( !Threat.TypeData.ShouldBeDrawnInChunkBackdrop || Threat.TypeData.Animator == null )
             return;
-        for ( int i = 0; i < Threat.TypeData.Animator.Images.Length; i++ )
-            Threat.TypeData.Animator.Images[i].CheckIfNeedsToLoad();
+        Threat.TypeData.Animator.PreloadAllImages();
     }
 }

@@ -74,6 +74,14 @@ public static class ColorMath
 	}
 
 	/// <summary>
+	/// With MultiplyExistingAlpha the color's own alpha is scaled by Alpha instead of replaced.
+	/// </summary>
+	public static Color FromAlphaAndColor(Color Color, float Alpha, bool MultiplyExistingAlpha)
+	{
+		return new Color(Color.r, Color.g, Color.b, MultiplyExistingAlpha ? Color.a * Alpha : Alpha);
+	}
+
+	/// <summary>
 	/// Adds Amount to red, green and blue, each kept within 0 to 1; alpha is unchanged. A negative
 	/// Amount darkens.
 	/// </summary>

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// Builds a dungeon's node tree while a generator lays it out: each added node links under the
-/// current hub in the given direction, and may become the new hub the next nodes hang from.
+/// current hub in the given direction, and may become the new hub the next nodes hang from. The
+/// hubs form a stack, so a generator can Pop back to an earlier room and branch from there.
 /// </summary>
 public class DungeonCreationData
 {
@@ -11,9 +14,9 @@ public class DungeonCreationData
     /// </summary>
     public int NextNodeID = 0;
     /// <summary>
-    /// The node new nodes are linked under; null until the first node.
+    /// The hubs so far; new nodes are linked under the top one.
     /// </summary>
-    public DungeonNode LastHubChunk = null;
+    public readonly Stack<DungeonNode> LastHubChunk = new Stack<DungeonNode>();
     public DungeonNode LastChunk = null;
 
     public DungeonCreationData( DungeonMetadata Dungeon )
@@ -31,19 +34,20 @@ public class DungeonCreationData
 
     /// <summary>
     /// Adds a node under the current hub (as the root when there is none yet). With
-    /// BecomesNewHub false it is a branch: later nodes still hang from the old hub.
+    /// BecomesNewHub true it is pushed as the new hub; with false it is a branch: later nodes still
+    /// hang from the old hub.
     /// </summary>
     public void AddAndLinkToLastHubChunk( DungeonNodeType NodeType, FourDirection ParentDirection, bool BecomesNewHub )
     {
         DungeonNode node = DungeonNode.CreateInitial( this.dungeon, NodeType, ParentDirection );
-        if ( this.LastHubChunk != null )
+        if ( this.LastHubChunk.Count > 0 )
         {
-            node.ParentNode = this.LastHubChunk;
-            this.LastHubChunk.SubChunks.Add( node );
+            node.ParentNode = this.LastHubChunk.Peek();
+            node.ParentNode.SubChunks.Add( node );
         }
         this.dungeon.DungeonNodeList.Add( node );
         this.LastChunk = node;
-        if ( BecomesNewHub || this.LastHubChunk == null )
-            this.LastHubChunk = node;
+        if ( BecomesNewHub || this.LastHubChunk.Count == 0 )
+            this.LastHubChunk.Push( node );
     }
 }

@@ -15,7 +15,7 @@ public partial class Game {
     /// <summary>
     /// The name the update server knows this game by.
     /// </summary>
-    public string GameNameForNetwork = "Valley2";
+    public string GameNameForNetwork = "Game";
     #endregion
 
     #region Updater
@@ -43,7 +43,7 @@ public partial class Game {
     /// <summary>
     /// Update files on the server are named after this key and the platform.
     /// </summary>
-    public string GameVersionKeyString = "Valley2";
+    public string GameVersionKeyString = "Game";
 
     public string ArgPlatformString {
         get { return "ArgPlatform=" + Application.platform.ToString(); }

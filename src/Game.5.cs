@@ -39,7 +39,7 @@ public partial class Game
                     try
                     {
                         // Field order here (customer ID, then version, then developer flag) is the
-                        // order the server's S_SendCredentials handler must read them in.
+                        // order the server's S_ReceiveCustomerID handler must read them in.
                         serializer.Add( Instance.LocalCustomerID );
                         serializer.AddDelimiterAnd( GameVersion );
                         serializer.AddDelimiterAnd( IsDeveloperMode );
@@ -49,7 +49,7 @@ public partial class Game
                     {
                         ZenmevelSerializationBuffer.ReleaseTemporaryBuffer();
                     }
-                    NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_SendCredentials, output );
+                    NetworkClientWrapper.Instance.SendMessageToServer( NetworkMessageType.S_ReceiveCustomerID, output );
                     break;
                 }
                 case NetworkMessageType.C_RequestCredentials:

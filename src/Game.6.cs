@@ -141,7 +141,7 @@ using UnityEngine;
 					string updateFilename = "Valley2UpdatesList";
 					if ( Game.Instance.GameSettings != null ) updateFilename = Game.Instance.GameSettings.UpdateCheckFilenameWithoutExtension;
 
-					string url = "http://valley2.s3.amazonaws.com/" + updateFilename + ".xml";
+					string url = Game.Instance.ZenmevelClubURLBase + updateFilename + ".xml";
 					using ( WWW www = new WWW( url ) ) {
 						LoadedUpdateWWWs++;
 						Game.Instance.inProgressWWWCount++;

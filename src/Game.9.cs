@@ -16,12 +16,13 @@ public partial class Game {
     public bool HasIssuedPauseCommandSinceFocusWasLost = false;
 
     /// <summary>
-    /// Once per frame: the binds held last frame are let go, the axes are read again, and the
+    /// Once per frame: the binds held last frame are let go, the bound keys and the axes are read again, and the
     /// mouse buttons report what they hold.
     /// </summary>
     public void CheckInput() {
         for ( int i = 0; i < ActiveKeyBinds.Length; i++ )
             ActiveKeyBinds[i] = InputSource.None;
+        InputBindingSet.Current.LogHeldBinds();
         CustomAxisInternalData.CheckAllAxes();
         ProcessMouseButtons();
     }

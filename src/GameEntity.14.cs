@@ -101,7 +101,7 @@ public partial class GameEntity {
                         // starts the poor-turn period after a hit. With the flag set, TimeToLive 0
                         // removes the creature right away.
                         if ( ActorInstanceSubData.PursuingTarget != null &&
-                                GetCollisionRectangle( CollisionType.WithActor ).IntersectsWith( ActorInstanceSubData.PursuingTarget.GetCollisionRectangle( CollisionType.WithActor ) )
+                                GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ).IntersectsWith( ActorInstanceSubData.PursuingTarget.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ) )
                            ) {
                             ActorInstanceSubData.SecondsDuringCurrentMaximumAngularTurn = 0;
                             ActorInstanceSubData.SecondsRemainingForPoorAngularTurn = TypeData.ActorSubData.SecondsRemainingForPoorAngularTurnAfterHit;
@@ -146,7 +146,7 @@ public partial class GameEntity {
 
                     // All probes are offsets of this one collider snapshot, taken before any
                     // movement this frame.
-                    ZenmevelRectangle orig = GetCollisionRectangle( CollisionType.WithActor );
+                    ZenmevelRectangle orig = GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular );
 
                     bool moveWest = false;
                     bool moveEast = false;
@@ -190,19 +190,19 @@ public partial class GameEntity {
                     checkArea.Y = orig.Bottom - height;
                     checkArea.Width = width;
                     checkArea.Height = height + sideCheck;
-                    checkUnder = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea );
+                    checkUnder = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea, false, false );
 
                     checkArea.X = orig.CenterX - sideCheck;
                     checkArea.Y = orig.Top - sideCheck;
                     checkArea.Width = width;
                     checkArea.Height = height + sideCheck;
-                    checkOn = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea );
+                    checkOn = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea, false, false );
 
                     checkArea.X = orig.Left - sideCheck;
                     checkArea.Y = orig.CenterY - sideCheck;
                     checkArea.Width = width + sideCheck;
                     checkArea.Height = height;
-                    bool checkLeft = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea );
+                    bool checkLeft = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea, false, false );
 
                     // The X offset uses height, which is 1, the same value as sideCheck. The strip
                     // starts one pixel inside the right edge.
@@ -210,7 +210,7 @@ public partial class GameEntity {
                     checkArea.Y = orig.CenterY - sideCheck;
                     checkArea.Width = width + sideCheck;
                     checkArea.Height = height;
-                    bool checkRight = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea );
+                    bool checkRight = CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( checkArea, false, false );
 
                     //now for overlap cases. i.e. we have a foot in a ground tile, but that tile it's touching has space above it to move
                     DisplaySideType foundAngleAdd = DisplaySideType.None;
@@ -599,7 +599,7 @@ public partial class GameEntity {
                                                         // overlapping ground still counts as ceiling to keep
                                                         // following. If it is clear, the crawler turns up
                                                         // onto a wall instead.
-                                                        if ( CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( orig.MoveUp( 6 ).MoveRight( 6 ), true ) ) {//if we push up farther than the original, does this clear out?
+                                                        if ( CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( orig.MoveUp( 6 ).MoveRight( 6 ), true, false ) ) {//if we push up farther than the original, does this clear out?
                                                             moveUpEast = true;
                                                             facing = WallCrawlerFacing.MovingEastOnCeiling;
                                                         } else {
@@ -614,7 +614,7 @@ public partial class GameEntity {
                                                         break;
                                                     }
                                                 case WallCrawlerFacing.MovingUpWestOnCeiling: {
-                                                        if ( CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( orig.MoveUp( 6 ).MoveLeft( 6 ), true ) ) {//if we push up farther than the original, does this clear out?
+                                                        if ( CurrentChunk.GetDoesRectangleOverlapAnySolidGroundTiles( orig.MoveUp( 6 ).MoveLeft( 6 ), true, false ) ) {//if we push up farther than the original, does this clear out?
                                                             moveUpWest = true;
                                                             facing = WallCrawlerFacing.MovingWestOnCeiling;
                                                         } else {
@@ -714,7 +714,7 @@ public partial class GameEntity {
                     // stored delta.
                     if ( ActorInstanceSubData.TargetMovementDeltaX != targetMovementDeltaX ||
                          ActorInstanceSubData.TargetMovementDeltaY != targetMovementDeltaY ) { //if we're actually setting a different delta/direction, then queue the new command
-                        QueueMovementCommand( targetMovementDeltaX, targetMovementDeltaY );
+                        QueueMovementCommand( targetMovementDeltaX, targetMovementDeltaY, false );
                     }
 
                     // Returns early on purpose. The shared movement handler is never called for
@@ -755,7 +755,7 @@ public partial class GameEntity {
                     ActorInstanceSubData.aiTimeRemainingBeforePickNextWanderPoint = 10000; //just get rid of this, since it won't ever move
                     applyVerticalGravityAsTargetDelta = false;
                     applyHorizontalGravityAsTargetDelta = false;
-                    ZenmevelRectangle thisCollider = GetCollisionRectangle( CollisionType.WithActor );
+                    ZenmevelRectangle thisCollider = GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular );
 
                     //make sure it stays inside the chunk
                     if ( thisCollider.X <= 10) {
@@ -782,7 +782,7 @@ public partial class GameEntity {
                             angleOverrideHorizontalMovementDelta = movementForEstimates * TypeData.ActorSubData.OverridingDYYMovementMultiplier;
                     }
                     ActorInstanceSubData.aiTimeRemainingBeforePickNextWanderPoint = 10000; //just get rid of this, since it won't ever move
-                    ZenmevelRectangle thisCollider = GetCollisionRectangle( CollisionType.WithActor );
+                    ZenmevelRectangle thisCollider = GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular );
 
                     //make sure it stays inside the chunk
                     if ( thisCollider.X <= 10) {

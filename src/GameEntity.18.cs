@@ -94,7 +94,7 @@ public partial class GameEntity {
     }
 
     /// <summary>
-    /// Draws the entity's main image where it stands, facing and turned as it is.
+    /// Draws the entity's main image where it stands, turned as it is, and its health bar while that shows.
     /// </summary>
     public void Render(UnityRenderer R)
     {
@@ -107,6 +107,7 @@ public partial class GameEntity {
         if (this.TypeData.Category == GameEntityCategory.Actor)
         {
             GameEntityInstanceActorSubData actorData = this.ActorInstanceSubData;
+            if (this.TypeData.ActorSubData.ImageSet == null) return;
             img = this.TypeData.ActorSubData.ImageSet.GetActorMainImage(actorData.Stance, actorData.CurrentAnimationIndex);
             shader = this.TypeData.ActorSubData.ImageSet.Shader;
             rotation += actorData.CurrentRotationFromStandingOnAngledSurface + actorData.CurrentRotationFromBeingWallCrawler;
@@ -133,6 +134,10 @@ public partial class GameEntity {
         int x = this.CurrentLocation.X + this.GetMainImageOffsetX();
         int y = this.CurrentLocation.Y + this.GetMainImageOffsetY() + this.LastExtraOffsetY - (this.TypeData.BaseCollisionWithActorHeight >> 1);
         R.DrawImage(img, x, y, this.GetEntityDiffuseColor(), shader, rotation, 0f, DrawFrom.CenterGameUnits, DrawLayer.Entities_Central_RegularAndOverlay);
+
+        // A recently hurt entity shows its health for a while.
+        if (this.RemainingTimeToShowHealthBarSim > 0f)
+            this.RenderHealthBar(R, false, false, DrawLayer.PreGUI_IngameHealthBars);
     }
     #endregion
 

@@ -23,7 +23,10 @@ public class GameEntityInstanceCharacterSubData
 
     #region Dialogue
     public DialogueType DialogueType;
-    public DialogueString CurrentDialogue;
+    /// <summary>
+    /// Never null: callers clear and test its String.
+    /// </summary>
+    public DialogueString CurrentDialogue = DialogueString.Create( DialogueTopic.GeneralForNPCType, null );
     #endregion
 
     #region Fading in and chasing

@@ -109,7 +109,7 @@ public partial class GameEntity
                     {
                         this.SetCurrentLocation(
                                 this.ActorInstanceSubData.EntityToAppearNextToWhenTimeLeftBeforeAppearingExpires
-                                    .CurrentLocation);
+                                    .CurrentLocation, CollisionType.SkipCollision, false);
                     }
                 }
             }
@@ -322,7 +322,7 @@ public partial class GameEntity
                 // entity never grows into a blocked spot; it tries again next step.
                 if ( this.CurrentChunk.GetIsValidLocationForExistingEntity
                          ( this,
-                           this.CurrentLocation ) != InvalidLocationTypeFlags.None )
+                           this.CurrentLocation, true, CollisionType.WithActor, CollisionFlags.None, false ) != InvalidLocationTypeFlags.None )
                 {
                     //if we're on stuff, go back to how we were
                     this.CurrentScaleSim = lastCurrentScale;
@@ -373,7 +373,7 @@ public partial class GameEntity
         {
             if ( this.CurrentChunk.GetIsValidLocationForExistingEntity
                     ( this,
-                    this.CurrentLocation ) != InvalidLocationTypeFlags.None )
+                    this.CurrentLocation, true, CollisionType.WithActor, CollisionFlags.None, false ) != InvalidLocationTypeFlags.None )
             {
                 //if we're on stuff, go back to how we were
                 this.CurrentHeightOnlyScaleSim = lastCurrentHeightOnlyScale;
@@ -449,7 +449,7 @@ public partial class GameEntity
                 if ( this.PlayerCharacterInstanceSubData.AmountOfTimeSinceLastGravitationalPopup < 20f )
                     this.PlayerCharacterInstanceSubData.AmountOfTimeSinceLastGravitationalPopup += Game.Instance.GameDeltaTime;
 
-            if ( this.CharacterInstanceSubData != null && this.TypeData.ActorSubData != null && ( this.TypeData.ActorSubData.GetCanBeNPC() || this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.None || this.TypeData.ActorSubData.MonsterScale >= MonsterScale.Minor ) )
+            if ( this.CharacterInstanceSubData != null && this.TypeData.ActorSubData != null && ( this.TypeData.ActorSubData.GetCanBeNPC(false, false, false) || this.TypeData.ActorSubData.MonsterAllyType != MonsterAllyType.None || this.TypeData.ActorSubData.MonsterScale >= MonsterScale.Minor ) )
             {
                 if ( World.Instance.CurrentWorldwidePlayerConditions.Count > 0 && this.GetIsDirectlyControlledByAnyPlayer() )
                 {
@@ -1455,7 +1455,7 @@ public partial class GameEntity
                                                 tempLocation,
                                                 true,
                                                 CollisionType.WithActor,
-                                                CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith);
+                                                CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith, false);
                                         if ( type == InvalidLocationTypeFlags.None )
                                         {
                                             wasValid = true;
@@ -1502,7 +1502,7 @@ public partial class GameEntity
                                                     tempLocation,
                                                     true,
                                                     CollisionType.WithActor,
-                                                    CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith);
+                                                    CollisionFlags.KeepsCheckingEvenAfterFoundEntityToCollideWith, false);
                                             if ( type == InvalidLocationTypeFlags.None )
                                             {
                                                 wasValid = true;
@@ -1533,7 +1533,7 @@ public partial class GameEntity
                                         this.ActorInstanceSubData
                                             .IsCurrentlyTrappedInInvalidPosition = false;
                                         this.SetCurrentLocation( tempLocation,
-                                                                 CollisionType.SkipCollision );
+                                                                 CollisionType.SkipCollision, false );
                                         if ( this.ActorInstanceSubData != null )
                                             this.ActorInstanceSubData.PointHasBeenFallingSince = -1;
                                     }
@@ -1561,7 +1561,7 @@ public partial class GameEntity
                                             this.SetCurrentLocation(
                                                 tempLocation,
                                                 CollisionType
-                                                    .SkipCollision );
+                                                    .SkipCollision, false );
                                             if ( this.ActorInstanceSubData != null )
                                                 this.ActorInstanceSubData.PointHasBeenFallingSince = -1;
                                         }
@@ -2491,7 +2491,7 @@ public partial class GameEntity
                                 }
 
                                 float acceleration = this
-                                    .GetEffectiveLateralMovementAcceleration();
+                                    .GetEffectiveLateralMovementAcceleration(false);
                                 float decceleration = this
                                     .GetEffectiveLateralMovementAcceleration(true);
                                 float flightAcceleration =
@@ -3444,7 +3444,7 @@ public partial class GameEntity
                     if ( this.currentLocation.X != xStartOffset || this.currentLocation.Y !=
                                                                        yStartOffset )
                         this.SetCurrentLocation( ZenmevelPoint.Create( xStartOffset, yStartOffset),
-                                                     CollisionType.SkipCollision );
+                                                     CollisionType.SkipCollision, false );
                 }
 
                 if ( this.TypeData.PerFrameNonSimEffectSpawningProfiles != null &&

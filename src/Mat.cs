@@ -96,16 +96,16 @@ public static class Mat
 	/// Limits a move toward Target so that it stops on Target rather than passing it; moves away
 	/// from Target are unchanged.
 	/// </summary>
-	public static float ClampMovement(double Current, double Target, float Change)
+	public static double ClampMovement(double Current, double Target, double Change)
 	{
 		double distance = Target - Current;
-		if (Change > 0f && distance >= 0.0 && Change > distance)
+		if (Change > 0 && distance >= 0.0 && Change > distance)
 		{
-			return (float)distance;
+			return distance;
 		}
-		if (Change < 0f && distance <= 0.0 && Change < distance)
+		if (Change < 0 && distance <= 0.0 && Change < distance)
 		{
-			return (float)distance;
+			return distance;
 		}
 		return Change;
 	}

@@ -141,7 +141,7 @@ public class RegionDetailWindow : CustomPositioningWindow
                     Game.Instance.GameSettings.GetHumanReadableBindingDescription(KeyBind.Cancel)));
                 label.SetFontType(BitmapFontType.SommetBlackOutlineForParagraphs, 13);
                 CustomPositioning_SizeTextLabel(label);
-                CustomPositioning_PositionControl(label, CustomPositioning_Justification.BottomJustifiedAgainstLastControl, Ypadding: 10);
+                CustomPositioning_PositionControl(label, CustomPositioning_Justification.BottomJustifiedAgainstLastControl, 0, 10);
                 if (maxWidth < label.childBounds.xMax)
                     maxWidth = label.childBounds.xMax;
             }
@@ -159,7 +159,7 @@ public class RegionDetailWindow : CustomPositioningWindow
                     ));
                 label.SetFontType(BitmapFontType.SommetBlackOutlineForParagraphs, 13);
                 CustomPositioning_SizeTextLabel(label);
-                CustomPositioning_PositionControl(label, CustomPositioning_Justification.BottomJustifiedAgainstLastControl, Ypadding: 10);
+                CustomPositioning_PositionControl(label, CustomPositioning_Justification.BottomJustifiedAgainstLastControl, 0, 10);
                 if (maxWidth < label.childBounds.xMax)
                     maxWidth = label.childBounds.xMax;
             }

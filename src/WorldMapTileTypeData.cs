@@ -74,10 +74,12 @@ public class WorldMapTileTypeData
         this.RegionTypeData = RegionTypeData.Lookup[(int)GetRegionTypeFor( baseName )];
         this.BuildingType = isDestroyed ? GeneralBuildingType.Rubble : GetBuildingTypeFor( this.TileType, baseName );
 
-        // Outdoor styles are named after the tiles ("ExteriorDesertCavern"); tiles without a style
-        // of their own use their region's.
+        // Outdoor styles are named after the tiles ("ExteriorDesertCavern", and with the region's
+        // longer name "ExteriorFutureJunkyardShacks", "ExteriorIceAgeCavern"); tiles without a
+        // style of their own use their region's.
         InteriorGenerationStyle style;
-        if ( Enum.TryParse( "Exterior" + baseName, out style ) )
+        string shortStyleName = baseName.Replace( "Junkyard", "FutureJunkyard" ).Replace( "ForestCavern", "Cavern" ).Replace( "PlainsCavern", "Cavern" );
+        if ( Enum.TryParse( "Exterior" + baseName, out style ) || Enum.TryParse( "Exterior" + shortStyleName, out style ) )
             this.OutdoorMapStyle = style;
         else
             this.OutdoorMapStyle = this.RegionTypeData.ExteriorMapStyle;
@@ -134,8 +136,8 @@ public class WorldMapTileTypeData
         switch ( TileName )
         {
             case "EvilOverlordsKeep":
-            case "StratosphericCitadel":
                 return RegionType.OverlordKeep;
+            case "StratosphericCitadel":
             case "RoboticResearchFacility":
                 return RegionType.FutureJunkyardRoboticResearchFacility;
             case "AncientDesertAmplifierTower":

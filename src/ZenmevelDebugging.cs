@@ -21,6 +21,14 @@ public static class ZenmevelDebugging
 	}
 
 	/// <summary>
+	/// An exception caught on the way is logged whole and shown.
+	/// </summary>
+	public static void ZenmevelDebugLog(Exception E)
+	{
+		WriteLine(LogFileName, E.ToString(), Verbosity.Displayed);
+	}
+
+	/// <summary>
 	/// Sends the line to the destination's own log file rather than the main one.
 	/// </summary>
 	public static void ZenmevelDebugLog(string Message, DebugLogDestination Destination, Verbosity Verbosity)

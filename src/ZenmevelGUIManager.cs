@@ -42,10 +42,12 @@ public class ZenmevelGUIManager
     /// </summary>
     private AbstractZenmevelWindow windowTakingKeyboardInput = null;
     internal AbstractZenmevelWindow FocusedWindow = null;
+    private bool hasInterruptWindow = false;
 
     private readonly List<ZenmevelButtonClickDelegate> clickDelegatesToBeCalled = new List<ZenmevelButtonClickDelegate>();
     private readonly List<Action> otherDelegatesToBeCalled = new List<Action>();
     private readonly bool[] windowKeyBindsHeldLastFrame = new bool[(int)KeyBind.Length];
+    private readonly List<AbstractZenmevelWindow> windowsInKeyboardOrder = new List<AbstractZenmevelWindow>();
 
     private readonly List<string> nextTooltipLines = new List<string>();
     private int nextTooltipX = -1;
@@ -83,6 +85,15 @@ public class ZenmevelGUIManager
             for ( int i = 0; i < this.AllWindows.Count; i++ )
                 this.AllWindows[i].PerformPreGUILogic();
 
+            // While an interrupt window is up, only interrupt windows and those that show anyway
+            // are drawn.
+            this.hasInterruptWindow = false;
+            for ( int i = 0; i < this.AllWindows.Count; i++ )
+            {
+                if ( this.AllWindows[i].ShouldBeDrawnNextGUIFrame && this.AllWindows[i].IsInterruptWindow )
+                    this.hasInterruptWindow = true;
+            }
+
             this.windowTakingKeyboardInput = this.FindWindowTakingKeyboardInput();
             this.HandleKeyboard();
 
@@ -92,6 +103,9 @@ public class ZenmevelGUIManager
             for ( int i = 0; i < this.AllWindows.Count; i++ )
             {
                 AbstractZenmevelWindow window = this.AllWindows[i];
+                // Held back by an interrupt window, a window keeps its state and is not shown anew.
+                if ( this.GetIsHeldBackByInterruptWindow( window ) )
+                    continue;
                 if ( !window.ShouldBeDrawnNextGUIFrame || !window.SubclassAlwaysRunThisBeforeAnyRenderCall_MayDecideNotToRender() )
                 {
                     window.WasDrawnLastGUIFrame = false;
@@ -108,9 +122,14 @@ public class ZenmevelGUIManager
         for ( int i = 0; i < this.AllWindows.Count; i++ )
         {
             AbstractZenmevelWindow window = this.AllWindows[i];
-            if ( window.ShouldBeDrawnNextGUIFrame && window.WasDrawnLastGUIFrame )
+            if ( window.ShouldBeDrawnNextGUIFrame && window.WasDrawnLastGUIFrame && !this.GetIsHeldBackByInterruptWindow( window ) )
                 window.RenderGUI( mouse );
         }
+    }
+
+    private bool GetIsHeldBackByInterruptWindow( AbstractZenmevelWindow Window )
+    {
+        return this.hasInterruptWindow && Window.ShouldBeDrawnNextGUIFrame && !Window.IsInterruptWindow && !Window.ShowsEvenWhenHasInterruptWindow;
     }
 
     /// <summary>
@@ -214,12 +233,12 @@ public class ZenmevelGUIManager
                  ( this.ExpandedDropdown != null && window.controls.Contains( this.ExpandedDropdown ) ) )
                 return window;
         }
-        if ( this.FocusedWindow != null && this.FocusedWindow.ShouldBeDrawnNextGUIFrame )
+        if ( this.FocusedWindow != null && this.FocusedWindow.ShouldBeDrawnNextGUIFrame && !this.GetIsHeldBackByInterruptWindow( this.FocusedWindow ) )
             return this.FocusedWindow;
         for ( int i = 0; i < this.AllWindows.Count; i++ )
         {
             AbstractZenmevelWindow window = this.AllWindows[i];
-            if ( !window.ShouldBeDrawnNextGUIFrame )
+            if ( !window.ShouldBeDrawnNextGUIFrame || this.GetIsHeldBackByInterruptWindow( window ) )
                 continue;
             if ( window.IsPopupAndShouldPreventOtherInput )
                 return window;
@@ -232,25 +251,53 @@ public class ZenmevelGUIManager
     }
 
     /// <summary>
-    /// Offers each window bind pressed since the last GUI frame to the window taking the keyboard.
-    /// A bind it uses is taken from the game's list of presses waiting to be handled.
+    /// Each window bind pressed since the last GUI frame goes to the shown windows, popups that
+    /// block other input first and then from the highest layer down, until one's
+    /// CustomHandleKeyboard uses it (a blocking popup ends the chain). If none does, the window
+    /// taking the keyboard moves its cursor or presses its current control. A used bind is taken
+    /// from the game's list of presses waiting to be handled.
     /// </summary>
     private void HandleKeyboard()
     {
         Game game = Game.Instance;
+        this.windowsInKeyboardOrder.Clear();
+        for ( int i = 0; i < this.AllWindows.Count; i++ )
+        {
+            AbstractZenmevelWindow window = this.AllWindows[i];
+            if ( window.ShouldBeDrawnNextGUIFrame && window.WasDrawnLastGUIFrame && !this.GetIsHeldBackByInterruptWindow( window ) )
+                this.windowsInKeyboardOrder.Add( window );
+        }
+        this.windowsInKeyboardOrder.Sort( delegate( AbstractZenmevelWindow A, AbstractZenmevelWindow B )
+        {
+            if ( A.IsPopupAndShouldPreventOtherInput != B.IsPopupAndShouldPreventOtherInput )
+                return A.IsPopupAndShouldPreventOtherInput ? -1 : 1;
+            return ( (int)B.DrawLayer ).CompareTo( (int)A.DrawLayer );
+        } );
+
         for ( int i = 0; i < WindowKeyBinds.Length; i++ )
         {
-            int bind = (int)WindowKeyBinds[i];
-            bool held = game.ActiveKeyBinds[bind] != InputSource.None;
-            bool newlyPressed = held && !this.windowKeyBindsHeldLastFrame[bind];
-            this.windowKeyBindsHeldLastFrame[bind] = held;
-            if ( !newlyPressed || this.windowTakingKeyboardInput == null )
+            KeyBind bind = WindowKeyBinds[i];
+            bool held = game.ActiveKeyBinds[(int)bind] != InputSource.None;
+            bool newlyPressed = held && !this.windowKeyBindsHeldLastFrame[(int)bind];
+            this.windowKeyBindsHeldLastFrame[(int)bind] = held;
+            if ( !newlyPressed )
                 continue;
-            // While typing, only Confirm and Cancel reach the window.
-            if ( this.ActiveTextbox != null && WindowKeyBinds[i] != KeyBind.Confirm && WindowKeyBinds[i] != KeyBind.Cancel )
+            // While typing, only Confirm and Cancel reach the windows.
+            if ( this.ActiveTextbox != null && bind != KeyBind.Confirm && bind != KeyBind.Cancel )
                 continue;
-            if ( this.windowTakingKeyboardInput.HandleKeyboard( WindowKeyBinds[i] ) )
-                game.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[bind] = InputSource.None;
+
+            bool handled = false;
+            for ( int w = 0; w < this.windowsInKeyboardOrder.Count && !handled; w++ )
+            {
+                AbstractZenmevelWindow window = this.windowsInKeyboardOrder[w];
+                handled = window.OfferKeyBind( bind );
+                if ( window.IsPopupAndShouldPreventOtherInput )
+                    break;
+            }
+            if ( !handled && this.windowTakingKeyboardInput != null && this.windowTakingKeyboardInput.WasDrawnLastGUIFrame )
+                handled = this.windowTakingKeyboardInput.HandleNavigationKeyBind( bind );
+            if ( handled )
+                game.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)bind] = InputSource.None;
         }
     }
 

@@ -176,6 +176,7 @@ namespace UnityEngine
         private static string focusedControlName = "";
 
         public static int depth { get; set; }
+        public static GUISkin skin { get; set; }
 
         public static void SetNextControlName(string name)
         {

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -137,30 +136,6 @@ namespace UnityEngine
                 if (c.GetType().Name == type)
                     return c;
             return null;
-        }
-
-        /// <summary>
-        /// Calls the method of that name on every MonoBehaviour of this object, private ones included; an
-        /// exception it throws goes to the log as the engine reports it, and the next receiver still runs.
-        /// </summary>
-        public void SendMessage(string methodName)
-        {
-            foreach (Component c in components.ToArray())
-            {
-                if (!(c is MonoBehaviour))
-                    continue;
-                MethodInfo method = c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (method == null)
-                    continue;
-                try
-                {
-                    method.Invoke(c, null);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException);
-                }
-            }
         }
 
         internal GameObject Clone()

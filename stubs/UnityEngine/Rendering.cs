@@ -45,6 +45,9 @@ namespace UnityEngine
 
     public sealed class MaterialPropertyBlock
     {
+        public void Clear()
+        {
+        }
     }
 
     public sealed class Mesh : Object

@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-namespace Game.Tests;
+namespace Tests;
 
 public class CoreTests
 {

@@ -1,6 +1,6 @@
 using Xunit;
 
-namespace Game.Tests;
+namespace Tests;
 
 public class DataTablesTests
 {
@@ -19,11 +19,13 @@ public class DataTablesTests
 	}
 
 	[Fact]
-	public void DungeonKeepsItsNodeTreeThroughSavingAndLoading()
+	public void DungeonBranchesFromThePoppedHubAndKeepsItsTreeThroughSavingAndLoading()
 	{
+		// The overlord keep layout pops back to an earlier hub to branch (ChunkScriptStep_DungeonGeneration).
 		DungeonMetadata dungeon = new DungeonMetadata(3, DungeonGenerationStyle.GroundLevel, 1234, true);
 		dungeon.CreationData.AddHubChunk(DungeonNodeType.GroundLevel, FourDirection.West);
-		dungeon.CreationData.AddAndLinkToLastHubChunk(DungeonNodeType.InteriorVertical, FourDirection.North, false);
+		dungeon.CreationData.AddAndLinkToLastHubChunk(DungeonNodeType.InteriorVertical, FourDirection.North, true);
+		dungeon.CreationData.LastHubChunk.Pop();
 		dungeon.CreationData.AddAndLinkToLastHubChunk(DungeonNodeType.InteriorTreasureChestReward, FourDirection.East, true);
 
 		ZenmevelSerializationBuffer buffer = new ZenmevelSerializationBuffer();

@@ -1,0 +1,118 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+namespace Tests;
+
+public class NetworkTests
+{
+	[Fact]
+	public void TheServersMessageReachesTheClientAndTheClientsAnswerReachesTheServer()
+	{
+		global::Game game = global::Game.Instance;
+		game.GameSettings ??= new GameSettings();
+		game.GameSettings.NetworkPort = FreePort();
+		game.SetProcessMode(ProcessMode.SinglePlayer);
+		string serverLog = Configuration.GetLocalApplicationDataFolder() + "ServerReceivingData.txt";
+		long logLengthBefore = File.Exists(serverLog) ? new FileInfo(serverLog).Length : 0;
+		try
+		{
+			NetworkServerWrapper.Instance.StartServer();
+			NetworkClientWrapper.Instance.ConnectClient("127.0.0.1", game.GameSettings.NetworkPort);
+			// On connecting, the server asks for the customer ID, which puts the client into client mode.
+			Pump(() => game.ProcessMode == ProcessMode.MultiplayerClient);
+
+			NetworkServerWrapper.Instance.SendGlobalMessage(false, NetworkMessageType.C_ReconnectPlayer, "7");
+			Pump(() => game.LocalPlayerNumber == 7);
+			// The client echoes the number back; the server has no case for it, so it logs the message whole.
+			Pump(() => File.Exists(serverLog) && ReadFrom(serverLog, logLengthBefore).Contains("S_RememberPlayerConnection|7"));
+		}
+		finally
+		{
+			NetworkClientWrapper.Instance.ShutDown(false);
+			NetworkServerWrapper.Instance.ShutDown(false);
+			game.SetProcessMode(ProcessMode.SinglePlayer);
+			game.LocalPlayerNumber = -1;
+		}
+	}
+
+	[Fact]
+	public void AClientToldAPortWhereNoServerListensReportsTheFailedConnection()
+	{
+		global::Game game = global::Game.Instance;
+		game.GameSettings ??= new GameSettings();
+		game.DisconnectedFromServer = false;
+		StrategicDifficultyLevelData.Initialize();
+		if (Language.Current == null)
+			Language.Current = new Language("English", "a_valley2");
+		game.renderer ??= new UnityRenderer();
+
+		NetworkClientWrapper.Instance.ConnectClient("127.0.0.1", FreePort());
+
+		Pump(() => game.DisconnectedFromServer);
+		Assert.True(Popup.Instance.ShouldBeDrawnNextGUIFrame);
+	}
+
+	[Fact]
+	public void AnAdvertisementPostedThroughTheWebServicesIsListedBack()
+	{
+		int port = FreePort();
+		using WebServices.WebServer webServer = new WebServices.WebServer(port, Path.GetTempPath());
+		webServer.Start();
+		global::Game.Instance.GameSettings ??= new GameSettings();
+		global::Game.Instance.GameSettings.UpdatesURL = "http://127.0.0.1:" + port + "/updates";
+		MainCameraLogic.Instance ??= new GameObject("Main Camera").AddComponent<MainCameraLogic>();
+
+		bool posted = false;
+		ZenmevelWebServices.Instance.InvokeWebService("Valley2PostHostAdvertisement", new List<Pair<string, string>> {
+			Pair<string, string>.Create("ServerName", "Quiet Valley"),
+			Pair<string, string>.Create("PortNumber", "40123"),
+			Pair<string, string>.Create("CurrentConnectedPlayers", "1"),
+			Pair<string, string>.Create("MaxConnectedPlayers", "8") }, delegate { posted = true; });
+		Pump(() => posted);
+		string listing = null;
+		ZenmevelWebServices.Instance.InvokeWebService("Valley2GetRecentHostAdvertisements", new List<Pair<string, string>> {
+			Pair<string, string>.Create("StartingPage", "0"),
+			Pair<string, string>.Create("ExcludeRecordsWithNoRoom", "1"),
+			Pair<string, string>.Create("ExcludeServerNamesNotContaining", "valley") }, delegate(string result) { listing = result; });
+		Pump(() => listing != null);
+
+		string[] fields = listing.Split('\n')[0].Split('|');
+		Assert.Equal("SamePublicIPAsRequestor", fields[0]);
+		Assert.Equal(global::Game.GameVersion.ToString(), fields[1]);
+		Assert.Equal("1", fields[2]);
+		Assert.Equal("Quiet Valley", fields[7]);
+		Assert.Equal("40123", fields[8]);
+	}
+
+	private static void Pump(Func<bool> done)
+	{
+		Stopwatch waited = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(waited.Elapsed < TimeSpan.FromSeconds(10), "timed out");
+			NetworkServerWrapper.Instance.CheckServer();
+			NetworkClientWrapper.Instance.CheckClient();
+			MonoBehaviour.AdvanceCoroutines();
+			Thread.Sleep(10);
+		}
+	}
+
+	private static int FreePort()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
+	private static string ReadFrom(string file, long offset)
+	{
+		using FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+		stream.Seek(offset, SeekOrigin.Begin);
+		return new StreamReader(stream).ReadToEnd();
+	}
+}
