@@ -62,7 +62,7 @@ public static class Program
 		}
 		catch ( TargetInvocationException e )
 		{
-			Debug.LogException( e.InnerException );
+			UnityEngine.Debug.LogException( e.InnerException );
 		}
 	}
 }

@@ -139,6 +139,15 @@ public partial class Ability
             }
             #endregion
 
+            case AbilityType.DoChunkMonsterSpawning:
+            case AbilityType.DoRobotEscapeChunkMonsterSpawning:
+            case AbilityType.DoOverlordKeepSwitchRoomChunkMonsterSpawning:
+            case AbilityType.DoLevelUpTotemHitChunkMonsterSpawning:
+            case AbilityType.DoOblivionCrystalMassHitChunkMonsterSpawning:
+                return this.Helper_ChunkMonsterSpawning( QueuedAbilityUse, Result );
+            case AbilityType.SpawnNonSimEffectsForEnvironmentalThreatAttackProfile:
+                return Helper_SpawnEffectsForEnvironmentalThreat( QueuedAbilityUse );
+
             #region Damage from the surroundings (the user takes it)
             case AbilityType.PlayerEntityTakeLavaDamage1Over5:
             case AbilityType.NonPlayerEntityTakeLavaDamage1Over5:
@@ -293,10 +302,14 @@ public partial class Ability
             facing = UsingEntity.GetFacing();
             if ( targetPoint.X < UsingEntity.CurrentLocation.X ) facing = ActorFacingDirection.West;
             else if ( targetPoint.X > UsingEntity.CurrentLocation.X ) facing = ActorFacingDirection.East;
+            // Shots leave from the user's centre, moved by its type's emission offset.
+            origin = UsingEntity.CalculateCenterOfMass( 0 );
             if ( UsingEntity.TypeData.ActorSubData != null )
-                origin = UsingEntity.TypeData.ActorSubData.GetEffectiveMagicEmissionPointOffset( facing, UsingEntity.CurrentScaleSim, UsingEntity.CurrentHeightOnlyScaleSim, UsingEntity.CurrentLocation, targetPoint );
-            else
-                origin = UsingEntity.CalculateCenterOfMass( 0 );
+            {
+                ZenmevelPoint offset = UsingEntity.TypeData.ActorSubData.GetEffectiveMagicEmissionPointOffset( facing, UsingEntity.CurrentScaleSim, UsingEntity.CurrentHeightOnlyScaleSim, UsingEntity.CurrentLocation, targetPoint );
+                origin.X += offset.X;
+                origin.Y += offset.Y;
+            }
         }
         if ( facing == ActorFacingDirection.Length ) facing = ActorFacingDirection.East;
 
@@ -328,7 +341,7 @@ public partial class Ability
             GameEntity shot;
             if ( spawnTypeData.Category == GameEntityCategory.Actor )
                 shot = chunk.ResultGenerationOnly_AddNewEntity( typeToSpawn, origin, 1f, UsingEntity, dx < 0f ? ActorFacingDirection.West : facing, ActorImageStance.Standing,
-                    dx, dy, homingTarget, Configuration.PermanentRandom, CreationCollision.SkipCollisionCheck, messageID );
+                    dx, dy, homingTarget, Configuration.PermanentRandom, CreationCollision.SkipBecauseAlreadyTested, messageID );
             else
                 shot = chunk.ResultGenerationOnly_AddNewEntity( typeToSpawn, origin, 1f, Configuration.PermanentRandom, UsingEntity, CreationCollision.DoNormalCollision, messageID );
             if ( shot.ActorInstanceSubData != null )
@@ -373,6 +386,72 @@ public partial class Ability
         }
     }
     #endregion
+
+    /// <summary>
+    /// Monsters the chunk spawns while it is being played (the chunk's own spawning routines);
+    /// playback takes the monsters the generating process spawned.
+    /// </summary>
+    private AbilityUseResultType Helper_ChunkMonsterSpawning( QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        Chunk chunk = World.Instance.GetChunkByPrimaryKeyID( QueuedAbilityUse.ExecutionContextChunkID, QueuedAbilityUse.ExecutionContextRegionID, true );
+        if ( chunk == null )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetChunk;
+        if ( !Result.IsBeingGeneratedByThisProcess )
+        {
+            while ( Result.GetHasMoreNewlySpawnedEntities() )
+                Result.GetNextNewlySpawnedEntityAndAddThemToChunk( chunk );
+            return AbilityUseResultType.Success;
+        }
+        switch ( this.TypeData.RawType )
+        {
+            case AbilityType.DoChunkMonsterSpawning:
+                chunk.DoPostCreationMonsterSpawn( true, Result );
+                break;
+            case AbilityType.DoRobotEscapeChunkMonsterSpawning:
+                chunk.DoRobotHackingEscapeMonsterSpawn( Result );
+                break;
+            case AbilityType.DoOverlordKeepSwitchRoomChunkMonsterSpawning:
+                chunk.DoOverlordKeepSwitchRoomChunkMonsterSpawn( Result );
+                break;
+            default:
+                // One monster per hit on the totem or the crystal mass.
+                chunk.DoLevelUpTotemHitMonsterSpawn( 1, Result );
+                break;
+        }
+        return AbilityUseResultType.Success;
+    }
+
+    /// <summary>
+    /// Shows the warning effects of an environmental threat's attack that has just triggered in
+    /// the chunk: at the local player for effects that follow an entity, otherwise across the top
+    /// of the chunk where the attack will come from.
+    /// </summary>
+    private static AbilityUseResultType Helper_SpawnEffectsForEnvironmentalThreat( QueuedAbilityUse QueuedAbilityUse )
+    {
+        if ( Game.Instance.ProcessMode == ProcessMode.MultiplayerServer )
+            return AbilityUseResultType.Success;
+        Chunk chunk = World.Instance.GetChunkByPrimaryKeyID( QueuedAbilityUse.ExecutionContextChunkID, QueuedAbilityUse.ExecutionContextRegionID, false );
+        if ( chunk == null )
+            return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetChunk;
+        ChunkEnvironmentalThreatData threatData = chunk.GetDataForEnvironmentalThreat( QueuedAbilityUse.TargetMacrogameEnvironmentalThreatID );
+        if ( threatData == null || QueuedAbilityUse.EnvironmentalThreatAttackProfileIndex < 0 ||
+             QueuedAbilityUse.EnvironmentalThreatAttackProfileIndex >= threatData.Threat.TypeData.AttackProfiles.InternalListSize )
+            return AbilityUseResultType.Success;
+        EnvironmentalThreatAttackProfile profile = threatData.Threat.TypeData.AttackProfiles.GetInternalListItemAtIndex( QueuedAbilityUse.EnvironmentalThreatAttackProfileIndex );
+        GameEntity localPlayer = Game.Instance.LocalPlayerAccount == null ? null : Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
+        if ( localPlayer != null && localPlayer.CurrentChunk != chunk )
+            localPlayer = null;
+        for ( int i = 0; i < profile.OnTriggerNonSimEffectProfiles.Count; i++ )
+        {
+            NonSimEffectSpawningProfile effectProfile = profile.OnTriggerNonSimEffectProfiles[i];
+            float dueNow = 10000f;
+            if ( effectProfile.ShouldStayRelativeToEntity && localPlayer != null )
+                effectProfile.CreateEffect( localPlayer, 0f, 0f, ref dueNow );
+            else
+                effectProfile.CreateEffect( chunk, null, ZenmevelPoint.Create( chunk.CurrentWidthInPixels >> 1, 0 ), 0f, 0f, ref dueNow );
+        }
+        return AbilityUseResultType.Success;
+    }
 
     #region Chunk transitions
     /// <summary>

@@ -4,5 +4,4 @@
 public enum CreationCollision {
     DoNormalCollision,
     SkipBecauseAlreadyTested,
-    SkipCollisionCheck,
 }

@@ -11,7 +11,6 @@ public class EntityClientUpdateStatusEntry
     public ActorFacingDirection LastFacing = ActorFacingDirection.Length;
     public int LastTargetYDirection;
     public int LastBehaviorPatternIndex = -1;
-    private bool hasEverTransmitted;
 
     private EntityClientUpdateStatusEntry() { }
     public static EntityClientUpdateStatusEntry Create( PlayerAccount PlayerAccount )
@@ -20,16 +19,11 @@ public class EntityClientUpdateStatusEntry
     }
 
     /// <summary>
-    /// Also marks the entry as transmitted: the caller sends whenever this returns true (and enough
-    /// time has passed) and then stores the new Last* values.
+    /// True when anything the client shows differs from what it was last sent. A new entry's
+    /// LastFacing is Length, which no actor faces, so the first check always finds a change.
     /// </summary>
     public bool CalculateHasBeenDirtiedSinceLastTransmit( GameEntity Entity )
     {
-        if ( !hasEverTransmitted )
-        {
-            hasEverTransmitted = true;
-            return true;
-        }
         if ( Entity.CurrentLocation.X != LastLocation.X || Entity.CurrentLocation.Y != LastLocation.Y ) return true;
         if ( Entity.ActorInstanceSubData.Facing != LastFacing ) return true;
         if ( Entity.ActorInstanceSubData.CalculateTargetYDirection() != LastTargetYDirection ) return true;

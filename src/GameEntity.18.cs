@@ -187,7 +187,9 @@ public partial class GameEntity {
         if (Use == null || Use.Ability == null) return false;
         if (Use.UsingEntityID <= 0) Use.UsingEntityID = this.PrimaryKeyID;
         this.StartResendThresholdFor(Use.Ability);
-        if (this.CurrentChunk != null)
+        AbilityTypeData data = Use.Ability.GetEffectiveTypeData();
+        // Uses that every client or the whole region processes run outside any chunk.
+        if (this.CurrentChunk != null && !data.MustBeProcessedByAllClients && !data.ShouldBeSentToAllPlayersInRegion)
             this.CurrentChunk.QueueAbilityUse(Use);
         else
             Game.Instance.QueueAbilityUse(Use);

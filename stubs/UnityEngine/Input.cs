@@ -116,14 +116,11 @@ namespace UnityEngine
         public Vector2 mousePosition { get; set; }
         public int button { get; set; }
         public KeyCode keyCode { get; set; }
-        public char character { get; set; }
 
         public bool isMouse
         {
             get { return eventType == EventType.MouseDown || eventType == EventType.MouseUp || eventType == EventType.MouseMove || eventType == EventType.MouseDrag; }
         }
-
-        public bool isKey { get { return eventType == EventType.KeyDown || eventType == EventType.KeyUp; } }
 
         public void Use()
         {
@@ -139,15 +136,13 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>The text editing state behind the focused text field.</summary>
+
+
+    /// <summary>The text editing state behind the focused text field; it holds no text here.</summary>
     public class TextEditor
     {
-        public string text { get; set; } = "";
-        public int cursorIndex { get; set; }
-
         public void MoveTextEnd()
         {
-            cursorIndex = text.Length;
         }
     }
 

@@ -49,11 +49,6 @@ namespace UnityEngine
         public float y;
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
-        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
     }
 
     public struct Vector3
@@ -65,9 +60,6 @@ namespace UnityEngine
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
-        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
-
-        public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
     }
 
     public struct Quaternion
@@ -135,11 +127,6 @@ namespace UnityEngine
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
-
-        public override string ToString()
-        {
-            return "(x:" + x.ToString("F2") + ", y:" + y.ToString("F2") + ", width:" + width.ToString("F2") + ", height:" + height.ToString("F2") + ")";
-        }
     }
 
     public struct Color
@@ -163,7 +150,6 @@ namespace UnityEngine
         }
 
         public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-        public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
 
         // Colours compare as nearly equal, within the engine's tolerance on the squared difference.
         public static bool operator ==(Color lhs, Color rhs)
@@ -182,11 +168,6 @@ namespace UnityEngine
         }
 
         public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-
-        public override string ToString()
-        {
-            return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")";
-        }
     }
 
     public sealed class Random

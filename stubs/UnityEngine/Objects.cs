@@ -18,12 +18,6 @@ namespace UnityEngine
             GameObject go = original as GameObject;
             if (go != null)
                 return go.Clone();
-            Component component = original as Component;
-            if (component != null)
-            {
-                GameObject copy = component.gameObject.Clone();
-                return copy.components[component.gameObject.components.IndexOf(component)];
-            }
             Object clone = original.CloneShallow();
             clone.name = original.name + "(Clone)";
             return clone;
@@ -158,11 +152,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public Camera camera { get { return gameObject.camera; } }
-
-        public T GetComponent<T>() where T : Component
-        {
-            return gameObject.GetComponent<T>();
-        }
     }
 
     public class Transform : Component
@@ -171,7 +160,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public sealed class Coroutine

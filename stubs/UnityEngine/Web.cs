@@ -107,6 +107,10 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+    }
+
     public class DownloadHandler
     {
         public bool isDone { get; internal set; }
@@ -114,15 +118,8 @@ namespace UnityEngine.Networking
         public string text { get { return data == null ? null : WebLoad.Decode(data); } }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
     public class UnityWebRequest : IDisposable
     {
-        private UnityWebRequestAsyncOperation operation;
-
         public UnityWebRequest(string url)
         {
             this.url = url;
@@ -138,24 +135,19 @@ namespace UnityEngine.Networking
         /// <summary>Seconds before the request gives up; 0 waits for ever.</summary>
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public bool isDone { get { return operation != null && operation.isDone; } }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get { return responseCode >= 400; } }
         public long responseCode { get; private set; }
-        public string error { get; private set; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
-            operation.task = Run();
-            return operation;
+            return new UnityWebRequestAsyncOperation { task = Run() };
         }
 
         private async Task Run()
         {
             WebLoad result = await WebLoad.Fetch(url, timeout);
             responseCode = result.responseCode;
-            error = result.error;
             isNetworkError = result.networkError;
             if (downloadHandler != null && !result.networkError)
             {

@@ -13,15 +13,13 @@ public class ChunkTests
 	}
 
 	/// <summary>
-	/// What the start does before any chunk is made (Game.GameForm_Load's order). The test namespace hides
-	/// the global Game type, so the game object is reached through its assembly.
+	/// What the start does before any chunk is made, in Game.GameForm_Load's order.
 	/// </summary>
 	private static void StartGameData()
 	{
 		if (Language.Current == null)
 			Language.Current = new Language("English", "a_valley2");
-		object game = typeof(Chunk).Assembly.GetType("Game").GetField("Instance").GetValue(null);
-		game.GetType().GetMethod("InitializeGUIIfNotInitialized").Invoke(game, null);
+		global::Game.Instance.InitializeGUIIfNotInitialized();
 		MusicTypeData.Initialize();
 		RegionTypeData.Initialize();
 		WorldMapTileTypeData.Initialize();

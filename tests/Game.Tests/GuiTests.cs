@@ -14,6 +14,8 @@ public class GuiTests
 			Language.Current = new Language("English", "a_valley2");
 		if (global::Game.Instance.renderer == null)
 			global::Game.Instance.renderer = new UnityRenderer();
+		if (global::Game.Instance.GameSettings == null)
+			global::Game.Instance.GameSettings = new GameSettings(); //the engine's OnGUI draws no window before settings load
 		Popup.Instance.Show("Caption", "Content", false, OptOutType.None, OnOk);
 		Assert.True(Popup.Instance.ShouldBeDrawnNextGUIFrame);
 		return (ZenmevelButton)Popup.Instance.controls.Find(c => c is ZenmevelButton && c.IsVisible);

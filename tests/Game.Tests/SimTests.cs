@@ -66,7 +66,8 @@ public class SimTests
 		for (int i = 1; i < GameEntityTypeData.Lookup.Length; i++)
 		{
 			GameEntityTypeData data = GameEntityTypeData.Lookup[i];
-			if (data != null && data.ActorSubData != null && data.CanBeDestroyed && data.ActorSubData.MonsterScale == MonsterScale.Normal)
+			if (data != null && data.ActorSubData != null && data.CanBeDestroyed && data.ActorSubData.MonsterScale >= MonsterScale.Minor
+				&& data.CollisionProfile.BossType == BossType.None)
 				return (GameEntityType)i;
 		}
 		return GameEntityType.None;
