@@ -144,16 +144,38 @@ public partial class Game {
         if ( renderer == null )
             renderer = new UnityRenderer();
         InitializeDisplayVariablesFromDeviceDimensions();
+
+        //the 9-part styles of the GUI: border sizes in texture pixels of the 32x32 GUI images; init step 3 gives them their images
+        if ( defPanel == null ) {
+            defPanel = new Sprite9PartMeshDefinition( 8, 8, 8, 8 );
+            defPanelTrans = new Sprite9PartMeshDefinition( 8, 8, 8, 8 );
+            defPanelTextWhite = new Sprite9PartMeshDefinition( 8, 8, 8, 8 );
+            defPanelTextWhiteExtendsLeft = new Sprite9PartMeshDefinition( 8, 8, 8, 8 );
+            defPanelDarkness = new Sprite9PartMeshDefinition( 0, 0, 0, 0 );
+            defPanelWhiteness = new Sprite9PartMeshDefinition( 0, 0, 0, 0 );
+            defButton = new Sprite9PartMeshDefinition( 6, 6, 6, 6 );
+            defButtonHighlighted = new Sprite9PartMeshDefinition( 6, 6, 6, 6 );
+            defMenuTab = new Sprite9PartMeshDefinition( 6, 6, 6, 6 );
+            defMenuTabHighlighted = new Sprite9PartMeshDefinition( 6, 6, 6, 6 );
+            defVerticalScrollbar = new Sprite9PartMeshDefinition( 4, 4, 4, 4 );
+            defVerticalScrollbarThumb = new Sprite9PartMeshDefinition( 4, 4, 4, 4 );
+            defHorizontalSlider = new Sprite9PartMeshDefinition( 4, 4, 4, 4 );
+            defTextbox = new Sprite9PartMeshDefinition( 4, 4, 4, 4 );
+            defSingleSelectLabel = new Sprite9PartMeshDefinition( 4, 4, 4, 4 );
+            defSingleSelectEntry = new Sprite9PartMeshDefinition( 4, 4, 4, 4 );
+        }
     }
 
     /// <summary>
-    /// Settings and language: everything the first GUI frame reads.
+    /// Settings and language: everything the first GUI frame reads; and the sky table, which the
+    /// main-menu backdrop animates from the first frame on (init step 4 builds the other tables).
     /// </summary>
     public void LoadFirstCriticalData() {
         if ( GameSettings == null )
             GameSettings = GameSettings.LoadFromDisk();
         if ( Language.Current == null )
             global::Language.Initialize( "English" );
+        SkyTypeData.Initialize();
     }
     #endregion
 

@@ -104,6 +104,7 @@ public partial class GameEntity {
         IGameImage img = null;
         float rotation = this.TypeData.BaseRotationDegrees + this.AdditionalRotationDegrees;
         ShaderType shader = ShaderType.Normal;
+        bool flipX = false, flipY = false;
         if (this.TypeData.Category == GameEntityCategory.Actor)
         {
             GameEntityInstanceActorSubData actorData = this.ActorInstanceSubData;
@@ -111,6 +112,7 @@ public partial class GameEntity {
             img = this.TypeData.ActorSubData.ImageSet.GetActorMainImage(actorData.Stance, actorData.CurrentAnimationIndex);
             shader = this.TypeData.ActorSubData.ImageSet.Shader;
             rotation += actorData.CurrentRotationFromStandingOnAngledSurface + actorData.CurrentRotationFromBeingWallCrawler;
+            flipX = actorData.Facing == ActorFacingDirection.West && this.TypeData.ActorSubData.CanFlipImageBasedOnFacing;
             if (this.TypeData.ActorSubData.RotatesImageToMatchMovement)
                 rotation = actorData.CurrentRotationFromTargetMovementDegrees;
         }
@@ -126,6 +128,8 @@ public partial class GameEntity {
             img = animators[0].Image;
             shader = this.TypeData.StaticObjectSubData.Shader;
             rotation += this.StaticObjectInstanceSubData.WindstormRotationDegrees;
+            flipX = this.StaticObjectInstanceSubData.MirrorOnXAxis;
+            flipY = this.StaticObjectInstanceSubData.MirrorOnYAxis;
         }
         if (img == null) return;
         while (rotation < 0f) rotation += 360f;
@@ -133,7 +137,7 @@ public partial class GameEntity {
 
         int x = this.CurrentLocation.X + this.GetMainImageOffsetX();
         int y = this.CurrentLocation.Y + this.GetMainImageOffsetY() + this.LastExtraOffsetY - (this.TypeData.BaseCollisionWithActorHeight >> 1);
-        R.DrawImage(img, x, y, this.GetEntityDiffuseColor(), shader, rotation, 0f, DrawFrom.CenterGameUnits, DrawLayer.Entities_Central_RegularAndOverlay);
+        R.DrawImage(img, x, y, this.GetEntityDiffuseColor(), shader, rotation, 0f, flipX, flipY, false, DrawFrom.CenterGameUnits, DrawLayer.Entities_Central_RegularAndOverlay);
 
         // A recently hurt entity shows its health for a while.
         if (this.RemainingTimeToShowHealthBarSim > 0f)

@@ -30,7 +30,7 @@ public class GameSettings
 	/// points at the update stand-in on this machine.
 	/// </summary>
 	public string UpdatesURL = "http://127.0.0.1:8088/updates";
-	public string UpdateCheckFilenameWithoutExtension = "Valley2UpdatesList";
+	public string UpdateCheckFilenameWithoutExtension = "UpdatesList";
 	public bool AutomaticallyCheckForUpdates = true;
 
 	public int NetworkPort = 40100;

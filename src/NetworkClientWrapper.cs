@@ -17,7 +17,7 @@ public class NetworkClientWrapper {
     /// <summary>
     /// What a client broadcasts to find servers; a server answers "server name|port".
     /// </summary>
-    public const string LANDiscoveryRequest = "Valley2LANDiscovery";
+    public const string LANDiscoveryRequest = "GameLANDiscovery";
 
     private Socket connectingSocket = null;
     private Task connecting = null;

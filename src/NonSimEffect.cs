@@ -128,6 +128,6 @@ public class NonSimEffect
         if ( image == null ) return;
         Color color = this.CurrentAlpha >= 1f ? this.DiffuseColor : ColorMath.FromAlphaAndColor( this.DiffuseColor, this.CurrentAlpha );
         R.DrawImage( image, this.CurrentLocation.X, this.CurrentLocation.Y - this.OffsetAboveForCenter, color, this.Shader,
-            this.RotationDegrees, 0f, DrawFrom.CenterGameUnits, Layer );
+            this.RotationDegrees, 0f, this.MirrorOnXAxis, this.MirrorOnYAxis, false, DrawFrom.CenterGameUnits, Layer );
     }
 }

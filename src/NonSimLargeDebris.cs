@@ -89,6 +89,6 @@ public class NonSimLargeDebris
     {
         if ( this.Image == null || this.Opacity <= 0f ) return;
         R.DrawImage( this.Image, Mathf.RoundToInt( this.X ), Mathf.RoundToInt( this.Y ), ColorMath.FromAlphaAndColor( ColorMath.White, this.Opacity ),
-            ShaderType.Normal, this.RotationDegrees, 0f, DrawFrom.CenterGameUnits, DrawLayer.PreGUI_FreestandingStuffUnsorted );
+            ShaderType.Normal, this.RotationDegrees, 0f, this.MirrorOnXAxis, this.MirrorOnYAxis, false, DrawFrom.CenterGameUnits, DrawLayer.PreGUI_FreestandingStuffUnsorted );
     }
 }

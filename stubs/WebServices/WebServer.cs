@@ -72,9 +72,12 @@ namespace WebServices
 			lock (advertisements)
 			{
 				advertisements.RemoveAll(delegate(HostAdvertisement ad) { return DateTime.UtcNow - ad.PostedAt > AdvertisementLifetime; });
-				switch (path)
+				// The game names each service with its own prefix; the stand-in answers by what follows it.
+				string service = !path.StartsWith("/WebServices/") ? "" : path.EndsWith("PostHostAdvertisement") ? "Post"
+					: path.EndsWith("StopHostAdvertisement") ? "Stop" : path.EndsWith("GetRecentHostAdvertisements") ? "List" : "";
+				switch (service)
 				{
-					case "/WebServices/Valley2PostHostAdvertisement":
+					case "Post":
 						advertisements.RemoveAll(delegate(HostAdvertisement ad) { return ad.Address.Equals(from); });
 						advertisements.Add(new HostAdvertisement
 						{
@@ -94,11 +97,11 @@ namespace WebServices
 						});
 						Reply(context, 200, "OK");
 						return;
-					case "/WebServices/Valley2StopHostAdvertisement":
+					case "Stop":
 						advertisements.RemoveAll(delegate(HostAdvertisement ad) { return ad.Address.Equals(from); });
 						Reply(context, 200, "OK");
 						return;
-					case "/WebServices/Valley2GetRecentHostAdvertisements":
+					case "List":
 						Reply(context, 200, List(query, from));
 						return;
 				}

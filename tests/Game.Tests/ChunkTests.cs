@@ -18,7 +18,7 @@ public class ChunkTests
 	private static void StartGameData()
 	{
 		if (Language.Current == null)
-			Language.Current = new Language("English", "a_valley2");
+			Language.Initialize("English");
 		global::Game.Instance.InitializeGUIIfNotInitialized();
 		MusicTypeData.Initialize();
 		RegionTypeData.Initialize();

@@ -11,11 +11,12 @@ public class GuiTests
 	private static ZenmevelButton ShowPopup(ZenmevelButtonClickDelegate OnOk)
 	{
 		if (Language.Current == null)
-			Language.Current = new Language("English", "a_valley2");
+			Language.Initialize("English");
 		if (global::Game.Instance.renderer == null)
 			global::Game.Instance.renderer = new UnityRenderer();
 		if (global::Game.Instance.GameSettings == null)
 			global::Game.Instance.GameSettings = new GameSettings(); //the engine's OnGUI draws no window before settings load
+		ZenmevelGUIManager.Instance.HideAllWindows(); //windows other tests left open would take the input first
 		Popup.Instance.Show("Caption", "Content", false, OptOutType.None, OnOk);
 		Assert.True(Popup.Instance.ShouldBeDrawnNextGUIFrame);
 		return (ZenmevelButton)Popup.Instance.controls.Find(c => c is ZenmevelButton && c.IsVisible);

@@ -46,7 +46,7 @@ public class NetworkTests
 		game.DisconnectedFromServer = false;
 		StrategicDifficultyLevelData.Initialize();
 		if (Language.Current == null)
-			Language.Current = new Language("English", "a_valley2");
+			Language.Initialize("English");
 		game.renderer ??= new UnityRenderer();
 
 		NetworkClientWrapper.Instance.ConnectClient("127.0.0.1", FreePort());
@@ -66,24 +66,24 @@ public class NetworkTests
 		MainCameraLogic.Instance ??= new GameObject("Main Camera").AddComponent<MainCameraLogic>();
 
 		bool posted = false;
-		ZenmevelWebServices.Instance.InvokeWebService("Valley2PostHostAdvertisement", new List<Pair<string, string>> {
-			Pair<string, string>.Create("ServerName", "Quiet Valley"),
+		ZenmevelWebServices.Instance.InvokeWebService("PostHostAdvertisement", new List<Pair<string, string>> {
+			Pair<string, string>.Create("ServerName", "Quiet Hills"),
 			Pair<string, string>.Create("PortNumber", "40123"),
 			Pair<string, string>.Create("CurrentConnectedPlayers", "1"),
 			Pair<string, string>.Create("MaxConnectedPlayers", "8") }, delegate { posted = true; });
 		Pump(() => posted);
 		string listing = null;
-		ZenmevelWebServices.Instance.InvokeWebService("Valley2GetRecentHostAdvertisements", new List<Pair<string, string>> {
+		ZenmevelWebServices.Instance.InvokeWebService("GetRecentHostAdvertisements", new List<Pair<string, string>> {
 			Pair<string, string>.Create("StartingPage", "0"),
 			Pair<string, string>.Create("ExcludeRecordsWithNoRoom", "1"),
-			Pair<string, string>.Create("ExcludeServerNamesNotContaining", "valley") }, delegate(string result) { listing = result; });
+			Pair<string, string>.Create("ExcludeServerNamesNotContaining", "hills") }, delegate(string result) { listing = result; });
 		Pump(() => listing != null);
 
 		string[] fields = listing.Split('\n')[0].Split('|');
 		Assert.Equal("SamePublicIPAsRequestor", fields[0]);
 		Assert.Equal(global::Game.GameVersion.ToString(), fields[1]);
 		Assert.Equal("1", fields[2]);
-		Assert.Equal("Quiet Valley", fields[7]);
+		Assert.Equal("Quiet Hills", fields[7]);
 		Assert.Equal("40123", fields[8]);
 	}
 

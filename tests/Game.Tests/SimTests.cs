@@ -7,12 +7,9 @@ public class SimTests
 {
 	private static int nextChunkID = 900;
 
-	/// <summary>
-	/// The test namespace hides the global Game type, so the game object is reached through its assembly.
-	/// </summary>
-	private static dynamic TheGame
+	private static global::Game TheGame
 	{
-		get { return typeof(Chunk).Assembly.GetType("Game").GetField("Instance").GetValue(null); }
+		get { return global::Game.Instance; }
 	}
 
 	/// <summary>
@@ -21,7 +18,7 @@ public class SimTests
 	private static Chunk MakeChunk(int WidthInTiles, int HeightInTiles)
 	{
 		if (Language.Current == null)
-			Language.Current = new Language("English", "a_valley2");
+			Language.Initialize("English");
 		TheGame.InitializeGUIIfNotInitialized();
 		TheGame.SetProcessMode(ProcessMode.SinglePlayer);
 		MusicTypeData.Initialize();

@@ -12,9 +12,10 @@ public class WindowsTests
 	private static void Setup()
 	{
 		if (Language.Current == null)
-			Language.Current = new Language("English", "a_valley2");
+			Language.Initialize("English");
 		if (global::Game.Instance.renderer == null)
 			global::Game.Instance.renderer = new UnityRenderer();
+		ZenmevelGUIManager.Instance.HideAllWindows(); //windows other tests left open would take the keyboard first
 	}
 
 	private static void RunFrame()
