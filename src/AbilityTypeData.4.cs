@@ -82,6 +82,8 @@ public partial class AbilityTypeData
         this.RelatedGameEntityType = GameEntityType.None;
         this.BaseAbilityName = Type.ToString();
         this.BaseAbilityDescription = string.Empty;
+        // Art is not required: a missing icon loads as a blank placeholder.
+        this.AbilityIcon = Game.Instance.LoadImage( "AbilityIcons/" + Type.ToString(), 64, CompressionType.None, UnityEngine.TextureWrapMode.Clamp );
 
         switch ( Type )
         {
@@ -104,6 +106,7 @@ public partial class AbilityTypeData
 
             // These also put a (possibly new) character into its chunk.
             case AbilityType.SpawnInChunkFromMainMenu:
+            case AbilityType.PlayExitCrossChunkEffectFromMainMenu:
             case AbilityType.SelectNewCharacter:
             case AbilityType.ProcessPlayerRespawn:
             case AbilityType.BringBackIntoTime:
@@ -111,16 +114,21 @@ public partial class AbilityTypeData
                 this.CanResultInLocalPlayerAccountControllingEntityHavingDifferentID = true;
                 break;
 
-            // The switch itself, and the spawn that skips the transition.
+            // The switch itself, and the spawn that skips the transition (which queues the
+            // switch too).
             case AbilityType.ProcessChunkSwitch:
             case AbilityType.SpawnInChunkWithoutTransitions:
+                this.CanQueueProcessChunkSwitchAbilityUse = this.RawType == AbilityType.SpawnInChunkWithoutTransitions;
                 this.CanActuallyChangeWhichChunkAPlayerEntityIsIn = true;
                 this.CanResultInLocalPlayerAccountControllingEntityHavingDifferentID = true;
                 break;
 
-            // Leaving or swapping the character the account plays.
+            // Leaving or swapping the character the account plays; quitting clears the world,
+            // which leaves the account without one.
             case AbilityType.StartNewCharacterSelection:
             case AbilityType.AbandonCharacter:
+            case AbilityType.QuitGame:
+            case AbilityType.QuitGameAndExitToOS:
             case AbilityType.TransmogrifyIntoBat:
             case AbilityType.TransmogrifyIntoDeinonychus:
             case AbilityType.UntransformPlayer:
@@ -135,7 +143,8 @@ public partial class AbilityTypeData
                 this.CanBeUsedToTargetNPC = true;
                 break;
 
-            // Melee hits of monsters.
+            // Melee hits of monsters: a tenth of the default 100 health, before the monster's
+            // strength and the world's scaling.
             case AbilityType.MonsterMeleeHitBasic:
             case AbilityType.MonsterMeleeHitSetOnFire:
             case AbilityType.MonsterMeleeHitSlowing:
@@ -143,6 +152,12 @@ public partial class AbilityTypeData
             case AbilityType.MonsterMeleeHitSelfDestruct:
                 this.IsMonsterMeleeAttackForNetworkingPurposes = true;
                 this.IsConsideredMeleeAttack = true;
+                this.BaseAttack = 10f;
+                break;
+
+            // Puts down the flare that following allies head for.
+            case AbilityType.CommandFlare:
+                this.RelatedGameEntityType = GameEntityType.CommandFlare;
                 break;
         }
 

@@ -31,9 +31,15 @@ public partial class GameEntityTypeActorSubData
                 this.IsStandardSizeHuman = true;
                 this.CanBeTargetedByMonsters = true;
                 this.SetStandardJumpOptions( true );
+                // Walks at 600 a second, reached in a fifth of a second and lost in less.
+                this.MaximumMovementRate = 600f;
+                this.MovementAcceleration = 3000f;
+                this.MovementDeceleration = 4000f;
                 this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient;
                 if ( TypeData.Type == GameEntityType.Player1 )
                 {
+                    // Monsters, lava and the cold can hurt and kill a character.
+                    TypeData.CanBeDestroyed = true;
                     this.CanBeNPCAndPlayerCharacter = true;
                     AllNPCTypesRegardlessOfTimePeriod.Add( TypeData.Type );
                     for ( int i = (int)TimePeriod.None + 1; i < (int)TimePeriod.Length; i++ )
@@ -62,7 +68,30 @@ public partial class GameEntityTypeActorSubData
                 profile.IsCharacterOrMonsterForCollisions = true;
                 profile.SetBothStancesFromAttackStance( AttackStance.IAmOnTheMonsterTeam );
                 profile.BossType = BossType.Henchman;
+                profile.MonsterCollisionScale = MonsterCollisionScale.Large;
+                this.MonsterScale = MonsterScale.Large;
+                TypeData.CanBeDestroyed = true;
                 this.SetStandardJumpOptions( false );
+                this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClientAndOnServer;
+                break;
+
+            // The monster that regions seed on their enemy tiles (the chunk's population code
+            // names it, and swaps it for a smaller one underground): a large walking melee monster
+            // on the monster team that can be killed.
+            case GameEntityType.Sphinx:
+                imageFolder = "Monsters/";
+                profile.IsCharacterOrMonsterForCollisions = true;
+                profile.MonsterCollisionScale = MonsterCollisionScale.Large;
+                profile.SetBothStancesFromAttackStance( AttackStance.IAmOnTheMonsterTeam );
+                this.MonsterScale = MonsterScale.Large;
+                TypeData.CanBeDestroyed = true;
+                this.SetStandardJumpOptions( false );
+                // Half the player's walking speed, so a player can outrun it.
+                this.MaximumMovementRate = 300f;
+                this.MovementAcceleration = 1500f;
+                this.MovementDeceleration = 2000f;
+                // Chases a player that comes within ten tiles and hits it on contact.
+                this.AddBehaviorPattern( BehaviorPattern.CreateMelee( MonsterAIType.Pursuing, AbilityType.MonsterMeleeHitBasic, 1f ).SetPursuitRange( 640, 960 ) ).FinishSetup( TypeData );
                 this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClientAndOnServer;
                 break;
 
@@ -77,6 +106,9 @@ public partial class GameEntityTypeActorSubData
                 profile.IsCharacterOrMonsterForCollisions = true;
                 profile.SetBothStancesFromAttackStance( AttackStance.IAmOnTheMonsterTeam );
                 profile.BossType = TypeData.Type == GameEntityType.OverlordDemonaicaGameIntroPassive ? BossType.OverlordInvincible : BossType.OverlordWithHealthBar;
+                profile.MonsterCollisionScale = MonsterCollisionScale.Large;
+                this.MonsterScale = MonsterScale.Large;
+                TypeData.CanBeDestroyed = profile.BossType == BossType.OverlordWithHealthBar;
                 this.SetStandardJumpOptions( false );
                 this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerAIOnServerCollidedOnEachClientAndOnServer;
                 break;
@@ -102,7 +134,11 @@ public partial class GameEntityTypeActorSubData
 
         // Art is not required: a missing file loads as a blank placeholder.
         int mainImageSize = 128;
-        this.ImageSet.SetSingleImageToUseForEverything( Game.Instance.LoadImage( imageFolder + TypeData.TypeAsString, mainImageSize, CompressionType.None, TextureWrapMode.Clamp ) );
+        GameImage mainImage = Game.Instance.LoadImage( imageFolder + TypeData.TypeAsString, mainImageSize, CompressionType.None, TextureWrapMode.Clamp );
+        this.ImageSet.SetSingleImageToUseForEverything( mainImage );
+        // Text interjections show the bosses' first portrait; a type with none set uses its image.
+        if ( this.PortraitImages == null )
+            this.PortraitImages = new GameImage[] { mainImage };
 
         // Sized from the image as static objects are, unless the external configuration sets it.
         if ( TypeData.BaseCollisionWithActorHalfWidth == 0 && TypeData.BaseCollisionWithActorHeight == 0 )

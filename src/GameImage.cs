@@ -113,7 +113,8 @@ public class GameImage : IGameImage
     }
 
     /// <summary>
-    /// True once the texture is there (or the load has ended in an error, which leaves the placeholder).
+    /// True once the texture is there. The call in which a load ends in an error answers false (the placeholder is
+    /// set and FailedToLoad is what Game.UpdateStreaming drops the image by, once).
     /// </summary>
     public bool CheckLoad()
     {
@@ -140,7 +141,7 @@ public class GameImage : IGameImage
         this.www.Dispose();
         this.www = null;
         this.IsCurrentlyLoading = false;
-        return true;
+        return !this.FailedToLoad;
     }
 
     private void SetPlaceholderTexture()

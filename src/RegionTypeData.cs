@@ -119,6 +119,7 @@ public class RegionTypeData
                 this.MusicType = MusicType.IceAge;
                 this.CrateType = GameEntityType.CrateIceAge;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorIceAgePlains;
+                this.SetPassageTypes( GameEntityType.IceAgeSideDoorLeft, GameEntityType.IceAgeSideDoorRight, GameEntityType.IceAgeStairsUp, GameEntityType.IceAgeStairsDown, GameEntityType.IceAgeSecretPassageEntrance, GameEntityType.IceAgeSecretPassageExit, GameEntityType.IceAgeSecretPassageBuildingExit );
                 break;
             case RegionType.IceAgeSnowyWoods:
                 biome = "IceAgeSnow";
@@ -129,6 +130,7 @@ public class RegionTypeData
                 this.MusicType = MusicType.IceAge;
                 this.CrateType = GameEntityType.CrateIceAge;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorIceAgeForest;
+                this.SetPassageTypes( GameEntityType.IceAgeSideDoorLeft, GameEntityType.IceAgeSideDoorRight, GameEntityType.IceAgeStairsUp, GameEntityType.IceAgeStairsDown, GameEntityType.IceAgeSecretPassageEntrance, GameEntityType.IceAgeSecretPassageExit, GameEntityType.IceAgeSecretPassageBuildingExit );
                 break;
             case RegionType.IceAgeThawingPlains:
                 biome = "ThawingSnow";
@@ -137,6 +139,7 @@ public class RegionTypeData
                 this.MusicType = MusicType.Thawing;
                 this.CrateType = GameEntityType.CrateThawing;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorThawingPlains;
+                this.SetPassageTypes( GameEntityType.ThawingSideDoorLeft, GameEntityType.ThawingSideDoorRight, GameEntityType.ThawingStairsUp, GameEntityType.ThawingStairsDown, GameEntityType.ThawingSecretPassageEntrance, GameEntityType.ThawingSecretPassageExit, GameEntityType.ThawingSecretPassageBuildingExit );
                 break;
             case RegionType.IceAgeThawingWoods:
                 biome = "ThawingSnow";
@@ -145,6 +148,7 @@ public class RegionTypeData
                 this.MusicType = MusicType.Thawing;
                 this.CrateType = GameEntityType.CrateThawing;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorThawingForest;
+                this.SetPassageTypes( GameEntityType.ThawingSideDoorLeft, GameEntityType.ThawingSideDoorRight, GameEntityType.ThawingStairsUp, GameEntityType.ThawingStairsDown, GameEntityType.ThawingSecretPassageEntrance, GameEntityType.ThawingSecretPassageExit, GameEntityType.ThawingSecretPassageBuildingExit );
                 break;
             case RegionType.FutureJunkyard:
                 biome = "FutureJunkyard";
@@ -154,6 +158,7 @@ public class RegionTypeData
                 this.TreasureChestType = GameEntityType.TreasureChestFuturistic;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformMetal;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorFutureJunkyard;
+                this.SetPassageTypes( GameEntityType.TimeAfterPeopleSideDoorLeft, GameEntityType.TimeAfterPeopleSideDoorRight, GameEntityType.TimeAfterPeopleStairsUp, GameEntityType.TimeAfterPeopleStairsDown, GameEntityType.TimeAfterPeopleSecretPassageEntrance, GameEntityType.TimeAfterPeopleSecretPassageExit, GameEntityType.TimeAfterPeopleSecretPassageBuildingExit );
                 break;
             case RegionType.FutureJunkyardRoboticResearchFacility:
                 biome = "FutureJunkyard";
@@ -163,6 +168,7 @@ public class RegionTypeData
                 this.TreasureChestType = GameEntityType.TreasureChestRobotic;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformMetal;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorSkelebotResearchFacility;
+                this.SetPassageTypes( GameEntityType.TimeAfterPeopleSideDoorLeft, GameEntityType.TimeAfterPeopleSideDoorRight, GameEntityType.TimeAfterPeopleStairsUp, GameEntityType.TimeAfterPeopleStairsDown, GameEntityType.TimeAfterPeopleSecretPassageEntrance, GameEntityType.TimeAfterPeopleSecretPassageExit, GameEntityType.TimeAfterPeopleSecretPassageBuildingExit );
                 break;
             case RegionType.Grasslands:
                 biome = "GrasslandGround";
@@ -172,6 +178,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateModern;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformSimpleWood;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorGrasslands;
+                this.SetPassageTypes( GameEntityType.IndustrialRevolutionSideDoorLeft, GameEntityType.IndustrialRevolutionSideDoorRight, GameEntityType.IndustrialRevolutionStairsUp, GameEntityType.IndustrialRevolutionStairsDown, GameEntityType.IndustrialRevolutionSecretPassageEntrance, GameEntityType.IndustrialRevolutionSecretPassageExit, GameEntityType.None );
                 break;
             case RegionType.GrasslandGroves:
                 biome = "GrasslandGround";
@@ -181,6 +188,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateModern;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformSimpleWood;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorGrasslandGroves;
+                this.SetPassageTypes( GameEntityType.IndustrialRevolutionSideDoorLeft, GameEntityType.IndustrialRevolutionSideDoorRight, GameEntityType.IndustrialRevolutionStairsUp, GameEntityType.IndustrialRevolutionStairsDown, GameEntityType.IndustrialRevolutionSecretPassageEntrance, GameEntityType.IndustrialRevolutionSecretPassageExit, GameEntityType.None );
                 break;
             case RegionType.AbandonedTown:
                 biome = "AbandonedTown";
@@ -190,6 +198,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateModern;
                 this.TreasureChestType = GameEntityType.TreasureChestDystopian;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorAbandonedTown;
+                this.SetPassageTypes( GameEntityType.ContemporarySideDoorLeft, GameEntityType.ContemporarySideDoorRight, GameEntityType.ContemporaryStairsUp, GameEntityType.ContemporaryStairsDown, GameEntityType.ContemporarySecretPassageEntrance, GameEntityType.ContemporarySecretPassageExit, GameEntityType.ContemporarySecretPassageBuildingExit );
                 break;
             case RegionType.LavaFlats:
                 biome = "LavaFlats";
@@ -198,6 +207,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateLava;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformLavaFlats;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorLavaFlats;
+                this.SetPassageTypes( GameEntityType.WildGardenSideDoorLeft, GameEntityType.WildGardenSideDoorRight, GameEntityType.WildGardenStairsUp, GameEntityType.WildGardenStairsDown, GameEntityType.WildGardenSecretPassageEntrance, GameEntityType.WildGardenSecretPassageExit, GameEntityType.WildGardenSecretPassageBuildingExit );
                 break;
             case RegionType.Desert:
                 biome = "DesertSand";
@@ -206,6 +216,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateAncient;
                 this.TreasureChestType = GameEntityType.TreasureChestOld;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorDesert;
+                this.SetPassageTypes( GameEntityType.BronzeAgeDesertSideDoorLeft, GameEntityType.BronzeAgeDesertSideDoorRight, GameEntityType.BronzeAgeStairsUp, GameEntityType.BronzeAgeStairsDown, GameEntityType.BronzeAgeSecretPassageEntrance, GameEntityType.BronzeAgeSecretPassageExit, GameEntityType.None );
                 break;
             case RegionType.EvergreenForest:
                 biome = "EvergreenForest";
@@ -215,6 +226,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateSteampunk;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformSimpleWood;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorEvergreenForest;
+                this.SetPassageTypes( GameEntityType.PreIndustrialSideDoorLeft, GameEntityType.PreIndustrialSideDoorRight, GameEntityType.PreIndustrialStairsUp, GameEntityType.PreIndustrialStairsDown, GameEntityType.PreIndustrialSecretPassageEntrance, GameEntityType.PreIndustrialSecretPassageExit, GameEntityType.None );
                 break;
             case RegionType.DeciduousForest:
                 biome = "DeciduousForest";
@@ -224,6 +236,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateSteampunk;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformSimpleWood;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorDeciduousForest;
+                this.SetPassageTypes( GameEntityType.TimeofMagicSideDoorLeft, GameEntityType.TimeofMagicSideDoorRight, GameEntityType.TimeOfMagicStairsUp, GameEntityType.TimeOfMagicStairsDown, GameEntityType.TimeOfMagicSecretPassageEntrance, GameEntityType.TimeOfMagicSecretPassageExit, GameEntityType.TimeOfMagicSecretPassageBuildingExit );
                 break;
             case RegionType.TheDeep:
                 biome = "TheDeep";
@@ -232,6 +245,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateTheDeep;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformTheDeep;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorTheDeepTown;
+                this.SetPassageTypes( GameEntityType.MedievalTheDeepSideDoorLeft, GameEntityType.MedievalTheDeepSideDoorRight, GameEntityType.MedievalTheDeepStairsUp, GameEntityType.MedievalTheDeepStairsDown, GameEntityType.MedievalTheDeepSecretPassageEntrance, GameEntityType.MedievalTheDeepSecretPassageExit, GameEntityType.None );
                 break;
             case RegionType.Swamp:
                 biome = "Swamp";
@@ -240,6 +254,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateSwamp;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformSimpleWood;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorSwamp;
+                this.SetPassageTypes( GameEntityType.MedievalSwampSideDoorLeft, GameEntityType.MedievalSwampSideDoorRight, GameEntityType.MedievalSwampStairsUp, GameEntityType.MedievalSwampStairsDown, GameEntityType.MedievalSwampSecretPassageEntrance, GameEntityType.MedievalSwampSecretPassageExit, GameEntityType.None );
                 break;
             case RegionType.OceanShallows:
                 biome = "OceanShallows";
@@ -249,6 +264,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateModern;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformSimpleWood;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorOceanShallows;
+                this.SetPassageTypes( GameEntityType.TimeofMagicSideDoorLeft, GameEntityType.TimeofMagicSideDoorRight, GameEntityType.TimeOfMagicStairsUp, GameEntityType.TimeOfMagicStairsDown, GameEntityType.TimeOfMagicSecretPassageEntrance, GameEntityType.TimeOfMagicSecretPassageExit, GameEntityType.TimeOfMagicSecretPassageBuildingExit );
                 break;
             case RegionType.CraggyHighlands:
                 biome = "CraggyHighlandsRock";
@@ -256,6 +272,7 @@ public class RegionTypeData
                 this.MusicType = MusicType.CraggyHighlands;
                 this.CrateType = GameEntityType.CrateAncient;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorCraggyHighlands;
+                this.SetPassageTypes( GameEntityType.PreIndustrialSideDoorLeft, GameEntityType.PreIndustrialSideDoorRight, GameEntityType.PreIndustrialStairsUp, GameEntityType.PreIndustrialStairsDown, GameEntityType.PreIndustrialSecretPassageEntrance, GameEntityType.PreIndustrialSecretPassageExit, GameEntityType.None );
                 break;
             case RegionType.OverlordKeep:
                 biome = "EvilOverlord";
@@ -265,6 +282,7 @@ public class RegionTypeData
                 this.TreasureChestType = GameEntityType.TreasureChestEvil;
                 this.TopSolidPlatformType = TileLayerType.TopSolidPlatformEvil;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorEvilOverlordsKeep;
+                this.SetPassageTypes( GameEntityType.OverlordSideDoorLeft, GameEntityType.OverlordSideDoorRight, GameEntityType.OverlordStairsUp, GameEntityType.OverlordStairsDown, GameEntityType.OverlordSecretPassageEntrance, GameEntityType.OverlordSecretPassageExit, GameEntityType.OverlordSecretPassageBuildingExit );
                 break;
             case RegionType.AncientRare:
                 biome = "AncientMoss";
@@ -273,6 +291,7 @@ public class RegionTypeData
                 this.CrateType = GameEntityType.CrateAncientMossy;
                 this.TreasureChestType = GameEntityType.TreasureChestOrnamental;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorDesert;
+                this.SetPassageTypes( GameEntityType.AncientMysteriousSideDoorLeft, GameEntityType.AncientMysteriousSideDoorRight, GameEntityType.AncientMysteriousStairsUp, GameEntityType.AncientMysteriousStairsDown, GameEntityType.AncientMysteriousSecretPassageEntrance, GameEntityType.AncientMysteriousSecretPassageExit, GameEntityType.AncientMysteriousSecretPassageBuildingExit );
                 break;
             case RegionType.WarpPoint:
                 // Warp points lie in the open country.
@@ -281,6 +300,7 @@ public class RegionTypeData
                 this.MusicType = MusicType.WorldMap;
                 this.CrateType = GameEntityType.CrateModern;
                 this.ExteriorMapStyle = InteriorGenerationStyle.ExteriorGrasslands;
+                this.SetPassageTypes( GameEntityType.IndustrialRevolutionSideDoorLeft, GameEntityType.IndustrialRevolutionSideDoorRight, GameEntityType.IndustrialRevolutionStairsUp, GameEntityType.IndustrialRevolutionStairsDown, GameEntityType.IndustrialRevolutionSecretPassageEntrance, GameEntityType.IndustrialRevolutionSecretPassageExit, GameEntityType.None );
                 break;
             default:
                 ZenmevelDebugging.TellTheDeveloper( "RegionTypeData.ctor: no switch case defined for enum value '" + this.Type.ToString() + "'!" );
@@ -298,6 +318,22 @@ public class RegionTypeData
             }
             this.InteriorFolder = this.Type.ToString();
         }
+    }
+
+    /// <summary>
+    /// The doors, staircases and secret passages that interior generation places in the region's
+    /// interiors: one building style per region, the one its building art is drawn in.
+    /// </summary>
+    private void SetPassageTypes( GameEntityType DoorLeft, GameEntityType DoorRight, GameEntityType StaircaseUp, GameEntityType StaircaseDown,
+        GameEntityType SecretPassageEntrance, GameEntityType SecretPassageExit, GameEntityType BuildingExteriorSecretExit )
+    {
+        this.DoorLeftType = DoorLeft;
+        this.DoorRightType = DoorRight;
+        this.StaircaseUpType = StaircaseUp;
+        this.StaircaseDownType = StaircaseDown;
+        this.SecretPassageEntranceType = SecretPassageEntrance;
+        this.SecretPassageExitType = SecretPassageExit;
+        this.BuildingExteriorSecretExitType = BuildingExteriorSecretExit;
     }
 
     #region Enemy types

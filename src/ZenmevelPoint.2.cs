@@ -35,12 +35,13 @@ public struct ZenmevelPoint
   }
 
   /// <summary>
-  /// Moves Y down onto the edge of the 64-pixel tile it is in (a chunk is its width in tiles
-  /// shifted left by 6); for example 130 becomes 128 and -1 becomes -64.
+  /// Moves Y down onto the last pixel row of the 64-pixel tile it is in (a chunk is its width in
+  /// tiles shifted left by 6), where an entity seeded in that tile stands on the tile below, as
+  /// Tile.CalculateEntityLowerCentralSeedSpot(1) gives; for example 130 becomes 191 and -1 stays -1.
   /// </summary>
   public void SnapYToTileOffset()
   {
-    Y = ( Y >> 6 ) << 6;
+    Y = ( ( Y >> 6 ) << 6 ) + 63;
   }
 
   public override bool Equals( object obj )

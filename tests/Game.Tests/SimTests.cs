@@ -3,9 +3,10 @@ using Zenmevel.HotM.ExternalVis;
 
 namespace Tests;
 
-public class SimTests
+public class SimTests : IDisposable
 {
 	private static int nextChunkID = 900;
+	private Chunk chunkMade;
 
 	private static global::Game TheGame
 	{
@@ -15,10 +16,9 @@ public class SimTests
 	/// <summary>
 	/// What the start does before any chunk is made (Game.GameForm_Load's order), then an empty chunk.
 	/// </summary>
-	private static Chunk MakeChunk(int WidthInTiles, int HeightInTiles)
+	private Chunk MakeChunk(int WidthInTiles, int HeightInTiles)
 	{
-		if (Language.Current == null)
-			Language.Initialize("English");
+		TheGame.LoadFirstCriticalData();
 		TheGame.InitializeGUIIfNotInitialized();
 		TheGame.SetProcessMode(ProcessMode.SinglePlayer);
 		MusicTypeData.Initialize();
@@ -32,7 +32,17 @@ public class SimTests
 		MageClassTypeData.Initialize();
 		PerkTypeData.Initialize();
 		Region region = Region.CreateBrandNew(WorldMapTileType.Grassland, nextChunkID, 7);
-		return Chunk.CreateBrandNew(nextChunkID++, WidthInTiles, HeightInTiles, null, region, false);
+		chunkMade = Chunk.CreateBrandNew(nextChunkID++, WidthInTiles, HeightInTiles, null, region, false);
+		return chunkMade;
+	}
+
+	/// <summary>
+	/// The chunk leaves the world's memory, so later frames of other tests don't simulate it.
+	/// </summary>
+	public void Dispose()
+	{
+		if (chunkMade != null)
+			World.Instance.DumpChunkFromMemory(chunkMade, true);
 	}
 
 	private static GameEntity Spawn(Chunk Chunk, GameEntityType Type, int X, int Y)

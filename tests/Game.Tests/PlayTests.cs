@@ -1,0 +1,185 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Tests;
+
+/// <summary>
+/// Gameplay from the program's start, through host's frame loop and what the menus' buttons call: a new
+/// world from the single-player menu, the character picker, walking and taking the stairs, saving from
+/// the escape menu, quitting and loading the world again, dying and respawning.
+/// </summary>
+[Collection("GUI windows")]
+public class PlayTests
+{
+	private static bool FramesUntil(System.Func<bool> Condition, int MaxFrames)
+	{
+		for (int i = 0; i < MaxFrames && !Condition(); i++)
+			Program.Frame();
+		return Condition();
+	}
+
+	private static object Field(object Owner, string Name)
+	{
+		return Owner.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Owner);
+	}
+
+	/// <summary>
+	/// What a click on the window's button runs.
+	/// </summary>
+	private static void Click(object Window, string ButtonField)
+	{
+		((ZenmevelButtonClickDelegate)Field(Field(Window, ButtonField), "clickDelegate"))();
+	}
+
+	private static void Press(KeyCode Key, int FramesHeld)
+	{
+		Input.HeldKeys.Add(Key);
+		Input.PressedKeys.Add(Key);
+		Program.Frame();
+		Input.PressedKeys.Clear();
+		for (int i = 1; i < FramesHeld; i++)
+			Program.Frame();
+		Input.HeldKeys.Remove(Key);
+		Program.Frame();
+	}
+
+	private static GameEntity Player
+	{
+		get { return global::Game.Instance.LocalPlayerAccount == null ? null : global::Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
+	}
+
+	private static string WorldFolder(string Name)
+	{
+		return Configuration.CurrentDirectory + "Worlds/" + Name + "/";
+	}
+
+	/// <summary>
+	/// From the main menu: Single Player, Create New World with the given name, then the first character the
+	/// picker offers. Returns the player's character once it stands in its first chunk.
+	/// </summary>
+	private static GameEntity StartNewWorldAndPickACharacter(string Name)
+	{
+		if (!global::Game.Instance.HasFinishedInit)
+		{
+			Program.Setup();
+			FramesUntil(() => global::Game.Instance.HasFinishedInit, 600);
+		}
+		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
+			global::Game.QuitGameAndTransitionToMainMenu();
+		ZenmevelGUIManager.Instance.HideAllWindows(); //the licence window of trial mode, or what other tests left open
+		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 300));
+		if (Directory.Exists(WorldFolder(Name)))
+			Directory.Delete(WorldFolder(Name), true);
+
+		Click(MainMenu.Instance, "btnCreateNewWorld");
+		((ZenmevelTextbox)Field(StartNewWorldPopup.Instance, "txtWorldName")).SetText(Name);
+		StartNewWorldPopup.Instance.StartNewWorldPopup_OK();
+		Assert.Equal(RunStatus.Running, global::Game.Instance.RunStatus);
+		Assert.NotEmpty(World.Instance.AllRegions);
+
+		Assert.True(FramesUntil(() => PickNewCharacterMenu.Instance.AvailableEntities.Count > 0, 300));
+		typeof(PickNewCharacterMenu).GetMethod("HandleOptionChosen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PickNewCharacterMenu.Instance, new object[] { 0 });
+		RenameNewCharacterWindow.Instance.RenameNewCharacterWindow_Confirm();
+		Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
+		// Keys act once the screen has faded in and the closed windows' short grace time is over.
+		FramesUntil(() => global::Game.Instance.QueuedCrossChunkEffects.Count == 0 && global::Game.Instance.AmountOfTimeSinceWindowOpen >= 0.2f, 300);
+		return Player;
+	}
+
+	private static void QuitAndDelete(string Name)
+	{
+		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
+			global::Game.QuitGameAndTransitionToMainMenu();
+		if (Directory.Exists(WorldFolder(Name)))
+			Directory.Delete(WorldFolder(Name), true);
+	}
+
+	[Fact]
+	public void NewWorldIsSavedByTheEscapeMenuAndLoadsBackWithItsPlayerInPlace()
+	{
+		try
+		{
+			GameEntity player = StartNewWorldAndPickACharacter("PlayTests Save");
+			Assert.Equal(DungeonNodeType.OverlordKeepGameStart, player.CurrentChunk.Metadata.DungeonNode.NodeType);
+			int chunkID = player.CurrentChunk.ChunkPrimaryKeyID;
+			ZenmevelPoint location = player.CurrentLocation;
+
+			EscapeMenu.Instance.Show(); //opening it saves a single-player world
+			Assert.True(File.Exists(WorldFolder("PlayTests Save") + "world.dat"));
+			Assert.True(File.Exists(WorldFolder("PlayTests Save") + "regions.dat"));
+
+			// Exit > Quit, then Single Player > Load World > Load, answering No to the backup question.
+			typeof(EscapeMenu).GetMethod("HandleQuit", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { false });
+			Assert.True(FramesUntil(() => global::Game.Instance.RunStatus == RunStatus.GameStart, 300)));
+			Assert.Null(Player);
+			MainMenu.Instance.LoadOrBackupGame("PlayTests Save");
+			if (ConfirmPopup.Instance.ShouldBeDrawnNextGUIFrame)
+				Click(ConfirmPopup.Instance, "btnCancel");
+
+			Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
+			Assert.Equal(RunStatus.Running, global::Game.Instance.RunStatus);
+			Assert.Equal(chunkID, Player.CurrentChunk.ChunkPrimaryKeyID);
+			Assert.Equal(location, Player.CurrentLocation);
+		}
+		finally
+		{
+			QuitAndDelete("PlayTests Save");
+		}
+	}
+
+	[Fact]
+	public void PlayerWalksToTheStairsAndTakesThemDownIntoTheNextRoom()
+	{
+		try
+		{
+			GameEntity player = StartNewWorldAndPickACharacter("PlayTests Stairs");
+			GameEntity stairs = player.CurrentChunk.FindFirstGameEntityOfType(GameEntityType.OverlordStairsDown, AbsenteeType.FullSimulationChecking);
+			Assert.NotNull(stairs);
+
+			// Walk away from the stairs, then back onto them.
+			int start = player.CurrentLocation.X;
+			Press(KeyCode.D, 15);
+			Assert.True(player.CurrentLocation.X > start + 64);
+			Input.HeldKeys.Add(KeyCode.A);
+			Assert.True(FramesUntil(() => player.CurrentLocation.X < stairs.CurrentLocation.X + 40, 120));
+			Input.HeldKeys.Clear();
+			FramesUntil(() => player.ActorInstanceSubData.CurrentMovementRateX == 0, 60);
+
+			Press(KeyCode.E, 1);
+			Assert.True(FramesUntil(() => Player.CurrentChunk != null && Player.CurrentChunk.Metadata.DungeonNode.NodeType == DungeonNodeType.OverlordKeepFirstCratesRoom, 300));
+			GameEntity arrival = Player.CurrentChunk.FindFirstGameEntityOfType(GameEntityType.OverlordStairsUp, AbsenteeType.FullSimulationChecking);
+			Assert.NotNull(arrival);
+			Assert.Equal(arrival.CurrentLocation.X, Player.CurrentLocation.X);
+		}
+		finally
+		{
+			Input.HeldKeys.Clear();
+			QuitAndDelete("PlayTests Stairs");
+		}
+	}
+
+	[Fact]
+	public void DeadPlayerPressingInteractRespawnsWithFullHealth()
+	{
+		try
+		{
+			GameEntity player = StartNewWorldAndPickACharacter("PlayTests Respawn");
+			Press(KeyCode.D, 5); //the first step ends the invincibility of having just come in
+			float fullHealth = player.CurrentStamina;
+
+			player.AddToStamina(-(player.CurrentStamina + 1), StaminaChangeType.NormalEnemyAtack);
+			Program.Frame();
+			Assert.True(player.IsDeadPlayer);
+
+			Press(KeyCode.E, 1);
+			Assert.True(FramesUntil(() => !Player.IsDeadPlayer && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
+			Assert.Equal(fullHealth, Player.CurrentStamina);
+		}
+		finally
+		{
+			QuitAndDelete("PlayTests Respawn");
+		}
+	}
+}
