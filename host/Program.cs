@@ -16,6 +16,8 @@ public static class Program
 	public static int Main()
 	{
 		Setup();
+		// Ctrl+C is the console's way of closing the window: the engine then quits as after Application.Quit.
+		Console.CancelKeyPress += delegate( object sender, ConsoleCancelEventArgs e ) { e.Cancel = true; Application.Quit(); };
 		while ( !Application.QuitRequested )
 			Frame();
 		Send( "OnApplicationQuit" );
@@ -39,8 +41,8 @@ public static class Program
 		double now = clock.Elapsed.TotalSeconds;
 		Time.deltaTime = (float)( now - lastFrame );
 		lastFrame = now;
-		MonoBehaviour.AdvanceCoroutines();
 		Send( "Update" );
+		MonoBehaviour.AdvanceCoroutines();
 		Event.current = new Event { type = EventType.Layout };
 		Send( "OnGUI" );
 		Event.current = new Event { type = EventType.Repaint };

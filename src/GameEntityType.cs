@@ -799,4 +799,13 @@ public enum GameEntityType {
     InteriorFastTravelExit,
     WarpGateWaterOrNon,
     WarpGateWaterOnly,
+    SpikeTrap,
+    BladeTrapVerticalNormal,
+    BladeTrapVerticalSlow,
+    BladeTrapVerticalFast,
+    BladeTrapHorizontalNormal,
+    BladeTrapHorizontalSlow,
+    BladeTrapHorizontalFast,
+    MineStationary,
+    MineMoving,
 }

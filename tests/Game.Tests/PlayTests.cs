@@ -112,7 +112,7 @@ public class PlayTests
 
 			// Exit > Quit, then Single Player > Load World > Load, answering No to the backup question.
 			typeof(EscapeMenu).GetMethod("HandleQuit", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { false });
-			Assert.True(FramesUntil(() => global::Game.Instance.RunStatus == RunStatus.GameStart, 300)));
+			Assert.True(FramesUntil(() => global::Game.Instance.RunStatus == RunStatus.GameStart, 300));
 			Assert.Null(Player);
 			MainMenu.Instance.LoadOrBackupGame("PlayTests Save");
 			if (ConfirmPopup.Instance.ShouldBeDrawnNextGUIFrame)

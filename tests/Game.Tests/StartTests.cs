@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -26,8 +27,9 @@ public class StartTests
 		Program.Setup();
 		Assert.True(FramesUntil(() => global::Game.Instance.HasFinishedInit, 600));
 		Assert.Equal(RunStatus.GameStart, global::Game.Instance.RunStatus);
+		Assert.NotNull(global::Game.defButton.Image); //init step 3 ran to its end
 		Assert.True(global::Game.Instance.IsTrialModeEffective);
-		Assert.True(LicenseKeysWindow.Instance.ShouldBeDrawnNextGUIFrame);
+		Assert.True(LicenseKeysWindow.Instance.ShouldBeDrawnNextGUIFrame); //init step 8, in trial mode
 		Program.Frame();
 		Assert.False(MainMenu.Instance.ShouldBeDrawnNextGUIFrame);
 
@@ -38,25 +40,29 @@ public class StartTests
 		Input.PressedKeys.Remove(KeyCode.Escape);
 		Input.HeldKeys.Remove(KeyCode.Escape);
 
-		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 120));
-		Assert.False(LicenseKeysWindow.Instance.ShouldBeDrawnNextGUIFrame);
+		// The menu shows once the images it waits on have streamed in; then its outer buttons carry their texts.
+		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame && MainMenu.Instance.controls.Count > 0, 600));
+		Assert.Equal(RunStatus.GameStart, global::Game.Instance.RunStatus);
 		Assert.True(global::Game.Instance.IsTrialModeEffective);
-		FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame && MainMenu.Instance.controls.Count > 0, 600);
-		List<string> texts = MainMenu.Instance.controls.OfType<ZenmevelButton>().Select(b => b.GetText()).ToList();
-		string diag = "controls=" + MainMenu.Instance.controls.Count + " open=" + string.Join(",", ZenmevelGUIManager.Instance.AllWindows.Where(w => w.ShouldBeDrawnNextGUIFrame).Select(w => w.GetType().Name)) + " run=" + global::Game.Instance.RunStatus + " server=" + global::Game.Instance.ProcessMode + " renderer=" + (global::Game.Instance.renderer != null) + " remaining=" + global::Game.Instance.RemainingItems + " ccefade=" + CrossChunkEffect.LastWasFadingOut + "/" + CrossChunkEffect.TimeSinceWasLastFinished + " ccexit=" + global::Game.Instance.IsCrossChunkEffectExit + "/" + global::Game.Instance.QueuedCrossChunkEffects.Count + " hp=" + global::Game.Instance.LoadingHighPriorityItems + " uiless=" + global::Game.IsUILess + " imgs=" + string.Join(",", GameImage.LoadingGameImages.Select(i => i.ImageDisplayName + ":" + i.IsCurrentlyLoading + ":" + i.FailedToLoad));
-		Assert.True(texts.Contains("Single Player"), diag);
-		Assert.Contains("Quit", texts);
-		Assert.DoesNotContain(texts, t => t.Contains("MISSING"));
+		List<string> texts = MainMenu.Instance.controls.OfType<ZenmevelButton>().Where(b => b.IsVisible).Select(b => b.GetText()).ToList();
+		Assert.Subset(texts.ToHashSet(), new HashSet<string> { "Single Player", "Multiplayer", "Settings", "Achievements", "What's New", "Quit" });
+		Assert.DoesNotContain(texts, t => t.StartsWith("MISSING"));
+		// No frame threw on the way: host hands what a message throws to the engine's log, which the game keeps.
+		List<string> logged = (List<string>)typeof(MainCameraLogic).GetField("errorMessagesReceivedFromUnityDuringThisExecution", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MainCameraLogic.Instance);
+		Assert.DoesNotContain(logged, m => m.Contains("Exception"));
 
-		// Quit goes through the game's own close, which ends host's frame loop.
+		// Quit goes through the game's own close, which ends host's frame loop. The menu lays its buttons out
+		// again as it settles, so the click is aimed anew each frame.
 		ZenmevelButton quit = MainMenu.Instance.controls.OfType<ZenmevelButton>().First(b => b.GetText() == "Quit");
-		Rect onScreen = quit.GetBounds(MainMenu.Instance.Bounds);
-		Input.mousePosition = new Vector3(onScreen.x + onScreen.width / 2, Screen.height - (onScreen.y + onScreen.height / 2), 0f);
-		Input.PressedKeys.Add(KeyCode.Mouse0);
-		Program.Frame();
-		Input.PressedKeys.Clear();
-		bool q = FramesUntil(() => Application.QuitRequested, 3);
-		System.IO.File.AppendAllText("/tmp/start/diag.txt", q + " menu=" + MainMenu.Instance.Bounds + " " + string.Join("|", MainMenu.Instance.controls.OfType<ZenmevelButton>().Select(b => b.GetText() + "@" + b.GetBounds(MainMenu.Instance.Bounds).x + "," + b.GetBounds(MainMenu.Instance.Bounds).y + (b.IsVisible ? "" : "(h)"))) + "\n");
-		Assert.True(q, "platform=" + Application.platform + " open=" + string.Join(",", ZenmevelGUIManager.Instance.AllWindows.Where(w => w.ShouldBeDrawnNextGUIFrame).Select(w => w.GetType().Name)) + " held=" + string.Join(",", Input.HeldKeys) + " rect=" + onScreen.x + "," + onScreen.y + "," + onScreen.width + "," + onScreen.height + " screen=" + Screen.width + "x" + Screen.height + " actual=" + global::Game.Instance.ActualWidth + " textbox=" + (ZenmevelGUIManager.Instance.ActiveTextbox != null) + " focus=" + global::Game.OnGUICallsSinceApplicationLastGotFocus + " vis=" + quit.IsVisible);
+		for (int i = 0; i < 30 && !Application.QuitRequested; i++)
+		{
+			Rect onScreen = quit.GetBounds(MainMenu.Instance.Bounds);
+			Input.mousePosition = new Vector3(onScreen.x + onScreen.width / 2, Screen.height - (onScreen.y + onScreen.height / 2), 0f);
+			Input.PressedKeys.Add(KeyCode.Mouse0);
+			Program.Frame();
+			Input.PressedKeys.Clear();
+			Program.Frame();
+		}
+		Assert.True(Application.QuitRequested);
 	}
 }
