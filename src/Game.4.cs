@@ -769,8 +769,10 @@ public partial class Game {
                             bool isCompatInfo;
                             int ClientVersion = readBuffer.TryReadInt32( out isCompatInfo, false );
                             IsCasualVersionOfGame = readBuffer.ReadBool();
-                            if ( RequestedCustomerId < 0 )
+                            if ( RequestedCustomerId < 0 ) {
                                 NetworkServerWrapper.Instance.SendPerConnectionIndexMessage( false, NetworkMessageType.C_NotifyOfRefusedLoginDueToTrialPlayer, "", ConnectionIndex );
+                                break;
+                            }
                             if ( !isCompatInfo ) {
                                 //Old client request without Version Information
                                 //Tell them they should update to our LAST NON-COMPAT Version first
@@ -918,8 +920,10 @@ public partial class Game {
                             readBuffer.ClearAndSwitchTo( Message );
                             RequestedCustomerId = readBuffer.ReadInt32();
                             RequestedUsername = readBuffer.ReadString();
-                            if ( RequestedCustomerId < 0 )
+                            if ( RequestedCustomerId < 0 ) {
                                 NetworkServerWrapper.Instance.SendPerConnectionIndexMessage( false, NetworkMessageType.C_NotifyOfRefusedLoginDueToTrialPlayer, "", ConnectionIndex );
+                                break;
+                            }
                         } finally {
                             ZenmevelDeserializationBuffer.ReleaseTemporaryBuffer();
                         }

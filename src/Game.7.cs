@@ -75,6 +75,15 @@ public partial class Game {
 
         tempChunksToSim.Clear();
         tempChunksToSim.AddRange( World.Instance.ChunksInMemory );
+        // The local player's chunk goes first: a chunk with no player in it drops the key presses
+        // still waiting to be handled (Chunk.ProcessSimStep), so they must reach the player before.
+        Chunk localChunk = LocalPlayerAccount == null || LocalPlayerAccount.CurrentlyControlledEntity == null ? null : LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk;
+        if ( localChunk != null && tempChunksToSim.Remove( localChunk ) )
+            tempChunksToSim.Insert( 0, localChunk );
+        // A local player on the world map is in no chunk: its keys are handled here, before any
+        // chunk drops them.
+        if ( localChunk == null && ProcessMode != ProcessMode.MultiplayerServer && LocalPlayerAccount != null && LocalPlayerAccount.CurrentlyControlledEntity != null )
+            LocalPlayerAccount.CurrentlyControlledEntity.ProcessChangesFromDirectControlsForWorldMap();
         for ( int i = 0; i < tempChunksToSim.Count; i++ ) {
             Chunk chunk = tempChunksToSim[i];
             if ( chunk.ShouldBeDumpedFromMemory )

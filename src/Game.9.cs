@@ -25,6 +25,32 @@ public partial class Game {
         InputBindingSet.Current.LogHeldBinds();
         CustomAxisInternalData.CheckAllAxes();
         ProcessMouseButtons();
+        OpenMenusFromKeys();
+    }
+
+    /// <summary>
+    /// In a running game with no other window up, OpenMenu opens the escape menu and
+    /// OpenReference_StrategicOverview the strategic overview. A press is used up either way, so
+    /// one made while another window was up (Escape also cancels windows) opens nothing later.
+    /// </summary>
+    private void OpenMenusFromKeys() {
+        bool openMenu = DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.OpenMenu] != InputSource.None;
+        bool openOverview = DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.OpenReference_StrategicOverview] != InputSource.None;
+        DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.OpenMenu] = InputSource.None;
+        DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)KeyBind.OpenReference_StrategicOverview] = InputSource.None;
+        if ( !openMenu && !openOverview )
+            return;
+        if ( RunStatus == RunStatus.GameStart || ProcessMode == ProcessMode.MultiplayerServer
+            || LocalPlayerAccount == null || LocalPlayerAccount.CurrentlyControlledEntity == null
+            || ZenmevelGUIManager.Instance.GetHasOpenWindow( false, false, true ) )
+            return;
+        if ( openMenu )
+            EscapeMenu.Instance.Show();
+        else {
+            ReferenceMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
+            ReferenceMenu.Instance.IsFromWorldMapMenu = false;
+            ReferenceMenu.Instance.SetSectionDisplay( ReferenceMenu.ReferenceSection.StrategicOverview );
+        }
     }
 
     /// <summary>

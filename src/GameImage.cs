@@ -85,7 +85,14 @@ public class GameImage : IGameImage
 
     public void QueueForLoading()
     {
-        if ( this.Texture != null || this.FailedToLoad || this.Data.IsNullFile ) return;
+        if ( this.Texture != null ) return;
+        // Nothing to read again: an image without a file (or whose file failed) that was unloaded
+        // (UnloadAllTextures) gets its blank placeholder back.
+        if ( this.FailedToLoad || this.Data.IsNullFile )
+        {
+            this.SetPlaceholderTexture();
+            return;
+        }
         // A dedicated server draws nothing, so only images it reads for their own sake are loaded there.
         if ( Game.Instance != null && Game.Instance.ProcessMode == ProcessMode.MultiplayerServer && !this.ShouldLoadEvenOnServer ) return;
         if ( !LoadingGameImages.Contains( this ) )

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using Ionic.Zip;
 using UnityEngine;
 using Xunit;
 
@@ -87,6 +88,94 @@ public class NetworkTests
 		Assert.Equal("40123", fields[8]);
 	}
 
+	[Fact]
+	public void AServerOnThisMachineAnswersLANDiscoveryWithItsNameAndPort()
+	{
+		global::Game game = global::Game.Instance;
+		game.GameSettings ??= new GameSettings();
+		game.GameSettings.NetworkPort = FreePort();
+		game.GameSettings.LastServerName = "Quiet Hills";
+		try
+		{
+			NetworkServerWrapper.Instance.StartServer();
+			NetworkClientWrapper.Instance.StartLANDiscovery();
+
+			Pump(() => NetworkClientWrapper.Instance.DiscoveredLANServers.Count > 0);
+			Assert.Equal("Quiet Hills", NetworkClientWrapper.Instance.DiscoveredLANServers[0].LeftItem);
+			Assert.Equal(game.GameSettings.NetworkPort, NetworkClientWrapper.Instance.DiscoveredLANServers[0].RightItem.Port);
+		}
+		finally
+		{
+			NetworkClientWrapper.Instance.ShutDown(false);
+			NetworkServerWrapper.Instance.ShutDown(false);
+		}
+	}
+
+	[Fact]
+	public void AClientWhoseServerShutsDownIsDisconnectedAndBackAtTheMainMenu()
+	{
+		global::Game game = global::Game.Instance;
+		game.GameSettings ??= new GameSettings();
+		game.GameSettings.NetworkPort = FreePort();
+		game.DisconnectedFromServer = false;
+		StrategicDifficultyLevelData.Initialize();
+		if (Language.Current == null)
+			Language.Initialize("English");
+		game.renderer ??= new UnityRenderer();
+		try
+		{
+			NetworkServerWrapper.Instance.StartServer();
+			NetworkClientWrapper.Instance.ConnectClient("127.0.0.1", game.GameSettings.NetworkPort);
+			Pump(() => game.ProcessMode == ProcessMode.MultiplayerClient);
+
+			NetworkServerWrapper.Instance.ShutDown(false);
+
+			Pump(() => game.DisconnectedFromServer);
+			Assert.Equal(ProcessMode.SinglePlayer, game.ProcessMode);
+			Assert.True(MainMenu.Instance.ShouldBeDrawnNextGUIFrame);
+			Assert.True(Popup.Instance.ShouldBeDrawnNextGUIFrame);
+		}
+		finally
+		{
+			NetworkClientWrapper.Instance.ShutDown(false);
+			NetworkServerWrapper.Instance.ShutDown(false);
+			game.SetProcessMode(ProcessMode.SinglePlayer);
+		}
+	}
+
+	[Fact]
+	public void TheUpdateCheckListsANewerUpdateAndItsArchiveIsDownloadedAndUnpacked()
+	{
+		string folder = Directory.CreateTempSubdirectory().FullName;
+		// The update list is XML inside a '|'-split reply, so the '|' within each entry travels as &#124;.
+		File.WriteAllText(Path.Combine(folder, "updates"), "News|Poster|||V<updates><update>1501&#124;x</update><update>1400&#124;x</update></updates>|GREEN|OK||");
+		Directory.CreateDirectory(Path.Combine(folder, "ProgramData", "Versions"));
+		using (ZipFile zip = new ZipFile())
+		{
+			zip.CompressionLevel = Ionic.Zlib.CompressionLevel.None;
+			zip.AddEntry("1501/notes.txt", new string('u', 2000));
+			zip.Save(Path.Combine(folder, "ProgramData", "Versions", "OGame." + Configuration.NewPlatform + ".1501.zVERSION"));
+		}
+		int port = FreePort();
+		using WebServices.WebServer webServer = new WebServices.WebServer(port, folder);
+		webServer.Start();
+		global::Game game = global::Game.Instance;
+		game.GameSettings ??= new GameSettings();
+		game.GameSettings.UpdatesURL = "http://127.0.0.1:" + port + "/updates";
+		MainCameraLogic.Instance ??= new GameObject("Main Camera").AddComponent<MainCameraLogic>();
+		if (Language.Current == null)
+			Language.Initialize("English");
+
+		game.CheckForUpdates(MainCameraLogic.Instance);
+		Pump(() => game.OfficialUpdates.Count > 0);
+		Assert.Equal(1501, Assert.Single(game.OfficialUpdates).VersionNumber); //1400 is older than this version
+
+		game.StartUpdateProcess(); //the updater window's Download button
+		Pump(() => File.Exists(game.UpdateCacheFolder + "updatelist.txt"));
+		Assert.Equal("1501", File.ReadAllText(game.UpdateCacheFolder + "updatelist.txt"));
+		Assert.Equal(2000, new FileInfo(game.UpdateCacheFolder + "1501/notes.txt").Length);
+	}
+
 	private static void Pump(Func<bool> done)
 	{
 		Stopwatch waited = Stopwatch.StartNew();
@@ -95,6 +184,9 @@ public class NetworkTests
 			Assert.True(waited.Elapsed < TimeSpan.FromSeconds(10), "timed out");
 			NetworkServerWrapper.Instance.CheckServer();
 			NetworkClientWrapper.Instance.CheckClient();
+			NetworkClientWrapper.Instance.DiscoveryStatusCheck();
+			if (global::Game.Instance.UpdatesToDownload.Count > 0)
+				global::Game.Instance.StartDownloadingNextUpdate(); //as Game.UpdateStreaming does each frame
 			MonoBehaviour.AdvanceCoroutines();
 			Thread.Sleep(10);
 		}

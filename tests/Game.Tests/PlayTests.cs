@@ -106,8 +106,8 @@ public class PlayTests
 			int chunkID = player.CurrentChunk.ChunkPrimaryKeyID;
 			ZenmevelPoint location = player.CurrentLocation;
 
-			EscapeMenu.Instance.Show(); //opening it saves a single-player world
-			Assert.True(File.Exists(WorldFolder("PlayTests Save") + "world.dat"));
+			EscapeMenu.Instance.Show(); //once it opens, on the next GUI frame, it saves a single-player world
+			Assert.True(FramesUntil(() => File.Exists(WorldFolder("PlayTests Save") + "world.dat"), 3));
 			Assert.True(File.Exists(WorldFolder("PlayTests Save") + "regions.dat"));
 
 			// Exit > Quit, then Single Player > Load World > Load, answering No to the backup question.
@@ -157,6 +157,40 @@ public class PlayTests
 		{
 			Input.HeldKeys.Clear();
 			QuitAndDelete("PlayTests Stairs");
+		}
+	}
+
+	private static void WalkOntoAndTake(GameEntityType Door)
+	{
+		GameEntity door = Player.CurrentChunk.FindFirstGameEntityOfType(Door, AbsenteeType.FullSimulationChecking);
+		Assert.NotNull(door);
+		KeyCode key = door.CurrentLocation.X > Player.CurrentLocation.X ? KeyCode.D : KeyCode.A;
+		Input.HeldKeys.Add(key);
+		FramesUntil(() => System.Math.Abs(Player.CurrentLocation.X - door.CurrentLocation.X) < 40, 120);
+		Input.HeldKeys.Clear();
+		FramesUntil(() => Player.ActorInstanceSubData.CurrentMovementRateX == 0, 60);
+		Chunk from = Player.CurrentChunk;
+		Press(KeyCode.E, 1);
+		Assert.True(FramesUntil(() => Player.CurrentChunk != null && Player.CurrentChunk != from && global::Game.Instance.QueuedCrossChunkEffects.Count == 0, 300));
+	}
+
+	[Fact]
+	public void StairsStillTakeThePlayerOnWhenTheRoomsPassedThroughStayInMemory()
+	{
+		try
+		{
+			StartNewWorldAndPickACharacter("PlayTests Rooms");
+			WalkOntoAndTake(GameEntityType.OverlordStairsDown);
+			WalkOntoAndTake(GameEntityType.OverlordStairsDown);
+			Assert.Equal(DungeonNodeType.OverlordKeepInsurrectionMembers, Player.CurrentChunk.Metadata.DungeonNode.NodeType);
+			Assert.True(World.Instance.ChunksInMemory.Count >= 3);
+			WalkOntoAndTake(GameEntityType.OverlordStairsDown);
+			Assert.Equal(DungeonNodeType.OverlordKeepAtrium, Player.CurrentChunk.Metadata.DungeonNode.NodeType);
+		}
+		finally
+		{
+			Input.HeldKeys.Clear();
+			QuitAndDelete("PlayTests Rooms");
 		}
 	}
 
