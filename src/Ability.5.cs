@@ -587,6 +587,11 @@ public partial class Ability
             return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetRegion;
         if ( QueuedAbilityUse.NPCIDs == null || QueuedAbilityUse.NPCIDs.Count == 0 )
             return AbilityUseResultType.FailedDueToNotBeingAbleToFindNPC;
+        // The player who gave the order hears back: the dispatch windows unlock and close, and the
+        // mission's results text shows.
+        bool isLocalOrder = Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && UsingEntity != null &&
+            Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity;
+        string lastResultsMessage = "";
         for ( int i = 0; i < QueuedAbilityUse.NPCIDs.Count; i++ )
         {
             NPCStateDescriptor npc = World.Instance.FindDescriptorForNPC( QueuedAbilityUse.NPCIDs[i] );
@@ -595,9 +600,17 @@ public partial class Ability
             string resultsMessage;
             AbilityUseResultType resultType = TryExecuteInner_SendNPCOnDispatchMissionHelper( UsingEntity, npc, targetRegion, QueuedAbilityUse, Result, out resultsMessage );
             if ( resultType != AbilityUseResultType.Unknown )
+            {
+                if ( isLocalOrder )
+                    DispatchSpecificNPCInterface.Instance.isWaitingOnResponseFromServer = false;
                 return resultType;
+            }
+            if ( !string.IsNullOrEmpty( resultsMessage ) )
+                lastResultsMessage = resultsMessage;
         }
         Helper_ResyncStrategyGameData( QueuedAbilityUse, Result );
+        if ( isLocalOrder )
+            DispatchSpecificNPCInterface.Instance.ReceiveNotificationFromServerOfOrderPerformed( lastResultsMessage );
         return AbilityUseResultType.Success;
     }
     #endregion

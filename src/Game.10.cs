@@ -141,8 +141,8 @@ public partial class Game {
         if ( LocalPlayerAccount != null && LocalPlayerAccount.CurrentlyControlledEntity != null &&
             LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData != null ) {
             Vector2 location = LocalPlayerAccount.CurrentlyControlledEntity.PlayerCharacterInstanceSubData.WorldMapNonIsometricCoordinatesNonSim;
-            centerX = Mathf.RoundToInt( location.x );
-            centerY = Mathf.RoundToInt( location.y );
+            centerX = Mathf.RoundToInt( location.x * 128 );
+            centerY = Mathf.RoundToInt( location.y * 128 );
         }
         return ZenmevelRectangle.Create( centerX - ( ActualWidth >> 1 ), centerY - ( ActualHeight >> 1 ), ActualWidth, ActualHeight );
     }
@@ -184,17 +184,19 @@ public partial class Game {
     /// <summary>
     /// World-map tiles are diamonds 128 wide and 88 high (edge slope ISOMETRIC_EDGE_SLOPE), laid
     /// out as Region.GetRegionRectangleFromWorldMapTileCoordinates does; this is the centre of one.
+    /// The non-isometric coordinates count in tile widths (128 pixels): the world-map movement
+    /// speeds of 1 to 4 a second are tiles a second.
     /// </summary>
     public static Vector2 TranslateIsometricWorldMapTileCoordinatesToNonIsometricWorldMapCoordinates( ZenmevelPoint TileCoordinates ) {
-        return new Vector2( ( TileCoordinates.X - TileCoordinates.Y ) * 64 + 64, ( TileCoordinates.X + TileCoordinates.Y ) * 44 + 44 );
+        return new Vector2( ( TileCoordinates.X - TileCoordinates.Y ) * 0.5f + 0.5f, ( ( TileCoordinates.X + TileCoordinates.Y ) * 0.5f + 0.5f ) * ISOMETRIC_EDGE_SLOPE );
     }
 
     /// <summary>
     /// The tile whose diamond holds the point.
     /// </summary>
     public static ZenmevelPoint TranslateNonIsometricWorldMapCoordinatesToIsometricWorldMapTileCoordinates( Vector2 Location ) {
-        float xMinusY = ( Location.x - 64f ) / 64f;
-        float xPlusY = ( Location.y - 44f ) / 44f;
+        float xMinusY = ( Location.x - 0.5f ) * 2f;
+        float xPlusY = Location.y / ISOMETRIC_EDGE_SLOPE * 2f - 1f;
         return ZenmevelPoint.Create( Mathf.FloorToInt( ( xPlusY + xMinusY ) / 2f + 0.5f ), Mathf.FloorToInt( ( xPlusY - xMinusY ) / 2f + 0.5f ) );
     }
     #endregion
@@ -228,7 +230,7 @@ public partial class Game {
             if ( entity.PlayerCharacterInstanceSubData == null )
                 continue;
             Vector2 location = entity.PlayerCharacterInstanceSubData.WorldMapNonIsometricCoordinatesNonSim;
-            ZenmevelPoint center = ZenmevelPoint.Create( Mathf.RoundToInt( location.x ) - viewport.X, Mathf.RoundToInt( location.y ) - viewport.Y );
+            ZenmevelPoint center = ZenmevelPoint.Create( Mathf.RoundToInt( location.x * 128 ) - viewport.X, Mathf.RoundToInt( location.y * 128 ) - viewport.Y );
             entity.RenderOnWorldMap( renderer, viewport, center, false );
         }
     }

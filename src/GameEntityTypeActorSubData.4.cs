@@ -125,6 +125,14 @@ public partial class GameEntityTypeActorSubData
                 this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient;
                 break;
 
+            // A generator of the spot where enemy resistance members hide: a mark in the chunk,
+            // not a body, so nothing bumps into it.
+            case GameEntityType.EnemyResistanceHideSpotGeneratorOneTime:
+                profile.SetBothStancesFromAttackStance( AttackStance.Neutral );
+                profile.IsImmuneToAllCollisions = true;
+                this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient;
+                break;
+
             // Traps, stairs, signposts, the command flare and the other placed actors.
             default:
                 profile.SetBothStancesFromAttackStance( AttackStance.Neutral );

@@ -537,7 +537,10 @@ public class GameEntityTypeData
             GameEntityType.Sphinx, GameEntityType.Spikes, GameEntityType.Stairs,
             GameEntityType.StormTrap, GameEntityType.StormTrapDuplicate, GameEntityType.EnemyResistanceHideSpotGeneratorOneTime,
             GameEntityType.ArmorySignpostMageClass, GameEntityType.ArmorySignpostPerks, GameEntityType.MessageTombstone,
-            GameEntityType.MessageSignpost,
+            GameEntityType.MessageSignpost, GameEntityType.SpikeTrap, GameEntityType.BladeTrapVerticalNormal,
+            GameEntityType.BladeTrapVerticalSlow, GameEntityType.BladeTrapVerticalFast, GameEntityType.BladeTrapHorizontalNormal,
+            GameEntityType.BladeTrapHorizontalSlow, GameEntityType.BladeTrapHorizontalFast, GameEntityType.MineStationary,
+            GameEntityType.MineMoving,
         };
         for ( int i = 0; i < types.Length; i++ )
             ActorTypes.Add( types[i] );

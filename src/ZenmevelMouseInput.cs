@@ -31,6 +31,7 @@ public class ZenmevelMouseInput
     private bool isDoubleClick = false;
     private DateTime lastMouseDownTime = DateTime.MinValue;
     private int lastMouseDownButton = -1;
+    private readonly bool[] pressCounted = new bool[3];
 
     private ZenmevelMouseInput()
     {
@@ -56,13 +57,20 @@ public class ZenmevelMouseInput
             {
                 e.type = EventType.MouseDown;
                 e.button = button;
-                DateTime now = DateTime.Now;
-                this.isDoubleClick = this.lastMouseDownButton == button && ( now - this.lastMouseDownTime ).TotalSeconds < DOUBLE_CLICK_SECONDS;
-                this.lastMouseDownTime = now;
-                this.lastMouseDownButton = button;
-                this.clickType = button == 0 ? ClickType.Left : button == 1 ? ClickType.Right : ClickType.Middle;
+                // Update reads the mouse twice in a frame (MainCameraLogic.MainUpdateLogic and
+                // ActuallyRender): a press is timed once, or it would be a double click of itself.
+                if ( !this.pressCounted[button] )
+                {
+                    this.pressCounted[button] = true;
+                    DateTime now = DateTime.Now;
+                    this.isDoubleClick = this.lastMouseDownButton == button && ( now - this.lastMouseDownTime ).TotalSeconds < DOUBLE_CLICK_SECONDS;
+                    this.lastMouseDownTime = now;
+                    this.lastMouseDownButton = button;
+                    this.clickType = button == 0 ? ClickType.Left : button == 1 ? ClickType.Right : ClickType.Middle;
+                }
                 break;
             }
+            this.pressCounted[button] = false;
             if ( Input.GetMouseButtonUp( button ) )
             {
                 e.type = EventType.MouseUp;

@@ -50,9 +50,10 @@ public class GameTests
 		ZenmevelRectangle rect = Region.GetRegionRectangleFromWorldMapTileCoordinates(5, 3);
 		UnityEngine.Vector2 centre = global::Game.TranslateIsometricWorldMapTileCoordinatesToNonIsometricWorldMapCoordinates(ZenmevelPoint.Create(5, 3));
 
-		Assert.Equal(rect.X + rect.Width / 2, (int)centre.x);
-		Assert.Equal(rect.Y + rect.Height / 2, (int)centre.y);
-		ZenmevelPoint nearCorner = global::Game.TranslateNonIsometricWorldMapCoordinatesToIsometricWorldMapTileCoordinates(new UnityEngine.Vector2(centre.x + 60, centre.y + 2));
+		// The non-isometric coordinates count in tile widths of 128 pixels.
+		Assert.Equal(rect.X + rect.Width / 2, UnityEngine.Mathf.RoundToInt(centre.x * 128));
+		Assert.Equal(rect.Y + rect.Height / 2, UnityEngine.Mathf.RoundToInt(centre.y * 128));
+		ZenmevelPoint nearCorner = global::Game.TranslateNonIsometricWorldMapCoordinatesToIsometricWorldMapTileCoordinates(new UnityEngine.Vector2(centre.x + 60 / 128f, centre.y + 2 / 128f));
 		Assert.Equal(5, nearCorner.X);
 		Assert.Equal(3, nearCorner.Y);
 	}

@@ -1,12 +1,14 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Ionic.Zip;
 using UnityEngine;
 using Xunit;
 
 namespace Tests;
 
+[Collection("GUI windows")] //the wrappers and Game are one per process, and the failure paths show windows
 public class NetworkTests
 {
 	[Fact]
@@ -166,14 +168,24 @@ public class NetworkTests
 		if (Language.Current == null)
 			Language.Initialize("English");
 
-		game.CheckForUpdates(MainCameraLogic.Instance);
-		Pump(() => game.OfficialUpdates.Count > 0);
-		Assert.Equal(1501, Assert.Single(game.OfficialUpdates).VersionNumber); //1400 is older than this version
+		try
+		{
+			game.CheckForUpdates(MainCameraLogic.Instance);
+			Pump(() => game.OfficialUpdates.Count > 0);
+			Assert.Equal(1501, Assert.Single(game.OfficialUpdates).VersionNumber); //1400 is older than this version
 
-		game.StartUpdateProcess(); //the updater window's Download button
-		Pump(() => File.Exists(game.UpdateCacheFolder + "updatelist.txt"));
-		Assert.Equal("1501", File.ReadAllText(game.UpdateCacheFolder + "updatelist.txt"));
-		Assert.Equal(2000, new FileInfo(game.UpdateCacheFolder + "1501/notes.txt").Length);
+			game.StartUpdateProcess(); //the updater window's Download button
+			Pump(() => File.Exists(game.UpdateCacheFolder + "updatelist.txt"));
+			Assert.Equal("1501", File.ReadAllText(game.UpdateCacheFolder + "updatelist.txt"));
+			Assert.Equal(2000, new FileInfo(game.UpdateCacheFolder + "1501/notes.txt").Length);
+		}
+		finally
+		{
+			// The "new update" popup queued for the main menu would stand in front of other tests' menus.
+			game.OfficialUpdates.Clear();
+			((Queue<KeyValuePair<string, ZenmevelButtonClickDelegate>>)typeof(global::Game).GetField("nonBlockingPopups", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(game)).Clear();
+			Directory.Delete(folder, true);
+		}
 	}
 
 	private static void Pump(Func<bool> done)

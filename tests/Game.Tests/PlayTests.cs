@@ -61,11 +61,7 @@ public class PlayTests
 	/// </summary>
 	private static GameEntity StartNewWorldAndPickACharacter(string Name)
 	{
-		if (!global::Game.Instance.HasFinishedInit)
-		{
-			Program.Setup();
-			FramesUntil(() => global::Game.Instance.HasFinishedInit, 600);
-		}
+		StartTests.EnsureStarted();
 		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
 			global::Game.QuitGameAndTransitionToMainMenu();
 		ZenmevelGUIManager.Instance.HideAllWindows(); //the licence window of trial mode, or what other tests left open

@@ -19,19 +19,43 @@ public class StartTests
 		return Condition();
 	}
 
-	[Fact]
-	public void StartRunsTheInitStepsAndReachesTheMainMenu()
+	private static bool started;
+	private static bool finishedInit, guiImagesLoaded, trialModeAtInit, licenceWindowOpenAtInit, menuHeldBackByLicenceWindow;
+	private static RunStatus runStatusAtInit;
+
+	/// <summary>
+	/// The program starts once in a test process, for whichever test needs it first; what the init steps
+	/// left is kept for StartRunsTheInitStepsAndReachesTheMainMenu.
+	/// </summary>
+	public static void EnsureStarted()
 	{
+		if (started)
+			return;
+		started = true;
 		ZenmevelGUIManager.Instance.HideAllWindows(); //windows other tests left open would hold the menu back
 		GameImage.LoadingGameImages.Clear(); //and so would images they left half loaded
 		Program.Setup();
-		Assert.True(FramesUntil(() => global::Game.Instance.HasFinishedInit, 600));
-		Assert.Equal(RunStatus.GameStart, global::Game.Instance.RunStatus);
-		Assert.NotNull(global::Game.defButton.Image); //init step 3 ran to its end
-		Assert.True(global::Game.Instance.IsTrialModeEffective);
-		Assert.True(LicenseKeysWindow.Instance.ShouldBeDrawnNextGUIFrame); //init step 8, in trial mode
+		finishedInit = FramesUntil(() => global::Game.Instance.HasFinishedInit, 600);
+		runStatusAtInit = global::Game.Instance.RunStatus;
+		guiImagesLoaded = global::Game.defButton.Image != null; //init step 3 ran to its end
+		trialModeAtInit = global::Game.Instance.IsTrialModeEffective;
+		licenceWindowOpenAtInit = LicenseKeysWindow.Instance.ShouldBeDrawnNextGUIFrame; //init step 8, in trial mode
 		Program.Frame();
-		Assert.False(MainMenu.Instance.ShouldBeDrawnNextGUIFrame);
+		menuHeldBackByLicenceWindow = !MainMenu.Instance.ShouldBeDrawnNextGUIFrame;
+	}
+
+	[Fact]
+	public void StartRunsTheInitStepsAndReachesTheMainMenu()
+	{
+		EnsureStarted();
+		Assert.True(finishedInit);
+		Assert.Equal(RunStatus.GameStart, runStatusAtInit);
+		Assert.True(guiImagesLoaded);
+		Assert.True(trialModeAtInit);
+		Assert.True(licenceWindowOpenAtInit);
+		Assert.True(menuHeldBackByLicenceWindow);
+		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
+			global::Game.QuitGameAndTransitionToMainMenu(); //a world another test left running
 
 		// The user presses Escape: the licence window's Cancel.
 		Input.HeldKeys.Add(KeyCode.Escape);
