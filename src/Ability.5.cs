@@ -30,8 +30,20 @@ public partial class Ability
                 Region region = World.Instance.GetRegionByPrimaryKeyID( QueuedAbilityUse.TargetRegionID );
                 if ( region == null )
                     return AbilityUseResultType.FailedDueToNotBeingAbleToFindTargetRegion;
+                // A mercenary purification carries its coin cost in Magnitude.
+                if ( QueuedAbilityUse.Magnitude > 0 )
+                {
+                    if ( World.Instance.MercenaryCoinGlobalCounter < QueuedAbilityUse.Magnitude )
+                        return AbilityUseResultType.FailedDueToInvalidPurchaseType;
+                    World.Instance.MercenaryCoinGlobalCounter -= QueuedAbilityUse.Magnitude;
+                }
                 region.IsCorrupted = false;
                 Result.AddUpdatedRegion( region );
+                // As after a mass purification: tiles that follow purified neighbours go with it,
+                // and the land near purified ground is scouted.
+                World.Instance.CheckAllRegionsForAutoPurification( false );
+                World.Instance.CheckAllRegionsForAutoScouting();
+                Helper_ResyncStrategyGameData( QueuedAbilityUse, Result );
                 return AbilityUseResultType.Success;
             }
             #endregion
@@ -232,11 +244,57 @@ public partial class Ability
             return AbilityUseResultType.Success;
         }
 
+        // A melee-style attack aimed at nothing in particular hits whatever stands in front of its user.
+        if ( this.TypeData.UsesMeleeStyleFiring && UsingEntity != null && UsingEntity.CurrentChunk != null && UsingEntity.ActorInstanceSubData != null )
+        {
+            this.Helper_HitEverythingInFrontOf( UsingEntity, QueuedAbilityUse, Result );
+            this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
+            return AbilityUseResultType.Success;
+        }
+
         if ( UsingEntity != null && this.TypeData.RelatedOngoingConditionType != OngoingConditionType.None )
             UsingEntity.AddOngoingCondition( OngoingCondition.Create( this.TypeData.RelatedOngoingConditionType ) );
         if ( UsingEntity != null )
             this.Helper_StartCooldownsAndSpendAmmo( UsingEntity );
         return AbilityUseResultType.Success;
+    }
+
+    private static readonly List<GameEntity> workingMeleeTargets = new List<GameEntity>();
+
+    /// <summary>
+    /// The reach of a melee-style attack: the user's body widened by one body width towards the side
+    /// it faces and doubled in height around its centre (as GameEntity's interaction reach). Each
+    /// entity there that the user may strike (GetCanMeleeOrCleaveOtherEntity, not on its own side)
+    /// takes the standard hit.
+    /// </summary>
+    private void Helper_HitEverythingInFrontOf( GameEntity UsingEntity, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result )
+    {
+        ZenmevelRectangle reach = UsingEntity.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular );
+        if ( UsingEntity.GetFacing() == ActorFacingDirection.West )
+            reach.X = reach.X - reach.Width;
+        reach.Width = reach.Width + reach.Width;
+        reach.Y = reach.Y - ( reach.Height >> 1 );
+        reach.Height = reach.Height + reach.Height;
+
+        workingMeleeTargets.Clear();
+        List<GameEntity> entities = UsingEntity.CurrentChunk.GameEntities;
+        for ( int i = 0; i < entities.Count; i++ )
+        {
+            GameEntity other = entities[i];
+            if ( other == UsingEntity || other.DoNotSetDirectly_ToBeRemovedNow || other.CurrentStamina <= 0 )
+                continue;
+            if ( other.GetIsConsideredAbsentFromChunk( AbsenteeType.NewAbilityUse ) )
+                continue;
+            if ( !UsingEntity.GetCanMeleeOrCleaveOtherEntity( other ) || UsingEntity.GetIsOtherEntityImmuneToFriendlyFireFromMe( other ) )
+                continue;
+            if ( !reach.IntersectsWith( other.GetCollisionRectangle( CollisionType.WithActor, CollisionFlavor.Regular ) ) )
+                continue;
+            workingMeleeTargets.Add( other );
+        }
+        // Hitting may remove an entity from the chunk's list, so the targets are gathered first.
+        for ( int i = 0; i < workingMeleeTargets.Count; i++ )
+            this.Helper_HitTarget( UsingEntity, workingMeleeTargets[i], QueuedAbilityUse, Result );
+        workingMeleeTargets.Clear();
     }
 
     /// <summary>

@@ -163,8 +163,10 @@ public partial class Ability
                 NPCStateDescriptor npc = World.Instance.FindDescriptorForNPC( QueuedAbilityUse.NPCIDs[0] );
                 if ( npc == null || npc.AllyData == null ) { Outcome = AbilityUseResultType.FailedDueToNotBeingAbleToFindNPC; return true; }
                 if ( !npc.AllyData.IsAllowedToUndoMove ) { Outcome = AbilityUseResultType.FailedDueToHasAlreadyActed; return true; }
+                // Undone, the move no longer counts as the survivor's action this turn.
                 npc.AllyData.WorldMapLocation = npc.AllyData.PointToUndoTowards;
                 npc.AllyData.IsAllowedToUndoMove = false;
+                npc.AllyData.HasActedThisTurn = false;
                 Helper_ResyncStrategyGameData( QueuedAbilityUse, Result );
                 return true;
             }

@@ -159,6 +159,40 @@ public partial class AbilityTypeData
             case AbilityType.CommandFlare:
                 this.RelatedGameEntityType = GameEntityType.CommandFlare;
                 break;
+
+            // The primary spells of the first tier, where every new character's class is drawn
+            // from: blows, fists, a touch and whips, each named for its class's element, that
+            // strike in front of the caster (no shot entity).
+            case AbilityType.ThornPunch:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Lumbermancer, MagicElement.GreenEarth );
+                break;
+            case AbilityType.EarthWhip:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Stonebinder, MagicElement.GreenEarth );
+                break;
+            case AbilityType.WaterPunch:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Aquaurgist, MagicElement.BlueWater );
+                break;
+            case AbilityType.IcePunch:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Sleetlock, MagicElement.BlueWater );
+                break;
+            case AbilityType.EnergySlice:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Apothekineticist, MagicElement.None );
+                break;
+            case AbilityType.SolarPunch:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Illuminologist, MagicElement.WhiteLight );
+                break;
+            case AbilityType.FirePunch:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Forgician, MagicElement.RedFire );
+                break;
+            case AbilityType.BoneWhip:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Technozoologist, MagicElement.None );
+                break;
+            case AbilityType.StormFist:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Draftlock, MagicElement.YellowAir );
+                break;
+            case AbilityType.EntropicTouch:
+                this.SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType.Lvl1_Entropicist, MagicElement.PurpleEntropy );
+                break;
         }
 
         // A spell of a mage class fires from the key bind of its slot, as the HUD pairs them.
@@ -185,5 +219,21 @@ public partial class AbilityTypeData
             this.BaseAbilityName = Language.Current.GetValue( "AbilityType_Name_" + Type.ToString() );
             this.BaseAbilityDescription = Language.Current.GetValue( "AbilityType_Description_" + Type.ToString() );
         }
+    }
+
+    /// <summary>
+    /// A first-tier player attack that hits what stands in front of its caster (Ability's melee-style
+    /// handling), at the standard first-tier attack strength, twice a second. IsUsedByMageClassOfTier
+    /// stays 0: the attack rating (PostInitializeAll) rates only spells that fire a shot entity.
+    /// </summary>
+    private void SetAsMeleeStylePrimarySpellOfFirstTier( MageClassType Class, MagicElement Element )
+    {
+        this.IsUsedByMageClassType = Class;
+        this.MageClassAbilityCategory = MageClassAbilityCategory.Primary;
+        this.Element = Element;
+        this.UsesMeleeStyleFiring = true;
+        this.IsConsideredMeleeAttack = true;
+        this.BaseAttack = StandardPlayerAttackTier1;
+        this.Cooldowns = new AbilityTypeCooldownEntry[] { AbilityTypeCooldownEntry.Create( CooldownType.AbilityBarSpell, 0.5f ) };
     }
 }

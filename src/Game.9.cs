@@ -29,7 +29,8 @@ public partial class Game {
     }
 
     /// <summary>
-    /// In a running game with no other window up, OpenMenu opens the escape menu and
+    /// In a running game with no other window up (the HUD windows, which cannot be closed
+    /// automatically, do not count), OpenMenu opens the escape menu and
     /// OpenReference_StrategicOverview the strategic overview. A press is used up either way, so
     /// one made while another window was up (Escape also cancels windows) opens nothing later.
     /// </summary>
@@ -42,7 +43,7 @@ public partial class Game {
             return;
         if ( RunStatus == RunStatus.GameStart || ProcessMode == ProcessMode.MultiplayerServer
             || LocalPlayerAccount == null || LocalPlayerAccount.CurrentlyControlledEntity == null
-            || ZenmevelGUIManager.Instance.GetHasOpenWindow( false, false, true ) )
+            || ZenmevelGUIManager.Instance.GetHasOpenWindow( false, true, true ) )
             return;
         if ( openMenu )
             EscapeMenu.Instance.Show();
@@ -155,6 +156,9 @@ public partial class Game {
     /// only once until focus returns.
     /// </summary>
     public void CheckPauseStatus() {
+        // With focus back, a single-player game (paused only by losing focus) runs again.
+        if ( ApplicationHasFocus && ProcessMode == ProcessMode.SinglePlayer && RunStatus == RunStatus.Paused )
+            SetRunStatus( RunStatus.Running );
         if ( ApplicationHasFocus || HasIssuedPauseCommandSinceFocusWasLost )
             return;
         if ( ProcessMode != ProcessMode.SinglePlayer || RunStatus != RunStatus.Running )

@@ -98,6 +98,9 @@ public class MapGenerator
             Context.CleanupAfterAllUseIsDone();
             Context = null;
             C.HandleAnyChunkCellCopies();
+            // The region's monsters take their places on the enemy tiles the generation left.
+            if ( CreationType == ChunkCreationType.Normal )
+                C.DoPostCreationMonsterSpawn( false, null );
 
             int LogCount = 0;
 

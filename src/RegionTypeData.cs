@@ -318,6 +318,18 @@ public class RegionTypeData
             }
             this.InteriorFolder = this.Type.ToString();
         }
+
+        if ( biome != null )
+        {
+            // Two large monsters (a budget of 10 each) to every 30 by 30 tiles; one in a young
+            // world, whose first turns hold back 5 - GameTurn (the seeding needs at least that).
+            this.MonsterBudgetPerSquareOf900 = 20;
+            // The open country seeds the one roaming monster there is on its large walking-enemy
+            // tiles (underground, the chunk's population code swaps it for a leaping one); the
+            // overlord's keep holds only its own residents.
+            if ( this.Type != RegionType.OverlordKeep )
+                this.EnemyWalkingLargeTypes.Add( GameEntityType.Sphinx );
+        }
     }
 
     /// <summary>

@@ -36,7 +36,9 @@ public class UpdaterLaunchWindow : AbstractZenmevelWindow
     } );
 
     AddButton( 450, 26, Language.Current.GetValue( "Cancel" ), delegate () {
-      // Cancel only asks the main menu to draw on the next frame.
+      // Cancel closes the window and asks the main menu to draw on the next frame (the menu stays
+      // hidden while another window is open).
+      this.ShouldBeDrawnNextGUIFrame = false;
       MainMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
     } );
 

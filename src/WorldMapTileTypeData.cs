@@ -253,6 +253,26 @@ public class WorldMapTileTypeData
         HasInitialized = true;
         for ( WorldMapTileType i = WorldMapTileType.None; i < WorldMapTileType.Length; ++i )
             Lookup[(int)i] = new WorldMapTileTypeData( i );
+
+        // What survivors can build ("ConvertRegionToAbandonedTownClinic" builds an
+        // AbandonedTownClinic) goes up on the open ground, rubble or plain buildings of its own
+        // region.
+        foreach ( DispatchMissionType mission in Enum.GetValues( typeof( DispatchMissionType ) ) )
+        {
+            WorldMapTileType built;
+            string missionName = mission.ToString();
+            if ( !missionName.StartsWith( "ConvertRegionTo" ) || !Enum.TryParse( missionName.Substring( "ConvertRegionTo".Length ), out built ) )
+                continue;
+            for ( int i = 1; i < (int)WorldMapTileType.Length; i++ )
+            {
+                WorldMapTileTypeData site = Lookup[i];
+                if ( site.TileType == built || site.RegionTypeData != Lookup[(int)built].RegionTypeData )
+                    continue;
+                if ( site.BuildingType == GeneralBuildingType.Wilderness || site.BuildingType == GeneralBuildingType.Rubble ||
+                     site.BuildingType == GeneralBuildingType.BuildingsThatCanBeTurnedIntoOtherBuildings )
+                    site.CanBeTransformedInto.Add( built );
+            }
+        }
     }
     #endregion
     public static WorldMapTileTypeData[] Lookup = new WorldMapTileTypeData[(int)WorldMapTileType.Length];

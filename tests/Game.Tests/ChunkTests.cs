@@ -65,6 +65,18 @@ public class ChunkTests
 	}
 
 	[Fact]
+	public void GeneratedOutdoorChunkHoldsTheRegionsMonsters()
+	{
+		Region region = MakeRegion();
+		DungeonMetadata dungeon = region.CreateSurfaceDungeon();
+		ChunkMetadata metadata = ChunkMetadata.CreateFromDungeonNodeIfNotExists(dungeon.DungeonNodeList[0], region);
+
+		Chunk chunk = MapGenerator.Instance.GenerateChunk(metadata, region, ChunkCreationType.Normal);
+
+		Assert.Contains(chunk.GameEntities, e => e.TypeData.FinalType == GameEntityType.Sphinx);
+	}
+
+	[Fact]
 	public void UnknownStepNameIsLeftOutOfTheScript()
 	{
 		StartGameData();

@@ -6,7 +6,8 @@ namespace Tests;
 
 /// <summary>
 /// Menus and windows from the started program, through host's frame loop and real mouse clicks and key
-/// presses: the settings window saves and gives the main menu back, one click on a saved world only selects
+/// presses: the settings window saves and gives the main menu back, so does the updater window's Cancel, one
+/// click on a saved world only selects
 /// it, and in a game Escape opens the escape menu, whose Quit to Title returns to the main menu.
 /// </summary>
 [Collection("GUI windows")]
@@ -20,7 +21,7 @@ public class MenuTests
 	}
 
 	/// <summary>
-	/// The main menu of the one program start this test process has (made here if no test made it yet).
+	/// The main menu of the one program start this test process has.
 	/// </summary>
 	private static void AtTheMainMenu()
 	{
@@ -94,6 +95,18 @@ public class MenuTests
 			global::Game.Instance.GameSettings.PromptForWorldFolderBackupOnLoad = before;
 			global::Game.Instance.GameSettings.SaveToDisk();
 		}
+	}
+
+	[Fact]
+	public void UpdaterWindowsCancelClosesItAndGivesTheMainMenuBack()
+	{
+		AtTheMainMenu();
+		UpdaterLaunchWindow.Instance.ShouldBeDrawnNextGUIFrame = true; //what the menu's Updates button does
+		FramesUntil(() => false, 5);
+		Click(UpdaterLaunchWindow.Instance, Language.Current.GetValue("Cancel"));
+
+		Assert.False(UpdaterLaunchWindow.Instance.ShouldBeDrawnNextGUIFrame);
+		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 60));
 	}
 
 	[Fact]

@@ -212,4 +212,25 @@ public class PlayTests
 			QuitAndDelete("PlayTests Respawn");
 		}
 	}
+
+	[Fact]
+	public void PrimaryAttackKeyHurtsAMonsterInFrontOfThePlayer()
+	{
+		try
+		{
+			GameEntity player = StartNewWorldAndPickACharacter("PlayTests Attack");
+			int side = player.GetFacing() == ActorFacingDirection.West ? -1 : 1;
+			GameEntity monster = GameEntity.CreateNew(World.Instance.GetNextGameEntityPrimaryKeyID(GameEntityType.Sphinx), GameEntityType.Sphinx,
+				ZenmevelPoint.Create(player.CurrentLocation.X + side * 96, player.CurrentLocation.Y), 1f, null, player.CurrentChunk, CreationCollision.SkipBecauseAlreadyTested, -1);
+			Program.Frame();
+			float before = monster.CurrentStamina;
+
+			Press(KeyCode.J, 1); //the primary spell's default key
+			Assert.True(FramesUntil(() => monster.CurrentStamina < before, 30));
+		}
+		finally
+		{
+			QuitAndDelete("PlayTests Attack");
+		}
+	}
 }
