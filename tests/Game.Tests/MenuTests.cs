@@ -7,8 +7,8 @@ namespace Tests;
 /// <summary>
 /// Menus and windows from the started program, through host's frame loop and real mouse clicks and key
 /// presses: the settings window saves and gives the main menu back, so does the updater window's Cancel, one
-/// click on a saved world only selects
-/// it, and in a game Escape opens the escape menu, whose Quit to Title returns to the main menu.
+/// click on a saved world only selects it, and in a game Escape opens the escape menu, whose Quit to Title
+/// returns to the main menu.
 /// </summary>
 [Collection("GUI windows")]
 public class MenuTests
