@@ -4,9 +4,4 @@
 public class EnvironmentalThreatAttackProfileEntry
 {
     public AbilityType AbilityType;
-
-    public EnvironmentalThreatAttackProfileEntry( AbilityType AbilityType )
-    {
-        this.AbilityType = AbilityType;
-    }
 }

@@ -83,14 +83,6 @@ public class MersenneTwister
 	}
 
 	/// <summary>
-	/// 0 up to but not including MaxValue; 0 when MaxValue is 0 or less.
-	/// </summary>
-	public int Next(int MaxValue)
-	{
-		return Next(0, MaxValue);
-	}
-
-	/// <summary>
 	/// MinValue up to but not including MaxValue; MinValue when the range is empty.
 	/// </summary>
 	public int Next(int MinValue, int MaxValue)

@@ -34,25 +34,7 @@ public class ZenmevelCharacterDoubleBuffer
 		return this;
 	}
 
-	public ZenmevelCharacterDoubleBuffer Add(long Item)
-	{
-		GetBufferForAdding().Add(Item);
-		return this;
-	}
-
-	public ZenmevelCharacterDoubleBuffer Add(float Item)
-	{
-		GetBufferForAdding().Add(Item);
-		return this;
-	}
-
 	public ZenmevelCharacterDoubleBuffer Add(char Item)
-	{
-		GetBufferForAdding().Add(Item);
-		return this;
-	}
-
-	public ZenmevelCharacterDoubleBuffer Add(bool Item)
 	{
 		GetBufferForAdding().Add(Item);
 		return this;

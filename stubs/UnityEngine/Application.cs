@@ -81,8 +81,6 @@ namespace UnityEngine
     public sealed class Debug
     {
         public static void Log(object message) { Write(message, LogType.Log); }
-        public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogError(object message) { Write(message, LogType.Error); }
 
         public static void LogException(Exception exception)
         {
@@ -101,7 +99,6 @@ namespace UnityEngine
 
         /// <summary>Seconds since the engine started.</summary>
         public static float time { get { return (float)clock.Elapsed.TotalSeconds; } }
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
         /// <summary>Seconds the last frame took; whoever runs the frame loop sets it each frame.</summary>
         public static float deltaTime { get; set; }

@@ -66,7 +66,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return HeldKeys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return PressedKeys.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return ReleasedKeys.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
@@ -115,7 +114,6 @@ namespace UnityEngine
         public EventType rawType { get { return rawEventType; } }
         public Vector2 mousePosition { get; set; }
         public int button { get; set; }
-        public KeyCode keyCode { get; set; }
 
         public bool isMouse
         {

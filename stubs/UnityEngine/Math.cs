@@ -79,7 +79,7 @@ namespace UnityEngine
         public float m00, m01, m02, m03;
         public float m10, m11, m12, m13;
         public float m20, m21, m22, m23;
-        public float m30, m31, m32, m33;
+        public float m33;
 
         /// <summary>Translation, rotation and scale in one matrix, as the engine builds it.</summary>
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -186,8 +186,5 @@ namespace UnityEngine
         {
             return min + (float)generator.NextDouble() * (max - min);
         }
-
-        /// <summary>A number from 0 to 1.</summary>
-        public static float value { get { return (float)generator.NextDouble(); } }
     }
 }
