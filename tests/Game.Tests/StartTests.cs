@@ -27,7 +27,7 @@ public class StartTests
 	/// The program starts once in a test process, for whichever test needs it first; what the init steps
 	/// left is kept for StartRunsTheInitStepsAndReachesTheMainMenu.
 	/// </summary>
-	public static void EnsureStarted()
+	internal static void EnsureStarted()
 	{
 		if (started)
 			return;
