@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Tests.Drive;
 
 namespace Tests;
 
@@ -13,13 +14,6 @@ namespace Tests;
 [Collection("GUI windows")]
 public class MenuTests
 {
-	private static bool FramesUntil(System.Func<bool> Condition, int MaxFrames)
-	{
-		for (int i = 0; i < MaxFrames && !Condition(); i++)
-			Program.Frame();
-		return Condition();
-	}
-
 	/// <summary>
 	/// The main menu of the one program start this test process has.
 	/// </summary>

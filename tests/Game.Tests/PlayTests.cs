@@ -2,6 +2,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Tests.Drive;
 
 namespace Tests;
 
@@ -13,46 +14,12 @@ namespace Tests;
 [Collection("GUI windows")]
 public class PlayTests
 {
-	private static bool FramesUntil(System.Func<bool> Condition, int MaxFrames)
-	{
-		for (int i = 0; i < MaxFrames && !Condition(); i++)
-			Program.Frame();
-		return Condition();
-	}
-
-	private static object Field(object Owner, string Name)
-	{
-		return Owner.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Owner);
-	}
-
 	/// <summary>
 	/// What a click on the window's button runs.
 	/// </summary>
 	private static void Click(object Window, string ButtonField)
 	{
 		((ZenmevelButtonClickDelegate)Field(Field(Window, ButtonField), "clickDelegate"))();
-	}
-
-	private static void Press(KeyCode Key, int FramesHeld)
-	{
-		Input.HeldKeys.Add(Key);
-		Input.PressedKeys.Add(Key);
-		Program.Frame();
-		Input.PressedKeys.Clear();
-		for (int i = 1; i < FramesHeld; i++)
-			Program.Frame();
-		Input.HeldKeys.Remove(Key);
-		Program.Frame();
-	}
-
-	private static GameEntity Player
-	{
-		get { return global::Game.Instance.LocalPlayerAccount == null ? null : global::Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
-	}
-
-	private static string WorldFolder(string Name)
-	{
-		return Configuration.CurrentDirectory + "Worlds/" + Name + "/";
 	}
 
 	/// <summary>
@@ -82,14 +49,6 @@ public class PlayTests
 		// Keys act once the screen has faded in and the closed windows' short grace time is over.
 		FramesUntil(() => global::Game.Instance.QueuedCrossChunkEffects.Count == 0 && global::Game.Instance.AmountOfTimeSinceWindowOpen >= 0.2f, 300);
 		return Player;
-	}
-
-	private static void QuitAndDelete(string Name)
-	{
-		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
-			global::Game.QuitGameAndTransitionToMainMenu();
-		if (Directory.Exists(WorldFolder(Name)))
-			Directory.Delete(WorldFolder(Name), true);
 	}
 
 	[Fact]

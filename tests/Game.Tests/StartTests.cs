@@ -1,6 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Tests.Drive;
 
 namespace Tests;
 
@@ -12,13 +13,6 @@ namespace Tests;
 [Collection("GUI windows")]
 public class StartTests
 {
-	private static bool FramesUntil(System.Func<bool> Condition, int MaxFrames)
-	{
-		for (int i = 0; i < MaxFrames && !Condition(); i++)
-			Program.Frame();
-		return Condition();
-	}
-
 	private static bool started;
 	private static bool finishedInit, guiImagesLoaded, trialModeAtInit, licenceWindowOpenAtInit, menuHeldBackByLicenceWindow;
 	private static RunStatus runStatusAtInit;

@@ -3,6 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Zenmevel.HotM.ExternalVis;
+using static Tests.Drive;
 
 namespace Tests;
 
@@ -14,40 +15,6 @@ namespace Tests;
 [Collection("GUI windows")]
 public class StrategyTests
 {
-	private static bool FramesUntil(System.Func<bool> Condition, int MaxFrames)
-	{
-		for (int i = 0; i < MaxFrames && !Condition(); i++)
-			Program.Frame();
-		return Condition();
-	}
-
-	private static object Field(object Owner, string Name)
-	{
-		return Owner.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Owner);
-	}
-
-	private static void Press(KeyCode Key, int FramesHeld)
-	{
-		Input.HeldKeys.Add(Key);
-		Input.PressedKeys.Add(Key);
-		Program.Frame();
-		Input.PressedKeys.Clear();
-		for (int i = 1; i < FramesHeld; i++)
-			Program.Frame();
-		Input.HeldKeys.Remove(Key);
-		Program.Frame();
-	}
-
-	private static GameEntity Player
-	{
-		get { return global::Game.Instance.LocalPlayerAccount == null ? null : global::Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
-	}
-
-	private static string WorldFolder(string Name)
-	{
-		return Configuration.CurrentDirectory + "Worlds/" + Name + "/";
-	}
-
 	/// <summary>
 	/// Keys act once no use is pending and a closed window's short grace time is over.
 	/// </summary>
@@ -80,15 +47,6 @@ public class StrategyTests
 		Player.TryToUseChunkTransitionAbility(AbilityType.ExitToWorldMapChunk, null, -1, -1, false, false, true);
 		Assert.True(FramesUntil(() => Player.CurrentChunk == null && Player.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly, 600));
 		SettleOnWorldMap();
-	}
-
-	private static void QuitAndDelete(string Name)
-	{
-		Input.HeldKeys.Clear();
-		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
-			global::Game.QuitGameAndTransitionToMainMenu();
-		if (Directory.Exists(WorldFolder(Name)))
-			Directory.Delete(WorldFolder(Name), true);
 	}
 
 	private static void StandOn(ZenmevelPoint Tile)
