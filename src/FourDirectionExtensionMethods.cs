@@ -1,11 +1,10 @@
 public static class FourDirectionExtensionMethods
 {
     /// <summary>
-    /// The direction facing the other way; Length (no direction) stays Length.
+    /// The direction facing the other way, as Mat.Opposite gives it.
     /// </summary>
     public static FourDirection Opposite( this FourDirection Direction )
     {
-        if ( Direction == FourDirection.Length ) return FourDirection.Length;
-        return (FourDirection)( ( (int)Direction + 2 ) % (int)FourDirection.Length );
+        return Mat.Opposite( Direction );
     }
 }
