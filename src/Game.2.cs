@@ -693,6 +693,7 @@ public partial class Game {
         if (FreezeGameLoop) {
             return;
         }
+        Cutscene.ProcessSimForCurrentCutscene();
         // Servers simulate whatever the run status is. A true result from ProcessSimStep ends the
         // cycle before pausing is applied.
         if (( this.RunStatus == RunStatus.Running || this.RunStatus == RunStatus.Paused || this.ProcessMode == global::ProcessMode.MultiplayerServer )&& World.Instance.GetIsLoaded()) {
