@@ -1,5 +1,6 @@
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Tests;
 
@@ -49,5 +50,56 @@ internal static class Drive
 			global::Game.QuitGameAndTransitionToMainMenu();
 		if (Directory.Exists(WorldFolder(Name)))
 			Directory.Delete(WorldFolder(Name), true);
+	}
+
+	/// <summary>
+	/// What a click on the window's button runs.
+	/// </summary>
+	internal static void Click(object Window, string ButtonField)
+	{
+		((ZenmevelButtonClickDelegate)Field(Field(Window, ButtonField), "clickDelegate"))();
+	}
+
+	/// <summary>
+	/// From the main menu: Single Player, Create New World with the given name, then the first character the
+	/// picker offers. Returns the player's character once it stands in its first chunk.
+	/// </summary>
+	internal static GameEntity StartNewWorldAndPickACharacter(string Name)
+	{
+		StartTests.EnsureStarted();
+		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
+			global::Game.QuitGameAndTransitionToMainMenu();
+		ZenmevelGUIManager.Instance.HideAllWindows(); //the licence window of trial mode, or what other tests left open
+		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 300));
+		if (Directory.Exists(WorldFolder(Name)))
+			Directory.Delete(WorldFolder(Name), true);
+
+		Click(MainMenu.Instance, "btnCreateNewWorld");
+		((ZenmevelTextbox)Field(StartNewWorldPopup.Instance, "txtWorldName")).SetText(Name);
+		StartNewWorldPopup.Instance.StartNewWorldPopup_OK();
+		Assert.Equal(RunStatus.Running, global::Game.Instance.RunStatus);
+		Assert.NotEmpty(World.Instance.AllRegions);
+
+		Assert.True(FramesUntil(() => PickNewCharacterMenu.Instance.AvailableEntities.Count > 0, 300));
+		typeof(PickNewCharacterMenu).GetMethod("HandleOptionChosen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PickNewCharacterMenu.Instance, new object[] { 0 });
+		RenameNewCharacterWindow.Instance.RenameNewCharacterWindow_Confirm();
+		Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
+		// Keys act once the screen has faded in and the closed windows' short grace time is over.
+		FramesUntil(() => global::Game.Instance.QueuedCrossChunkEffects.Count == 0 && global::Game.Instance.AmountOfTimeSinceWindowOpen >= 0.2f, 300);
+		return Player;
+	}
+
+	internal static void WalkOntoAndTake(GameEntityType Door)
+	{
+		GameEntity door = Player.CurrentChunk.FindFirstGameEntityOfType(Door, AbsenteeType.FullSimulationChecking);
+		Assert.NotNull(door);
+		KeyCode key = door.CurrentLocation.X > Player.CurrentLocation.X ? KeyCode.D : KeyCode.A;
+		Input.HeldKeys.Add(key);
+		FramesUntil(() => System.Math.Abs(Player.CurrentLocation.X - door.CurrentLocation.X) < 40, 120);
+		Input.HeldKeys.Clear();
+		FramesUntil(() => Player.ActorInstanceSubData.CurrentMovementRateX == 0, 60);
+		Chunk from = Player.CurrentChunk;
+		Press(KeyCode.E, 1);
+		Assert.True(FramesUntil(() => Player.CurrentChunk != null && Player.CurrentChunk != from && global::Game.Instance.QueuedCrossChunkEffects.Count == 0, 300));
 	}
 }

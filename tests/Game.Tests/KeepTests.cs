@@ -1,0 +1,59 @@
+using UnityEngine;
+using Xunit;
+using static Tests.Drive;
+
+namespace Tests;
+
+/// <summary>
+/// The keep a new game starts in, from the program's start: where the player comes in, the survivors
+/// waiting two floors down and what they say, and the scenes the game plays.
+/// </summary>
+[Collection("GUI windows")]
+public class KeepTests
+{
+	[Fact]
+	public void SurvivorsWaitInTheInsurrectionRoomAndEachHasALine()
+	{
+		string log = Configuration.GetLocalApplicationDataFolder() + "DebugLog.txt";
+		long logLength = File.Exists(log) ? new FileInfo(log).Length : 0;
+		try
+		{
+			StartNewWorldAndPickACharacter("KeepTests Survivors");
+			WalkOntoAndTake(GameEntityType.OverlordStairsDown);
+			WalkOntoAndTake(GameEntityType.OverlordStairsDown);
+			Chunk room = Player.CurrentChunk;
+			Assert.Equal(DungeonNodeType.OverlordKeepInsurrectionMembers, room.Metadata.DungeonNode.NodeType);
+			List<GameEntity> survivors = World.Instance.NPCStateDescriptors.Take(4).Select(n => n.Entity).Where(e => e != Player).ToList();
+			Assert.NotEmpty(survivors);
+			Assert.All(survivors, s => Assert.Same(room, s.CurrentChunk));
+			Assert.All(survivors, s => Assert.NotEqual("", s.CharacterInstanceSubData.GetCurrentDialogueString(s)));
+
+			// Walking up to one of them opens its dialogue.
+			Input.HeldKeys.Add(survivors[0].CurrentLocation.X > Player.CurrentLocation.X ? KeyCode.D : KeyCode.A);
+			Assert.True(FramesUntil(() => Player.PlayerCharacterInstanceSubData.CurrentlyTalkingToNPC != null, 120));
+			Assert.Contains(Player.PlayerCharacterInstanceSubData.CurrentlyTalkingToNPC, survivors);
+
+			using (FileStream stream = new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+			{
+				stream.Seek(logLength, SeekOrigin.Begin);
+				Assert.DoesNotContain("FindFallbackSpawnPoint", new StreamReader(stream).ReadToEnd());
+			}
+		}
+		finally
+		{
+			QuitAndDelete("KeepTests Survivors");
+		}
+	}
+
+	[Fact]
+	public void StartedCutsceneLoadsAndPlaysToItsEnd()
+	{
+		StartTests.EnsureStarted();
+		Cutscene.StartTestCutscene(); //what the developer panel's Dev Test Cutscene button runs
+		Assert.NotNull(Cutscene.CurrentScene);
+		Assert.NotEmpty(Cutscene.CurrentScene.Segments);
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		Assert.True(FramesUntil(() => Cutscene.CurrentScene == null || clock.Elapsed.TotalSeconds > 10, 1000000));
+		Assert.Null(Cutscene.CurrentScene);
+	}
+}
