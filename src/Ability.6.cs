@@ -102,8 +102,17 @@ public partial class Ability
 
             #region Text interjections
             case AbilityType.StartTextInterjection:
+            {
+                // A one-time type shows once for each player: later requests are dropped.
+                PlayerAccount account = UsingEntity == null ? null : UsingEntity.GetAssociatedPlayerAccount();
+                if ( account != null && TextInterjectionTypeData.Lookup[(int)QueuedAbilityUse.TextInterjectionType].IsOneTimePerPlayer )
+                {
+                    if ( account.EncounteredOneTimeInterjectionTypes.Contains( QueuedAbilityUse.TextInterjectionType ) ) return true;
+                    account.EncounteredOneTimeInterjectionTypes.Add( QueuedAbilityUse.TextInterjectionType );
+                }
                 Helper_StartTextInterjection( UsingEntity, QueuedAbilityUse );
                 return true;
+            }
             case AbilityType.EndTextInterjection:
             {
                 if ( UsingEntity == null || UsingEntity.PlayerCharacterInstanceSubData == null ) { Outcome = AbilityUseResultType.FailedDueToMissingTargetEntity; return true; }

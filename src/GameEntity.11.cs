@@ -265,6 +265,24 @@ public partial class GameEntity
     }
 
     /// <summary>
+    /// Interact or Confirm, pressed once the page is typed out, turns the local player's interjection
+    /// to its next page; past the last one CheckForInvalidTextInterjection ends it. Presses made while
+    /// a page types are dropped.
+    /// </summary>
+    private void TurnTextInterjectionPageOnKeyPress()
+    {
+        if (PlayerCharacterInstanceSubData.InTextInterjection == TextInterjectionType.None) return;
+        Game game = Game.Instance;
+        InputSource[] pressed = game.DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress;
+        bool next = pressed[(int)KeyBind.Interact] != InputSource.None || pressed[(int)KeyBind.Confirm] != InputSource.None;
+        pressed[(int)KeyBind.Interact] = pressed[(int)KeyBind.Confirm] = InputSource.None;
+        if (!next || !game.TextInterjectionHaveReachedEndOfCurrentPage) return;
+        game.TextInterjectionCharactersToShow = 0f;
+        game.TextInterjectionHaveReachedEndOfCurrentPage = false;
+        PlayerCharacterInstanceSubData.TextInterjectionPageNumber++;
+    }
+
+    /// <summary>
     /// Turns the local player's held and newly pressed keys into movement, jumps, ability uses and
     /// interactions. Order matters: halting, window focus and absence checks each return early
     /// before any input is used.
@@ -284,6 +302,7 @@ public partial class GameEntity
             if (isHalted)
             {
                 if (CurrentChunk != null) QueueMovementCommand(0f, 0f, true);
+                TurnTextInterjectionPageOnKeyPress();
                 return;
             }
         }

@@ -253,6 +253,9 @@ public partial class GameEntity
         {
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedXMultiplierNonSim = 0;
             PlayerCharacterInstanceSubData.WorldMapMovementSpeedYMultiplierNonSim = 0;
+            // Off the chunks, where no sim step checks the interjection, its end is checked here.
+            TurnTextInterjectionPageOnKeyPress();
+            CheckForInvalidTextInterjection();
         }
         else if (IsPulledOutOfTime)
         {

@@ -354,6 +354,17 @@ public partial class GameEntity
             {
                 if (Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.TypeData.FinalType != GameEntityType.PlayerJustCreatedAccountIntermediateState)
                     StatisticSet.RecordChunkEntry(NewChunk.Metadata.DungeonNode.NodeType, NewChunk.Region.TypeData);
+
+                // The room's own interjection, shown once per chunk where its type logs the visit.
+                TextInterjectionType entering = NewChunk.Metadata.DungeonNode.GetTextInterjectionUponEntering(NewChunk);
+                if (entering != TextInterjectionType.None && !Game.Instance.LocalPlayerAccount.VisitedChunkIDs.Contains(NewChunk.ChunkPrimaryKeyID))
+                {
+                    if (TextInterjectionTypeData.Lookup[(int)entering].ShouldLogVisitedChunk)
+                        Game.Instance.LocalPlayerAccount.VisitedChunkIDs.Add(NewChunk.ChunkPrimaryKeyID);
+                    QueuedAbilityUse enteringUse = QueuedAbilityUse.Create(this.PrimaryKeyID, Ability.Create(AbilityType.StartTextInterjection));
+                    enteringUse.TextInterjectionType = entering;
+                    Game.Instance.QueueAbilityUse(enteringUse);
+                }
             }
         }
 

@@ -128,7 +128,7 @@ public partial class GameEntityTypeActorSubData
     public int NumberToSeedWhenMiniBoss = 1;
     public string SoundEffectOnMelee = "";
     public string FirstNameSubdirectory = "VillainPart1", LastNameSubdirectory = "VillainPart2";
-    public string BaseSeparatorBetweenFirstAndLastName = "";
+    public string BaseSeparatorBetweenFirstAndLastName = " ";
     public bool ShouldOnlyHaveFirstNames = false;
     public int SecondaryGravityFixedRate = 0, PersonalGravityFixedRate = 0, PersonalGravityAcceleration = 2400;
     public float PersonalGravityMaxRate = 2400;

@@ -1,5 +1,6 @@
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Tests;
 
@@ -20,8 +21,12 @@ internal static class Drive
 		return Owner.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Owner);
 	}
 
+	/// <summary>
+	/// A key pressed and held for some frames, once any text interjection holding the player is read through.
+	/// </summary>
 	internal static void Press(KeyCode Key, int FramesHeld)
 	{
+		ReadThroughInterjections();
 		Input.HeldKeys.Add(Key);
 		Input.PressedKeys.Add(Key);
 		Program.Frame();
@@ -30,6 +35,66 @@ internal static class Drive
 			Program.Frame();
 		Input.HeldKeys.Remove(Key);
 		Program.Frame();
+	}
+
+	/// <summary>
+	/// What a player does while a text interjection holds the character: waits until each page is typed out and
+	/// presses Return for the next, until it ends. Returns the presses it took.
+	/// </summary>
+	internal static int ReadThroughInterjections()
+	{
+		int presses = 0;
+		System.Func<bool> held = () => Player != null && Player.PlayerCharacterInstanceSubData != null && Player.PlayerCharacterInstanceSubData.InTextInterjection != TextInterjectionType.None;
+		while (held() && presses < 10)
+		{
+			if (!FramesUntil(() => !held() || global::Game.Instance.TextInterjectionHaveReachedEndOfCurrentPage, 600) || !held())
+				break;
+			Input.HeldKeys.Add(KeyCode.Return);
+			Input.PressedKeys.Add(KeyCode.Return);
+			Program.Frame();
+			Input.PressedKeys.Clear();
+			Input.HeldKeys.Remove(KeyCode.Return);
+			Program.Frame();
+			presses++;
+		}
+		return presses;
+	}
+
+	/// <summary>
+	/// What a click on the window's button runs.
+	/// </summary>
+	internal static void Click(object Window, string ButtonField)
+	{
+		((ZenmevelButtonClickDelegate)Field(Field(Window, ButtonField), "clickDelegate"))();
+	}
+
+	/// <summary>
+	/// From the main menu: Single Player, Create New World with the given name, then the first character the
+	/// picker offers. Returns the player's character once it stands in its first chunk.
+	/// </summary>
+	internal static GameEntity StartNewWorldAndPickACharacter(string Name)
+	{
+		StartTests.EnsureStarted();
+		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
+			global::Game.QuitGameAndTransitionToMainMenu();
+		ZenmevelGUIManager.Instance.HideAllWindows(); //the licence window of trial mode, or what other tests left open
+		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 300));
+		if (Directory.Exists(WorldFolder(Name)))
+			Directory.Delete(WorldFolder(Name), true);
+
+		Click(MainMenu.Instance, "btnCreateNewWorld");
+		((ZenmevelTextbox)Field(StartNewWorldPopup.Instance, "txtWorldName")).SetText(Name);
+		StartNewWorldPopup.Instance.StartNewWorldPopup_OK();
+		Assert.Equal(RunStatus.Running, global::Game.Instance.RunStatus);
+		Assert.NotEmpty(World.Instance.AllRegions);
+
+		Assert.True(FramesUntil(() => PickNewCharacterMenu.Instance.AvailableEntities.Count > 0, 300));
+		typeof(PickNewCharacterMenu).GetMethod("HandleOptionChosen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PickNewCharacterMenu.Instance, new object[] { 0 });
+		RenameNewCharacterWindow.Instance.RenameNewCharacterWindow_Confirm();
+		Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
+		// Keys act once the screen has faded in and the closed windows' short grace time is over.
+		FramesUntil(() => global::Game.Instance.QueuedCrossChunkEffects.Count == 0 && global::Game.Instance.AmountOfTimeSinceWindowOpen >= 0.2f, 300);
+		return Player;
 	}
 
 	internal static GameEntity Player

@@ -14,43 +14,6 @@ namespace Tests;
 [Collection("GUI windows")]
 public class PlayTests
 {
-	/// <summary>
-	/// What a click on the window's button runs.
-	/// </summary>
-	private static void Click(object Window, string ButtonField)
-	{
-		((ZenmevelButtonClickDelegate)Field(Field(Window, ButtonField), "clickDelegate"))();
-	}
-
-	/// <summary>
-	/// From the main menu: Single Player, Create New World with the given name, then the first character the
-	/// picker offers. Returns the player's character once it stands in its first chunk.
-	/// </summary>
-	private static GameEntity StartNewWorldAndPickACharacter(string Name)
-	{
-		StartTests.EnsureStarted();
-		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
-			global::Game.QuitGameAndTransitionToMainMenu();
-		ZenmevelGUIManager.Instance.HideAllWindows(); //the licence window of trial mode, or what other tests left open
-		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 300));
-		if (Directory.Exists(WorldFolder(Name)))
-			Directory.Delete(WorldFolder(Name), true);
-
-		Click(MainMenu.Instance, "btnCreateNewWorld");
-		((ZenmevelTextbox)Field(StartNewWorldPopup.Instance, "txtWorldName")).SetText(Name);
-		StartNewWorldPopup.Instance.StartNewWorldPopup_OK();
-		Assert.Equal(RunStatus.Running, global::Game.Instance.RunStatus);
-		Assert.NotEmpty(World.Instance.AllRegions);
-
-		Assert.True(FramesUntil(() => PickNewCharacterMenu.Instance.AvailableEntities.Count > 0, 300));
-		typeof(PickNewCharacterMenu).GetMethod("HandleOptionChosen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PickNewCharacterMenu.Instance, new object[] { 0 });
-		RenameNewCharacterWindow.Instance.RenameNewCharacterWindow_Confirm();
-		Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
-		// Keys act once the screen has faded in and the closed windows' short grace time is over.
-		FramesUntil(() => global::Game.Instance.QueuedCrossChunkEffects.Count == 0 && global::Game.Instance.AmountOfTimeSinceWindowOpen >= 0.2f, 300);
-		return Player;
-	}
-
 	[Fact]
 	public void NewWorldIsSavedByTheEscapeMenuAndLoadsBackWithItsPlayerInPlace()
 	{
@@ -107,6 +70,7 @@ public class PlayTests
 			GameEntity arrival = Player.CurrentChunk.FindFirstGameEntityOfType(GameEntityType.OverlordStairsUp, AbsenteeType.FullSimulationChecking);
 			Assert.NotNull(arrival);
 			Assert.Equal(arrival.CurrentLocation.X, Player.CurrentLocation.X);
+			Assert.True(FramesUntil(() => Player.PlayerCharacterInstanceSubData.InTextInterjection == TextInterjectionType.EnteringOverlordKeepFirstOpenAirFreefall, 60)); //the room's own
 		}
 		finally
 		{
@@ -117,6 +81,7 @@ public class PlayTests
 
 	private static void WalkOntoAndTake(GameEntityType Door)
 	{
+		ReadThroughInterjections();
 		GameEntity door = Player.CurrentChunk.FindFirstGameEntityOfType(Door, AbsenteeType.FullSimulationChecking);
 		Assert.NotNull(door);
 		KeyCode key = door.CurrentLocation.X > Player.CurrentLocation.X ? KeyCode.D : KeyCode.A;
@@ -161,6 +126,7 @@ public class PlayTests
 			player.AddToStamina(-(player.CurrentStamina + 1), StaminaChangeType.NormalEnemyAtack);
 			Program.Frame();
 			Assert.True(player.IsDeadPlayer);
+			Assert.True(FramesUntil(() => player.PlayerCharacterInstanceSubData.InTextInterjection == TextInterjectionType.PlayerHasDiedWhenItCostsAStrategicTurn, 60)); //a death costs a turn from Adept up
 
 			Press(KeyCode.E, 1);
 			Assert.True(FramesUntil(() => !Player.IsDeadPlayer && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
