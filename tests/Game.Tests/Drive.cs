@@ -21,8 +21,12 @@ internal static class Drive
 		return Owner.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Owner);
 	}
 
+	/// <summary>
+	/// A key pressed and held for some frames, once any text interjection holding the player is read through.
+	/// </summary>
 	internal static void Press(KeyCode Key, int FramesHeld)
 	{
+		ReadThroughInterjections();
 		Input.HeldKeys.Add(Key);
 		Input.PressedKeys.Add(Key);
 		Program.Frame();
@@ -33,23 +37,27 @@ internal static class Drive
 		Program.Frame();
 	}
 
-	internal static GameEntity Player
+	/// <summary>
+	/// What a player does while a text interjection holds the character: waits until each page is typed out and
+	/// presses Return for the next, until it ends. Returns the presses it took.
+	/// </summary>
+	internal static int ReadThroughInterjections()
 	{
-		get { return global::Game.Instance.LocalPlayerAccount == null ? null : global::Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
-	}
-
-	internal static string WorldFolder(string Name)
-	{
-		return Configuration.CurrentDirectory + "Worlds/" + Name + "/";
-	}
-
-	internal static void QuitAndDelete(string Name)
-	{
-		Input.HeldKeys.Clear();
-		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
-			global::Game.QuitGameAndTransitionToMainMenu();
-		if (Directory.Exists(WorldFolder(Name)))
-			Directory.Delete(WorldFolder(Name), true);
+		int presses = 0;
+		System.Func<bool> held = () => Player != null && Player.PlayerCharacterInstanceSubData != null && Player.PlayerCharacterInstanceSubData.InTextInterjection != TextInterjectionType.None;
+		while (held() && presses < 10)
+		{
+			if (!FramesUntil(() => !held() || global::Game.Instance.TextInterjectionHaveReachedEndOfCurrentPage, 600) || !held())
+				break;
+			Input.HeldKeys.Add(KeyCode.Return);
+			Input.PressedKeys.Add(KeyCode.Return);
+			Program.Frame();
+			Input.PressedKeys.Clear();
+			Input.HeldKeys.Remove(KeyCode.Return);
+			Program.Frame();
+			presses++;
+		}
+		return presses;
 	}
 
 	/// <summary>
@@ -89,8 +97,28 @@ internal static class Drive
 		return Player;
 	}
 
+	internal static GameEntity Player
+	{
+		get { return global::Game.Instance.LocalPlayerAccount == null ? null : global::Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity; }
+	}
+
+	internal static string WorldFolder(string Name)
+	{
+		return Configuration.CurrentDirectory + "Worlds/" + Name + "/";
+	}
+
+	internal static void QuitAndDelete(string Name)
+	{
+		Input.HeldKeys.Clear();
+		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
+			global::Game.QuitGameAndTransitionToMainMenu();
+		if (Directory.Exists(WorldFolder(Name)))
+			Directory.Delete(WorldFolder(Name), true);
+	}
+
 	internal static void WalkOntoAndTake(GameEntityType Door)
 	{
+		ReadThroughInterjections();
 		GameEntity door = Player.CurrentChunk.FindFirstGameEntityOfType(Door, AbsenteeType.FullSimulationChecking);
 		Assert.NotNull(door);
 		KeyCode key = door.CurrentLocation.X > Player.CurrentLocation.X ? KeyCode.D : KeyCode.A;

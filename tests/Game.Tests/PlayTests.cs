@@ -70,6 +70,7 @@ public class PlayTests
 			GameEntity arrival = Player.CurrentChunk.FindFirstGameEntityOfType(GameEntityType.OverlordStairsUp, AbsenteeType.FullSimulationChecking);
 			Assert.NotNull(arrival);
 			Assert.Equal(arrival.CurrentLocation.X, Player.CurrentLocation.X);
+			Assert.True(FramesUntil(() => Player.PlayerCharacterInstanceSubData.InTextInterjection == TextInterjectionType.EnteringOverlordKeepFirstOpenAirFreefall, 60)); //the room's own
 		}
 		finally
 		{
@@ -110,6 +111,7 @@ public class PlayTests
 			player.AddToStamina(-(player.CurrentStamina + 1), StaminaChangeType.NormalEnemyAtack);
 			Program.Frame();
 			Assert.True(player.IsDeadPlayer);
+			Assert.True(FramesUntil(() => player.PlayerCharacterInstanceSubData.InTextInterjection == TextInterjectionType.PlayerHasDiedWhenItCostsAStrategicTurn, 60)); //a death costs a turn from Adept up
 
 			Press(KeyCode.E, 1);
 			Assert.True(FramesUntil(() => !Player.IsDeadPlayer && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
