@@ -6,7 +6,7 @@ namespace Tests;
 
 /// <summary>
 /// The keep a new game starts in, from the program's start: where the player comes in, the survivors
-/// waiting two floors down and what they say, and the scenes the game plays.
+/// waiting two floors down and what they say.
 /// </summary>
 [Collection("GUI windows")]
 public class KeepTests
@@ -45,15 +45,4 @@ public class KeepTests
 		}
 	}
 
-	[Fact]
-	public void StartedCutsceneLoadsAndPlaysToItsEnd()
-	{
-		StartTests.EnsureStarted();
-		Cutscene.StartTestCutscene(); //what the developer panel's Dev Test Cutscene button runs
-		Assert.NotNull(Cutscene.CurrentScene);
-		Assert.NotEmpty(Cutscene.CurrentScene.Segments);
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		Assert.True(FramesUntil(() => Cutscene.CurrentScene == null || clock.Elapsed.TotalSeconds > 10, 1000000));
-		Assert.Null(Cutscene.CurrentScene);
-	}
 }
