@@ -124,6 +124,21 @@ public partial class Ability
             }
             #endregion
 
+            #region Exploring
+            case AbilityType.TriggerExplorationOfPointsOfInterestInRectangle:
+            {
+                // The rectangle runs from the origin point to the target point (the user's screen).
+                if ( UsingEntity == null || UsingEntity.CurrentChunk == null ) { Outcome = AbilityUseResultType.FailedDueToMissingTargetEntity; return true; }
+                ZenmevelPoint from = QueuedAbilityUse.OriginPoint, to = QueuedAbilityUse.TargetPoint;
+                foreach ( Tile tile in UsingEntity.CurrentChunk.GetAllTilesOverlappedByRectangle( ZenmevelRectangle.Create( from.X, from.Y, to.X - from.X, to.Y - from.Y ) ) )
+                {
+                    if ( tile.PointOfInterestType == TilePointOfInterestType.Unexplored )
+                        tile.PointOfInterestType = TilePointOfInterestType.Explored;
+                }
+                return true;
+            }
+            #endregion
+
             #region Player account and strategic state
             case AbilityType.TakeHitToMorale:
                 World.Instance.CurrentMorale -= QueuedAbilityUse.Magnitude;

@@ -26,6 +26,7 @@ public partial class Game {
         CustomAxisInternalData.CheckAllAxes();
         ProcessMouseButtons();
         OpenMenusFromKeys();
+        HandleGameKeyBinds();
     }
 
     /// <summary>
@@ -51,6 +52,67 @@ public partial class Game {
             ReferenceMenu.Instance.ShouldBeDrawnNextGUIFrame = true;
             ReferenceMenu.Instance.IsFromWorldMapMenu = false;
             ReferenceMenu.Instance.SetSectionDisplay( ReferenceMenu.ReferenceSection.StrategicOverview );
+        }
+    }
+
+    private static readonly KeyBind[] GameKeyBinds = new KeyBind[] {
+        KeyBind.TriggerAllPointsOfInterest, KeyBind.EnterNPCMovementMode, KeyBind.Debug, KeyBind.DebugCollision,
+        KeyBind.DebugGhostInvisible, KeyBind.DebugBaseTileLayerInfo, KeyBind.DebugCTLTileLayerInfo, KeyBind.DebugEntityAlignmentMode,
+        KeyBind.StartStopPerFrameDebugger, KeyBind.NextFrameInPerFrameDebugger, KeyBind.DebugReloadParticlePatterns,
+        KeyBind.DebugReloadLanguageFiles, KeyBind.DebugShowAllRegions, KeyBind.DebugEscapeToWorldMap, KeyBind.OpenDebugMenu };
+
+    /// <summary>
+    /// In a running game, with no other window up: TriggerAllPointsOfInterest explores the points of
+    /// interest on screen (in a chunk), EnterNPCMovementMode picks the helper here for a move order (on
+    /// the world map). The debugging binds act only in developer mode. A press is used up either way.
+    /// </summary>
+    private void HandleGameKeyBinds() {
+        for ( int i = 0; i < GameKeyBinds.Length; i++ ) {
+            KeyBind bind = GameKeyBinds[i];
+            if ( DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)bind] == InputSource.None )
+                continue;
+            DirectControlKeyBindsWaitingForHandlingSinceInitialKeyPress[(int)bind] = InputSource.None;
+            if ( RunStatus == RunStatus.GameStart || ProcessMode == ProcessMode.MultiplayerServer
+                || LocalPlayerAccount == null || LocalPlayerAccount.CurrentlyControlledEntity == null )
+                continue;
+            GameEntity player = LocalPlayerAccount.CurrentlyControlledEntity;
+            if ( !ZenmevelGUIManager.Instance.GetHasOpenWindow( false, true, true ) ) {
+                if ( bind == KeyBind.TriggerAllPointsOfInterest && player.CurrentChunk != null ) {
+                    QueuedAbilityUse use = QueuedAbilityUse.Create( player, null, Ability.Create( AbilityType.TriggerExplorationOfPointsOfInterestInRectangle ) );
+                    use.OriginPoint = ZenmevelPoint.Create( ViewportX, ViewportY );
+                    use.TargetPoint = ZenmevelPoint.Create( ViewportX + ViewportWidth, ViewportY + ViewportHeight );
+                    player.TryToUseAbility( use );
+                }
+                else if ( bind == KeyBind.EnterNPCMovementMode && player.CurrentChunk == null )
+                    ReferenceMenu.ReferenceSectionData.DoMovementModeControlsOrAction( null );
+            }
+            if ( !IsDeveloperMode )
+                continue;
+            switch ( bind ) {
+                case KeyBind.Debug: ZenmevelRawGUIManager.Instance.DebugDisplayOn = !ZenmevelRawGUIManager.Instance.DebugDisplayOn; break;
+                case KeyBind.DebugCollision: DebugShowCollisionBoxes = !DebugShowCollisionBoxes; break;
+                case KeyBind.DebugGhostInvisible: DebugHideGhost = !DebugHideGhost; break;
+                case KeyBind.DebugBaseTileLayerInfo: DebugShowBaseTileLayerInfo = !DebugShowBaseTileLayerInfo; break;
+                case KeyBind.DebugCTLTileLayerInfo: DebugShowCTLTileLayerInfo = !DebugShowCTLTileLayerInfo; break;
+                case KeyBind.DebugEntityAlignmentMode:
+                    EntityAlignmentEditorWindow.Instance.ShouldBeDrawnNextGUIFrame = !EntityAlignmentEditorWindow.Instance.ShouldBeDrawnNextGUIFrame;
+                    EntityAlignmentEditorWindow.Instance.PopulateEntityTypes();
+                    break;
+                // -1 runs every step, 0 holds the game still, a count above 0 runs that many steps.
+                case KeyBind.StartStopPerFrameDebugger: NumberOfDebuggingStepsRemaining = NumberOfDebuggingStepsRemaining < 0 ? 0 : -1; break;
+                case KeyBind.NextFrameInPerFrameDebugger: if ( NumberOfDebuggingStepsRemaining >= 0 ) NumberOfDebuggingStepsRemaining++; break;
+                case KeyBind.DebugReloadParticlePatterns: ParticlePatternData.ReadAllExternalConfigurationDataFromDisk(); break;
+                case KeyBind.DebugReloadLanguageFiles: global::Language.Initialize( global::Language.Current.LanguageName ); break;
+                case KeyBind.DebugShowAllRegions:
+                    for ( int r = 0; r < World.Instance.AllRegions.Count; r++ )
+                        World.Instance.AllRegions[r].FlagAsScouted();
+                    break;
+                case KeyBind.DebugEscapeToWorldMap:
+                    if ( player.CurrentChunk != null )
+                        player.TryToUseChunkTransitionAbility( AbilityType.ExitToWorldMapChunk, null, -1, -1, false, false, true );
+                    break;
+                case KeyBind.OpenDebugMenu: DeveloperHijinksWindow.Instance.Show(); break;
+            }
         }
     }
 

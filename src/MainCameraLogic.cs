@@ -287,7 +287,7 @@ public class MainCameraLogic : MonoBehaviour
         {
             // Failing to open the error file must not stop ForceClose, so any exception is
             // swallowed.
-            System.Diagnostics.Process.Start(Configuration.GetLocalApplicationDataFolder() + "UnhandledErrors.txt");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Configuration.GetLocalApplicationDataFolder() + "UnhandledErrors.txt") { UseShellExecute = true });
         }
         catch
         {

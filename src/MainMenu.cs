@@ -120,6 +120,7 @@ public class MainMenu : AbstractZenmevelWindow
         {
             case MainMenuDisplay.LaunchMultiplayerWorldMenu:
                 //First the files
+                Directory.CreateDirectory(Configuration.CurrentDirectory + "Worlds/"); //none yet on a new install
                 String[] files = Directory.GetDirectories(Configuration.CurrentDirectory + "Worlds/");
                 this.loadMenuWorldFiles.Clear();
                 for (int i = 0; i < files.Length; i++)
@@ -315,7 +316,12 @@ public class MainMenu : AbstractZenmevelWindow
             CommonButtonWidth, CommonButtonHeight,
             Language.Current.GetValue("MainMen_btnWhatsNew"), BitmapFontType.Duel, delegate ()
             {
-                System.Diagnostics.Process.Start("http://releasenotes.example/index.php?title=Valley_2_-_Beta_Release_Notes");
+                try
+                {
+                    // The address goes to the system's opener; without one the click does nothing.
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://releasenotes.example/index.php?title=Valley_2_-_Beta_Release_Notes") { UseShellExecute = true });
+                }
+                catch { }
             }
         ));
         //Button - Quit

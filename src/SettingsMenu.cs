@@ -494,17 +494,17 @@ public class SettingsMenu : AbstractZenmevelWindow
 		this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkPortForward"), () =>
 		{
 			Game.Instance.PlaySound("TabChange", SoundType.Interface);
-			Process.Start("http://portforward.com/help/portforwarding.htm");
+			try { Process.Start(new ProcessStartInfo("http://portforward.com/help/portforwarding.htm") { UseShellExecute = true }); } catch { } //to the system's opener, if any
 		}));
 		this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkWhatIsMyIP"), () =>
 		{
 			Game.Instance.PlaySound("TabChange", SoundType.Interface);
-			Process.Start("http://whatismyipaddress.com/");
+			try { Process.Start(new ProcessStartInfo("http://whatismyipaddress.com/") { UseShellExecute = true }); } catch { } //to the system's opener, if any
 		}));
 		this.AddControlToCurrentTab(this.AddButton(200, 20, Language.Current.GetValue("lnkAVWWTechSupport"), () =>
 		{
 			Game.Instance.PlaySound("TabChange", SoundType.Interface);
-			Process.Start("http://www.gamestudio.example/forums/index.php/board,93.0.html");
+			try { Process.Start(new ProcessStartInfo("http://www.gamestudio.example/forums/index.php/board,93.0.html") { UseShellExecute = true }); } catch { } //to the system's opener, if any
 		}));
 		this.EndRow();
 

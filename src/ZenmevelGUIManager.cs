@@ -359,14 +359,14 @@ public class ZenmevelGUIManager
 
     /// <summary>
     /// While a popup that blocks other input is shown, only it (and windows in layers above it)
-    /// get the mouse.
+    /// get the mouse; a popup held back by an interrupt window blocks nothing.
     /// </summary>
     internal bool GetWindowMayReceiveMouseInput( AbstractZenmevelWindow Window )
     {
         for ( int i = 0; i < this.AllWindows.Count; i++ )
         {
             AbstractZenmevelWindow other = this.AllWindows[i];
-            if ( other == Window || !other.ShouldBeDrawnNextGUIFrame || !other.IsPopupAndShouldPreventOtherInput )
+            if ( other == Window || !other.ShouldBeDrawnNextGUIFrame || !other.IsPopupAndShouldPreventOtherInput || this.GetIsHeldBackByInterruptWindow( other ) )
                 continue;
             if ( (int)other.DrawLayer >= (int)Window.DrawLayer )
                 return false;

@@ -8,8 +8,8 @@ namespace Tests;
 /// <summary>
 /// Menus and windows from the started program, through host's frame loop and real mouse clicks and key
 /// presses: the settings window saves and gives the main menu back, so does the updater window's Cancel, one
-/// click on a saved world only selects it, and in a game Escape opens the escape menu, whose Quit to Title
-/// returns to the main menu.
+/// click on a saved world only selects it, a popup shown over the licence window takes a click, and in a game
+/// Escape opens the escape menu, whose Quit to Title returns to the main menu.
 /// </summary>
 [Collection("GUI windows")]
 public class MenuTests
@@ -88,6 +88,28 @@ public class MenuTests
 		{
 			global::Game.Instance.GameSettings.PromptForWorldFolderBackupOnLoad = before;
 			global::Game.Instance.GameSettings.SaveToDisk();
+		}
+	}
+
+	[Fact]
+	public void APopupShownWhileTheLicenceWindowIsUpClosesOnAClickOnItsOK()
+	{
+		AtTheMainMenu();
+		try
+		{
+			LicenseKeysWindow.Instance.ShouldBeDrawnNextGUIFrame = true; //as the start opens it in trial mode
+			bool answered = false;
+			global::Game.Instance.QueueNonBlockingPopup("Updates are available", delegate { answered = true; }); //as the update check does
+			Assert.True(FramesUntil(() => Popup.Instance.ShouldBeDrawnNextGUIFrame, 60));
+			FramesUntil(() => false, 5);
+			Click(Popup.Instance, Language.Current.GetValue("OK"));
+
+			Assert.True(answered);
+			Assert.False(Popup.Instance.ShouldBeDrawnNextGUIFrame);
+		}
+		finally
+		{
+			ZenmevelGUIManager.Instance.HideAllWindows();
 		}
 	}
 
