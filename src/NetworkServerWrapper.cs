@@ -49,7 +49,8 @@ public class NetworkServerWrapper {
 
     /// <summary>
     /// Called every frame: takes new clients (asking each for its customer ID, which begins the login),
-    /// answers LAN discovery, and hands each client's messages and disconnection to the game.
+    /// answers LAN discovery, hands each client's messages and disconnection to the game, then sends each
+    /// account its queued entity updates and drops an inactive one.
     /// </summary>
     public void CheckServer() {
         if ( listener == null ) return;
@@ -78,6 +79,16 @@ public class NetworkServerWrapper {
                 Game.Instance.ServerHasDisconnectedClient( -1, pair.Key ); //the wrapper knows connections, not player numbers
         }
         connectionIndexBeingHandled = -1;
+
+        // Each account gets the entity updates queued for it since the last cycle. The link of one silent for too
+        // long is closed, so the next cycle hands its disconnection to the game as for any closed link.
+        for ( int i = 0; i < World.Instance.AllPlayerAccounts.Count; i++ ) {
+            PlayerAccount account = World.Instance.AllPlayerAccounts[i];
+            account.SendQueuedEntityUpdatesFromServerToClient();
+            NetworkConnection connection;
+            if ( connections.TryGetValue( account.CurrentConnectionIndex, out connection ) && account.ServerOnly_CheckForNeedToAutoDisconnectDueToInactivity() )
+                connection.Close( "No message from the player for too long." );
+        }
     }
 
     private void AnswerLANDiscovery() {

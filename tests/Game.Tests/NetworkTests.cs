@@ -42,6 +42,42 @@ public class NetworkTests
 	}
 
 	[Fact]
+	public void AServerCycleSendsAnAccountItsQueuedEntityUpdatesAsOneMessage()
+	{
+		StartTests.EnsureStarted(); //the tables accounts and entities are made from
+		global::Game game = global::Game.Instance;
+		game.GameSettings.NetworkPort = FreePort();
+		game.SetProcessMode(ProcessMode.MultiplayerServer);
+		PlayerAccount account = PlayerAccount.CreateBrandNew(-1, "Far Away");
+		using Socket socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+		try
+		{
+			NetworkServerWrapper.Instance.StartServer();
+			socket.Connect(IPAddress.Loopback, game.GameSettings.NetworkPort);
+			NetworkConnection client = new NetworkConnection(socket);
+			List<string> received = new List<string>();
+			Pump(() => { received.AddRange(client.Poll()); return received.Count > 0; }); //the server took the link and asks who is there
+			account.CurrentConnectionIndex = (int)Drive.Field(NetworkServerWrapper.Instance, "nextConnectionIndex") - 1;
+			GameEntity entity = GameEntity.CreateNewPlayableEntityInNonChunkSpace(World.Instance.GetNextGameEntityPrimaryKeyID(GameEntityType.Player1), GameEntityType.Player1, 0, 0);
+			account.QueueEntityUpdateFromServerToClient(entity); //as the entity's sim step does for each account in its chunk
+
+			NetworkServerWrapper.Instance.CheckServer();
+
+			string prefix = (int)NetworkMessageType.C_SendEntityUpdates + "|";
+			Pump(() => { received.AddRange(client.Poll()); return received.Any(m => m.StartsWith(prefix)); });
+			string update = Assert.Single(received, m => m.StartsWith(prefix));
+			Assert.StartsWith("1", Compressor.DecompressStringGZip(update.Substring(prefix.Length), true)); //one entity
+			Assert.Empty((List<GameEntity>)Drive.Field(account, "GameEntitiesToTransmitUpdatesOnFromServerToClient"));
+		}
+		finally
+		{
+			NetworkServerWrapper.Instance.ShutDown(false);
+			World.Instance.AllPlayerAccounts.Remove(account);
+			game.SetProcessMode(ProcessMode.SinglePlayer);
+		}
+	}
+
+	[Fact]
 	public void AClientToldAPortWhereNoServerListensReportsTheFailedConnection()
 	{
 		global::Game game = global::Game.Instance;
