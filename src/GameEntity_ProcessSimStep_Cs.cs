@@ -16,8 +16,9 @@ public partial class GameEntity
         CalculateShouldSkipRendering();
 
         // Monsters beyond AI range skip the whole step, including timers, so their cooldowns and
-        // conditions freeze until a player comes near.
-        if ( CalculateIsMonster() )
+        // conditions freeze until a player comes near. A dying monster no longer shows, yet still
+        // steps, so its health bar time runs out and it is removed.
+        if ( CalculateIsMonster() && !this.ToBeRemovedAfterShrinks )
         {
             if ( !CalculateIsWithinMaximumAIProcessingRangeOfAnyPlayer(false) )
                     return;
