@@ -143,7 +143,23 @@ public partial class Ability
             case AbilityType.RenamePlayerCharacter:
             case AbilityType.RenameStartingCharacter:
             {
+                // The use names the entity to rename: for a starting character one of those offered
+                // to its user, for a survivor its entity.
                 GameEntity toRename = TargetEntity ?? UsingEntity;
+                List<GameEntity> choices;
+                if ( this.TypeData.RawType == AbilityType.RenameStartingCharacter )
+                {
+                    toRename = null;
+                    if ( UsingEntity != null && characterChoicesByAskingEntityID.TryGetValue( UsingEntity.PrimaryKeyID, out choices ) )
+                        for ( int i = 0; i < choices.Count; i++ )
+                            if ( choices[i].PrimaryKeyID == QueuedAbilityUse.SelectingNewCharacterID )
+                                toRename = choices[i];
+                }
+                else if ( this.TypeData.RawType == AbilityType.RenameNPC )
+                {
+                    NPCStateDescriptor npc = World.Instance.FindDescriptorForNPC( QueuedAbilityUse.SelectingNewCharacterID );
+                    toRename = npc == null ? null : npc.Entity;
+                }
                 if ( toRename == null )
                     return AbilityUseResultType.FailedDueToMissingTargetEntity;
                 toRename.RenameCharacter( QueuedAbilityUse.StringValueToActOn );

@@ -101,6 +101,8 @@ public class RenameNewCharacterWindow : AbstractZenmevelWindow {
                                                               Ability.Create(AbilityType.RenamePlayerAccount));
             Rename.StringValueToActOn = NewPlayerName;
             Game.Instance.QueueAbilityUse(Rename);
+            // Loading a world finds this player's account by the username in the settings.
+            Game.Instance.GameSettings.UsernameCurrentlyInUse = NewPlayerName;
         }
 
         // The pick is sent after the rename abilities are queued, so the queued renames come ahead
