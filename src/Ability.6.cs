@@ -262,6 +262,9 @@ public partial class Ability
         // Seeded by the message, so every process picks the same entry.
         TextInterjectionEntry entry = data.GetRandomEntry( new MersenneTwister( QueuedAbilityUse.MessageID ), UsingEntity.GetAssociatedPlayerAccount() );
         if ( entry == null ) return;
+        // A boss's interjection wins its achievement for the player it plays to.
+        if ( data.TriggersAchievement != AchievementType.None && Game.Instance.ProcessMode != ProcessMode.MultiplayerServer && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == UsingEntity )
+            Achievement.ImmediatelyMarkComplete( data.TriggersAchievement );
 
         GameEntityInstancePlayerCharacterSubData pc = UsingEntity.PlayerCharacterInstanceSubData;
         if ( pc.InTextInterjection != TextInterjectionType.None )
