@@ -24,9 +24,10 @@ public class PlayTests
 
 	/// <summary>
 	/// From the main menu: Single Player, Create New World with the given name, then the first character the
-	/// picker offers. Returns the player's character once it stands in its first chunk.
+	/// picker offers, under the names typed in the rename window (or those offered, left unchanged). Returns
+	/// the player's character once it stands in its first chunk.
 	/// </summary>
-	private static GameEntity StartNewWorldAndPickACharacter(string Name)
+	private static GameEntity StartNewWorldAndPickACharacter(string Name, string CharacterName = null, string ProfileName = null)
 	{
 		StartTests.EnsureStarted();
 		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
@@ -43,9 +44,15 @@ public class PlayTests
 		Assert.NotEmpty(World.Instance.AllRegions);
 
 		Assert.True(FramesUntil(() => PickNewCharacterMenu.Instance.AvailableEntities.Count > 0, 300));
+		string offered = PickNewCharacterMenu.Instance.AvailableEntities[0].GetEffectiveEntityName();
 		typeof(PickNewCharacterMenu).GetMethod("HandleOptionChosen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PickNewCharacterMenu.Instance, new object[] { 0 });
+		if (CharacterName != null)
+			((ZenmevelTextbox)Field(RenameNewCharacterWindow.Instance, "txtCharacterName")).SetText(CharacterName);
+		if (ProfileName != null)
+			((ZenmevelTextbox)Field(RenameNewCharacterWindow.Instance, "txtProfileName")).SetText(ProfileName);
 		RenameNewCharacterWindow.Instance.RenameNewCharacterWindow_Confirm();
 		Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
+		Assert.Equal(CharacterName ?? offered, Player.GetEffectiveEntityName());
 		// Keys act once the screen has faded in and the closed windows' short grace time is over.
 		FramesUntil(() => global::Game.Instance.QueuedCrossChunkEffects.Count == 0 && global::Game.Instance.AmountOfTimeSinceWindowOpen >= 0.2f, 300);
 		return Player;
@@ -173,7 +180,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void PrimaryAttackKeyHurtsAMonsterInFrontOfThePlayer()
+	public void PrimaryAttackKeyKillsAMonsterInFrontOfThePlayerAndTheChunkLetsItGo()
 	{
 		try
 		{
@@ -186,10 +193,60 @@ public class PlayTests
 
 			Press(KeyCode.J, 1); //the primary spell's default key
 			Assert.True(FramesUntil(() => monster.CurrentStamina < before, 30));
+			// Dead, it shrinks and, once its health bar has shown, goes on the chunk's list of entities to remove.
+			Assert.True(FramesUntil(() => player.CurrentChunk.GameEntitiesToRemove.Contains(monster), 240));
 		}
 		finally
 		{
 			QuitAndDelete("PlayTests Attack");
 		}
+	}
+
+	[Fact]
+	public void NewCharacterAndProfileRenamedInTheRenameWindowKeepTheTypedNames()
+	{
+		StartTests.EnsureStarted();
+		string profile = global::Game.Instance.GameSettings.UsernameCurrentlyInUse;
+		try
+		{
+			StartNewWorldAndPickACharacter("PlayTests Rename", "Rowan", "Ash");
+			// Loading the world finds the player's account by the username in the settings.
+			Assert.Same(global::Game.Instance.LocalPlayerAccount, World.Instance.FindPlayerAccountByCustomerIDAndUsername(global::Game.Instance.LocalCustomerID, global::Game.Instance.GameSettings.UsernameCurrentlyInUse));
+		}
+		finally
+		{
+			global::Game.Instance.GameSettings.UsernameCurrentlyInUse = profile;
+			QuitAndDelete("PlayTests Rename");
+		}
+	}
+
+	[Fact]
+	public void BossInterjectionWinsItsAchievement()
+	{
+		try
+		{
+			StartNewWorldAndPickACharacter("PlayTests Achievement");
+			global::Game.Instance.GameSettings.AllTimeStatistics.Achievements.Remove(AchievementType.DefeatElder); //won in an earlier run
+			int before = CompletedInAchievementsWindow();
+
+			Ability.QueueTextInterjectionForAllPlayers(TextInterjectionType.VanquishedElder, "");
+			Assert.True(FramesUntil(() => Player.PlayerCharacterInstanceSubData.InTextInterjection == TextInterjectionType.VanquishedElder, 30));
+			Assert.Equal(before + 1, CompletedInAchievementsWindow());
+		}
+		finally
+		{
+			QuitAndDelete("PlayTests Achievement");
+		}
+	}
+
+	/// <summary>
+	/// The completed count that the achievements window shows ("3/10 ..."), opened and closed again.
+	/// </summary>
+	private static int CompletedInAchievementsWindow()
+	{
+		AchievementsWindow.Instance.Show(AchievementsWindow.AchievementsWindowTab.Achievements);
+		string summary = ((ZenmevelLabel)Field(AchievementsWindow.Instance, "achievementsSummaryLabel")).GetText();
+		Click(AchievementsWindow.Instance, "closeButton");
+		return int.Parse(summary.Substring(0, summary.IndexOf('/')));
 	}
 }
