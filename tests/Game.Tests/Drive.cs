@@ -70,9 +70,10 @@ internal static class Drive
 
 	/// <summary>
 	/// From the main menu: Single Player, Create New World with the given name, then the first character the
-	/// picker offers. Returns the player's character once it stands in its first chunk.
+	/// picker offers, under the names typed in the rename window (or those offered, left unchanged). Returns
+	/// the player's character once it stands in its first chunk.
 	/// </summary>
-	internal static GameEntity StartNewWorldAndPickACharacter(string Name)
+	internal static GameEntity StartNewWorldAndPickACharacter(string Name, string CharacterName = null, string ProfileName = null)
 	{
 		StartTests.EnsureStarted();
 		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
@@ -89,9 +90,15 @@ internal static class Drive
 		Assert.NotEmpty(World.Instance.AllRegions);
 
 		Assert.True(FramesUntil(() => PickNewCharacterMenu.Instance.AvailableEntities.Count > 0, 300));
+		string offered = PickNewCharacterMenu.Instance.AvailableEntities[0].GetEffectiveEntityName();
 		typeof(PickNewCharacterMenu).GetMethod("HandleOptionChosen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PickNewCharacterMenu.Instance, new object[] { 0 });
+		if (CharacterName != null)
+			((ZenmevelTextbox)Field(RenameNewCharacterWindow.Instance, "txtCharacterName")).SetText(CharacterName);
+		if (ProfileName != null)
+			((ZenmevelTextbox)Field(RenameNewCharacterWindow.Instance, "txtProfileName")).SetText(ProfileName);
 		RenameNewCharacterWindow.Instance.RenameNewCharacterWindow_Confirm();
 		Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 300));
+		Assert.Equal(CharacterName ?? offered, Player.GetEffectiveEntityName());
 		// Keys act once the screen has faded in and the closed windows' short grace time is over.
 		FramesUntil(() => global::Game.Instance.QueuedCrossChunkEffects.Count == 0 && global::Game.Instance.AmountOfTimeSinceWindowOpen >= 0.2f, 300);
 		return Player;

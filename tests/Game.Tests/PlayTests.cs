@@ -124,7 +124,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void PrimaryAttackKeyHurtsAMonsterInFrontOfThePlayer()
+	public void PrimaryAttackKeyKillsAMonsterInFrontOfThePlayerAndTheChunkLetsItGo()
 	{
 		try
 		{
@@ -137,10 +137,30 @@ public class PlayTests
 
 			Press(KeyCode.J, 1); //the primary spell's default key
 			Assert.True(FramesUntil(() => monster.CurrentStamina < before, 30));
+			// Dead, it shrinks and, once its health bar has shown, goes on the chunk's list of entities to remove.
+			Assert.True(FramesUntil(() => player.CurrentChunk.GameEntitiesToRemove.Contains(monster), 240));
 		}
 		finally
 		{
 			QuitAndDelete("PlayTests Attack");
+		}
+	}
+
+	[Fact]
+	public void NewCharacterAndProfileRenamedInTheRenameWindowKeepTheTypedNames()
+	{
+		StartTests.EnsureStarted();
+		string profile = global::Game.Instance.GameSettings.UsernameCurrentlyInUse;
+		try
+		{
+			StartNewWorldAndPickACharacter("PlayTests Rename", "Rowan", "Ash");
+			// Loading the world finds the player's account by the username in the settings.
+			Assert.Same(global::Game.Instance.LocalPlayerAccount, World.Instance.FindPlayerAccountByCustomerIDAndUsername(global::Game.Instance.LocalCustomerID, global::Game.Instance.GameSettings.UsernameCurrentlyInUse));
+		}
+		finally
+		{
+			global::Game.Instance.GameSettings.UsernameCurrentlyInUse = profile;
+			QuitAndDelete("PlayTests Rename");
 		}
 	}
 }
