@@ -884,6 +884,11 @@ private static void Helper_DoAdvanceTurnLogic(int QueuedAbilityUseMessageID, Abi
     }
     if ( World.Instance.StockpiledScrap < 0 ) World.Instance.StockpiledScrap = 0;
 
+    // Each random world event may happen once per world, at the end of a turn whose food balance
+    // and stockpiles meet its conditions.
+    string randomEventMessage;
+    for ( RandomWorldEventType type = RandomWorldEventType.FreeFood; type < RandomWorldEventType.Length; type++ )
+        RandomWorldEventTypeData.Lookup[(int)type].Execute( eventsRecord.TotalDeltaFood, Result, QueuedAbilityUseMessageID, out randomEventMessage );
 
     // The finished record is published and a new one is started, so anything logged after this
     // point belongs to the next turn.

@@ -534,6 +534,11 @@ public partial class Ability
         if ( !this.HasFadedOut( UsingEntity, false, false, Result ) )
             return AbilityUseResultType.DeferExecution;
         UsingEntity.EnqueueSwitchToChunk( null, ZenmevelPoint.ZeroZeroPoint );
+        // Coming back to the world map from a region ends the strategic turn, whose summary shows
+        // on reaching the map. The keep, where characters start out, is no such trip.
+        if ( Game.Instance.ProcessMode != ProcessMode.MultiplayerClient && UsingEntity.CurrentChunk != null && UsingEntity.CurrentChunk.Region != null &&
+             UsingEntity.CurrentChunk.Region.TypeData.TileType != WorldMapTileType.EvilOverlordsKeep )
+            Game.Instance.QueueAbilityUse( QueuedAbilityUse.Create( -1L, Ability.Create( AbilityType.AdvanceTurnRaw ) ) );
         return AbilityUseResultType.Success;
     }
 

@@ -56,11 +56,12 @@ public class StrategyTests
 	}
 
 	/// <summary>
-	/// The world-map section's entry whose text starts with the given words, as the menu builds it.
+	/// The entry of a section of the reference menu (the world map's by default) whose text starts
+	/// with the given words, as the menu builds it.
 	/// </summary>
-	private static void ClickWorldMapMenuEntry(string Start)
+	private static void ClickWorldMapMenuEntry(string Start, ReferenceMenu.ReferenceSection Section = ReferenceMenu.ReferenceSection.WorldMap)
 	{
-		ReferenceMenu.ReferenceSectionData section = ReferenceMenu.ReferenceSectionData.Lookup[(int)ReferenceMenu.ReferenceSection.WorldMap];
+		ReferenceMenu.ReferenceSectionData section = ReferenceMenu.ReferenceSectionData.Lookup[(int)Section];
 		section.PreShow();
 		section.Data.First(d => d.DisplayPart1.StartsWith(Start)).OnClick();
 	}
@@ -88,6 +89,65 @@ public class StrategyTests
 			.OrderBy(r => System.Math.Abs(r.WorldMapCoordinateX) + System.Math.Abs(r.WorldMapCoordinateY)).First();
 	}
 
+	/// <summary>
+	/// Turn 1's tutorial steps: one survivor moved onto the nearest city block, another onto the
+	/// nearest farmland. Returns the city block.
+	/// </summary>
+	private static Region GiveTheFirstTurnsMoveOrders()
+	{
+		List<NPCStateDescriptor> survivors = World.Instance.NPCStateDescriptors.Where(n => n.AllyData != null).ToList();
+		Region cityBlock = NearestFreePurifiedTile(WorldMapTileType.AbandonedTownCityBlock);
+		OrderSurvivorTo(survivors[0], cityBlock);
+		OrderSurvivorTo(survivors[1], NearestFreePurifiedTile(WorldMapTileType.GrasslandFarmland));
+		Assert.Equal(WorldMapTileType.None, World.Instance.GetCurrentTutorialRequirement().TileType);
+		return cityBlock;
+	}
+
+	/// <summary>
+	/// Enter Region from the menu of the nearest corrupted tile, then out of the region over its
+	/// near edge, walking, back onto the world map.
+	/// </summary>
+	private static void TripIntoARegionAndBack()
+	{
+		ZenmevelGUIManager.Instance.HideAllWindows();
+		Region region = World.Instance.AllRegions.Where(r => r.IsCorrupted && r.GetCanBeEnteredBy(Player))
+			.OrderBy(r => System.Math.Abs(r.WorldMapCoordinateX) + System.Math.Abs(r.WorldMapCoordinateY)).First();
+		StandOn(region.GetWorldCoordinatesAsZenmevelPoint());
+		Press(KeyCode.E, 1);
+		ClickWorldMapMenuEntry(Language.Current.GetValue("Ref_EnterRegion_Name"));
+		Assert.True(FramesUntil(() => Player.CurrentChunk != null && global::Game.Instance.QueuedCrossChunkEffects.Count == 0, 600));
+		Input.HeldKeys.Add(Player.CurrentLocation.X < Player.CurrentChunk.CurrentWidthInPixels / 2 ? KeyCode.A : KeyCode.D);
+		Assert.True(FramesUntil(() => Player.CurrentChunk == null && !global::Game.Instance.GetHasQueuedAbilityUses(), 1200));
+		Input.HeldKeys.Clear();
+	}
+
+	/// <summary>
+	/// Turn 1's move orders, a trip into a region, then turn 2's clinic: the tutorial turns played.
+	/// </summary>
+	private static void BuildTheClinicAfterTheFirstTurn()
+	{
+		Region cityBlock = GiveTheFirstTurnsMoveOrders();
+		TripIntoARegionAndBack();
+		BuildTheClinic(cityBlock);
+	}
+
+	/// <summary>
+	/// Turn 2's tutorial step: the dispatch window of the city block's survivor sends the clinic.
+	/// </summary>
+	private static void BuildTheClinic(Region CityBlock)
+	{
+		ZenmevelGUIManager.Instance.HideAllWindows();
+		StandOn(CityBlock.GetWorldCoordinatesAsZenmevelPoint());
+		DispatchMissionInterface.Instance.ResetCurrentItems();
+		DispatchMissionTypeData clinic = DispatchMissionInterface.Instance.distinctItemList.Single(d => d.Type == DispatchMissionType.ConvertRegionToAbandonedTownClinic);
+		typeof(DispatchMissionInterface).GetMethod("SendMission", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { clinic });
+		Assert.True(FramesUntil(() => !global::Game.Instance.GetHasQueuedAbilityUses(), 60));
+		Assert.Equal(WorldMapTileType.AbandonedTownClinic, CityBlock.TypeData.TileType);
+		Assert.Equal(WorldMapTileType.None, World.Instance.GetCurrentTutorialRequirement().TileType);
+		ZenmevelGUIManager.Instance.HideAllWindows();
+		SettleOnWorldMap();
+	}
+
 	[Fact]
 	public void WorldMapMoveKeysWalkThePlayerAndInteractOpensTheRegionMenu()
 	{
@@ -111,43 +171,39 @@ public class StrategyTests
 	}
 
 	[Fact]
-	public void SurvivorOrderedOntoACityBlockBuildsAClinicThereNextTurn()
+	public void BackOnTheWorldMapFromARegionTheTurnEndsAndTheClinicIsBuiltOnTheNext()
 	{
 		try
 		{
-			StartNewWorldOnTheWorldMap("StrategyTests Build");
+			StartNewWorldOnTheWorldMap("StrategyTests Turn");
 			Assert.Equal(WorldMapTileType.AbandonedTownCityBlock, World.Instance.GetCurrentTutorialRequirement().TileType);
 
-			// Turn 1: the move order takes the survivor there and ends that tutorial step.
-			NPCStateDescriptor survivor = World.Instance.NPCStateDescriptors.First(n => n.AllyData != null);
-			Region cityBlock = NearestFreePurifiedTile(WorldMapTileType.AbandonedTownCityBlock);
-			OrderSurvivorTo(survivor, cityBlock);
-			Assert.Equal(cityBlock.GetWorldCoordinatesAsZenmevelPoint(), survivor.AllyData.WorldMapLocation);
+			// Turn 1: the move orders end the tutorial steps; the survivor moved has acted.
+			Region cityBlock = GiveTheFirstTurnsMoveOrders();
+			NPCStateDescriptor survivor = cityBlock.GetNPCHereOrNull();
 			Assert.True(survivor.AllyData.HasActedThisTurn);
-			Assert.Equal(WorldMapTileType.GrasslandFarmland, World.Instance.GetCurrentTutorialRequirement().TileType);
+			Assert.Equal(1, World.Instance.GameTurn);
 
-			// The turn advances as the advance-time mission queues it: the survivors eat and may act again.
+			// A trip into a region: the turn ends as the player is back on the world map. The
+			// survivors eat and may act again, and the turn's events show.
 			int food = World.Instance.StockpiledFood;
-			global::Game.Instance.QueueAbilityUse(QueuedAbilityUse.Create(-1L, Ability.Create(AbilityType.AdvanceTurnRaw)));
-			Assert.True(FramesUntil(() => World.Instance.GameTurn == 2, 60));
+			TripIntoARegionAndBack();
+			Assert.Equal(2, World.Instance.GameTurn);
 			Assert.True(World.Instance.StockpiledFood < food);
 			Assert.False(survivor.AllyData.HasActedThisTurn);
 			Assert.NotEmpty(World.Instance.MostRecentTurnEventsRecord.Events);
 			Assert.True(TurnEventsDisplay.Instance.ShouldBeDrawnNextGUIFrame);
-			ZenmevelGUIManager.Instance.HideAllWindows();
+			// Of the random world events only the one without conditions came: scrap is plentiful.
+			Assert.Equal(new[] { RandomWorldEventType.FreeMana }, World.Instance.TriggeredRandomEventTypes);
 
 			// Turn 2: the dispatch window lists the clinic for the city block; sending it builds it.
-			StandOn(cityBlock.GetWorldCoordinatesAsZenmevelPoint());
-			DispatchMissionInterface.Instance.ResetCurrentItems();
-			DispatchMissionTypeData clinic = DispatchMissionInterface.Instance.distinctItemList.Single(d => d.Type == DispatchMissionType.ConvertRegionToAbandonedTownClinic);
-			typeof(DispatchMissionInterface).GetMethod("SendMission", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { clinic });
-			Assert.True(FramesUntil(() => !global::Game.Instance.GetHasQueuedAbilityUses(), 60));
-			Assert.Equal(WorldMapTileType.AbandonedTownClinic, cityBlock.TypeData.TileType);
+			BuildTheClinic(cityBlock);
 			Assert.False(DispatchSpecificNPCInterface.Instance.isWaitingOnResponseFromServer); //the next order may be given
 		}
 		finally
 		{
-			QuitAndDelete("StrategyTests Build");
+			Input.HeldKeys.Clear();
+			QuitAndDelete("StrategyTests Turn");
 		}
 	}
 
@@ -157,7 +213,7 @@ public class StrategyTests
 		try
 		{
 			StartNewWorldOnTheWorldMap("StrategyTests Purify");
-			World.Instance.GameTurn = 3; //past the tutorial turns, where the menu offers it
+			BuildTheClinicAfterTheFirstTurn();
 			World.Instance.MercenaryCoinGlobalCounter = 130; //coins come from pickups in the regions
 			Region corrupted = World.Instance.AllRegions.Where(r => r.IsCorrupted && r.TypeData.CanBeIndirectlyPurified && r.GetCanBeEnteredBy(Player))
 				.OrderBy(r => System.Math.Abs(r.WorldMapCoordinateX) + System.Math.Abs(r.WorldMapCoordinateY)).First();
@@ -170,7 +226,47 @@ public class StrategyTests
 		}
 		finally
 		{
+			Input.HeldKeys.Clear();
 			QuitAndDelete("StrategyTests Purify");
+		}
+	}
+
+	[Fact]
+	public void PastTheTutorialTurnsManageYourCharacterChangesTheMageClassAndThePerk()
+	{
+		try
+		{
+			StartNewWorldOnTheWorldMap("StrategyTests Manage");
+			PlayerAccount account = global::Game.Instance.LocalPlayerAccount;
+			BuildTheClinicAfterTheFirstTurn();
+			ClickWorldMapMenuEntry(Language.Current.GetValue("Ref_ManageYourCharacter2_Name"));
+
+			// Mage Class Selection: the window's first class button of the tier that is not the
+			// character's class now.
+			ClickWorldMapMenuEntry(Language.Current.GetValue("Ref_MageClassSelection_Name"), ReferenceMenu.ReferenceSection.ManageYourCharacter);
+			Assert.True(MageClassSelectionWindow.Instance.ShouldBeDrawnNextGUIFrame);
+			Program.Frame();
+			List<ZenmevelButton> classButtons = (List<ZenmevelButton>)Field(MageClassSelectionWindow.Instance, "classButtons");
+			int index = Enumerable.Range(0, classButtons.Count).First(i => account.GetClassOfTierAndIndex(1, i) > MageClassType.None && account.GetClassOfTierAndIndex(1, i) != account.MageClass.Type);
+			MageClassType chosen = account.GetClassOfTierAndIndex(1, index);
+			((ZenmevelButtonClickDelegate)Field(classButtons[index], "clickDelegate"))();
+			Assert.True(FramesUntil(() => account.MageClass.Type == chosen, 60));
+
+			// Perk Selection: a level-1 perk other than the one in use.
+			ClickWorldMapMenuEntry(Language.Current.GetValue("Ref_ManageYourCharacter2_Name"));
+			ClickWorldMapMenuEntry(Language.Current.GetValue("Ref_PerkSelection_Name"), ReferenceMenu.ReferenceSection.ManageYourCharacter);
+			Assert.True(PerkSelectionWindow.Instance.ShouldBeDrawnNextGUIFrame);
+			Program.Frame();
+			List<ZenmevelButton> levelOne = ((List<List<ZenmevelButton>>)Field(PerkSelectionWindow.Instance, "perkButtonLists"))[0];
+			int row = Enumerable.Range(0, levelOne.Count).First(r => levelOne[r].IsVisible && World.Instance.GetPerkOfLevelAndIndex(1, r) != account.GetPerkCurrentlyInUseForLevel(1));
+			PerkType perk = World.Instance.GetPerkOfLevelAndIndex(1, row);
+			((ZenmevelButtonClickDelegate)Field(levelOne[row], "clickDelegate"))();
+			Assert.True(FramesUntil(() => account.GetPerkCurrentlyInUseForLevel(1) == perk, 60));
+		}
+		finally
+		{
+			Input.HeldKeys.Clear();
+			QuitAndDelete("StrategyTests Manage");
 		}
 	}
 
