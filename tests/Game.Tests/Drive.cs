@@ -135,6 +135,18 @@ internal static class Drive
 		FramesUntil(() => Player.ActorInstanceSubData.CurrentMovementRateX == 0, 60);
 		Chunk from = Player.CurrentChunk;
 		Press(KeyCode.E, 1);
-		Assert.True(FramesUntil(() => Player.CurrentChunk != null && Player.CurrentChunk != from && global::Game.Instance.QueuedCrossChunkEffects.Count == 0, 300));
+		Assert.True(FramesUntil(() => Player.CurrentChunk != from && (Player.CurrentChunk != null || Player.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly) && global::Game.Instance.QueuedCrossChunkEffects.Count == 0, 300));
+	}
+
+	/// <summary>
+	/// From the start room down the keep's stairs to the atrium, through its left door into the armory, and
+	/// out by the armory's secret passage onto the world map.
+	/// </summary>
+	internal static void WalkOutOfTheKeepOntoTheWorldMap()
+	{
+		for (int i = 0; i < 3; i++)
+			WalkOntoAndTake(GameEntityType.OverlordStairsDown);
+		WalkOntoAndTake(GameEntityType.OverlordSideDoorLeft);
+		WalkOntoAndTake(GameEntityType.OverlordSecretPassageExitToWorldMap);
 	}
 }

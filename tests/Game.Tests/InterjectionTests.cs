@@ -17,7 +17,7 @@ public class InterjectionTests
 		try
 		{
 			StartNewWorldAndPickACharacter("InterjectionTests Map");
-			Player.TryToUseChunkTransitionAbility(AbilityType.ExitToWorldMapChunk, null, -1, -1, false, false, true);
+			WalkOutOfTheKeepOntoTheWorldMap();
 			GameEntityInstancePlayerCharacterSubData pc = Player.PlayerCharacterInstanceSubData;
 			Assert.True(FramesUntil(() => pc.InTextInterjection == TextInterjectionType.JustReachedWorldMap_Turn1_ConvertTileToClinic, 600));
 			Assert.Equal(1, pc.TextInterjectionPageNumber);

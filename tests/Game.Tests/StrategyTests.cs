@@ -25,27 +25,13 @@ public class StrategyTests
 
 	/// <summary>
 	/// Single Player > Create New World, the first character offered, then out of the keep onto the
-	/// world map.
+	/// world map, with its first interjection read.
 	/// </summary>
 	private static void StartNewWorldOnTheWorldMap(string Name)
 	{
-		StartTests.EnsureStarted();
-		if (global::Game.Instance.RunStatus != RunStatus.GameStart)
-			global::Game.QuitGameAndTransitionToMainMenu();
-		ZenmevelGUIManager.Instance.HideAllWindows();
-		Assert.True(FramesUntil(() => MainMenu.Instance.ShouldBeDrawnNextGUIFrame, 600));
-		if (Directory.Exists(WorldFolder(Name)))
-			Directory.Delete(WorldFolder(Name), true);
-		((ZenmevelButtonClickDelegate)Field(Field(MainMenu.Instance, "btnCreateNewWorld"), "clickDelegate"))();
-		((ZenmevelTextbox)Field(StartNewWorldPopup.Instance, "txtWorldName")).SetText(Name);
-		StartNewWorldPopup.Instance.StartNewWorldPopup_OK();
-		Assert.True(FramesUntil(() => PickNewCharacterMenu.Instance.AvailableEntities.Count > 0, 600));
-		typeof(PickNewCharacterMenu).GetMethod("HandleOptionChosen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PickNewCharacterMenu.Instance, new object[] { 0 });
-		RenameNewCharacterWindow.Instance.RenameNewCharacterWindow_Confirm();
-		Assert.True(FramesUntil(() => Player != null && Player.CurrentChunk != null && !global::Game.Instance.GetHasQueuedAbilityUses(), 600));
-
-		Player.TryToUseChunkTransitionAbility(AbilityType.ExitToWorldMapChunk, null, -1, -1, false, false, true);
-		Assert.True(FramesUntil(() => Player.CurrentChunk == null && Player.PlayerCharacterInstanceSubData.IsOnWorldMap_DoNotSetDirectly, 600));
+		StartNewWorldAndPickACharacter(Name);
+		WalkOutOfTheKeepOntoTheWorldMap();
+		ReadThroughInterjections();
 		SettleOnWorldMap();
 	}
 
@@ -132,20 +118,26 @@ public class StrategyTests
 	}
 
 	/// <summary>
-	/// Turn 2's tutorial step: the dispatch window of the city block's survivor sends the clinic.
+	/// Turn 2's tutorial step: on the city block, the region menu's "Build a Structure" lists what
+	/// may be built, and the clinic's button sends the survivor there. Returns the result popup's text.
 	/// </summary>
-	private static void BuildTheClinic(Region CityBlock)
+	private static string BuildTheClinic(Region CityBlock)
 	{
 		ZenmevelGUIManager.Instance.HideAllWindows();
 		StandOn(CityBlock.GetWorldCoordinatesAsZenmevelPoint());
-		DispatchMissionInterface.Instance.ResetCurrentItems();
-		DispatchMissionTypeData clinic = DispatchMissionInterface.Instance.distinctItemList.Single(d => d.Type == DispatchMissionType.ConvertRegionToAbandonedTownClinic);
-		typeof(DispatchMissionInterface).GetMethod("SendMission", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { clinic });
-		Assert.True(FramesUntil(() => !global::Game.Instance.GetHasQueuedAbilityUses(), 60));
+		ClickWorldMapMenuEntry(Language.Current.GetValue("Ref_DispatchMissions_BuildStructure_Name"));
+		Program.Frame();
+		List<ZenmevelCraftingButton> buttons = ((List<ZenmevelCraftingButton>)Field(DispatchMissionInterface.Instance, "referenceItems")).Where(b => b.IsVisible).ToList();
+		Assert.All(buttons, b => Assert.DoesNotContain("MISSING LOCALIZATION", b.MainText + b.ErrorText));
+		ZenmevelCraftingButton clinic = buttons.Single(b => b.MainText.StartsWith("Build " + WorldMapTileTypeData.Lookup[(int)WorldMapTileType.AbandonedTownClinic].Name));
+		((ZenmevelButtonClickDelegate)typeof(ZenmevelButton).GetField("clickDelegate", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(clinic))();
+		Assert.True(FramesUntil(() => Popup.Instance.ShouldBeDrawnNextGUIFrame && !global::Game.Instance.GetHasQueuedAbilityUses(), 60));
 		Assert.Equal(WorldMapTileType.AbandonedTownClinic, CityBlock.TypeData.TileType);
 		Assert.Equal(WorldMapTileType.None, World.Instance.GetCurrentTutorialRequirement().TileType);
+		string result = (string)Field(Popup.Instance, "content");
 		ZenmevelGUIManager.Instance.HideAllWindows();
 		SettleOnWorldMap();
+		return result;
 	}
 
 	[Fact]
@@ -196,8 +188,11 @@ public class StrategyTests
 			// Of the random world events only the one without conditions came: scrap is plentiful.
 			Assert.Equal(new[] { RandomWorldEventType.FreeMana }, World.Instance.TriggeredRandomEventTypes);
 
-			// Turn 2: the dispatch window lists the clinic for the city block; sending it builds it.
-			BuildTheClinic(cityBlock);
+			// Turn 2: the clinic is built, and the survivor reports it.
+			string name = survivor.Entity.GetEffectiveEntityName();
+			string result = BuildTheClinic(cityBlock);
+			Assert.Contains(name + ColorMath.WhiteString + " reports:", result);
+			Assert.Contains(name + " finished the building work here.", result);
 			Assert.False(DispatchSpecificNPCInterface.Instance.isWaitingOnResponseFromServer); //the next order may be given
 		}
 		finally
