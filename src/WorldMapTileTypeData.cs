@@ -263,6 +263,8 @@ public class WorldMapTileTypeData
             string missionName = mission.ToString();
             if ( !missionName.StartsWith( "ConvertRegionTo" ) || !Enum.TryParse( missionName.Substring( "ConvertRegionTo".Length ), out built ) )
                 continue;
+            // Building takes scrap, of which a world starts with 100 more than food.
+            Lookup[(int)built].ScrapCostToConvertIntoThis = 10;
             for ( int i = 1; i < (int)WorldMapTileType.Length; i++ )
             {
                 WorldMapTileTypeData site = Lookup[i];

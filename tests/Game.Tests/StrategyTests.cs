@@ -193,6 +193,7 @@ public class StrategyTests
 			string result = BuildTheClinic(cityBlock);
 			Assert.Contains(name + ColorMath.WhiteString + " reports:", result);
 			Assert.Contains(name + " finished the building work here.", result);
+			Assert.Contains("Scrap: [#ff7878]-10", result);
 			Assert.False(DispatchSpecificNPCInterface.Instance.isWaitingOnResponseFromServer); //the next order may be given
 		}
 		finally
