@@ -400,7 +400,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 	/// </summary>
 	private void AddMessageTombstoneToTile(Chunk Chunk, Tile T, MersenneTwister Random, string Message)
 	{
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(1);
 		// Spots with X of 0 or less, including -1, are treated as having no placement, and nothing
 		// is added.
 		if (p.X > 0)
@@ -429,7 +429,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 
 	private void AddMessageSignpostToTile(Chunk Chunk, Tile T, MersenneTwister Random, string Message)
 	{
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(1);
 		if (p.X > 0)
 		{
 			GameEntity entity = Chunk.ResultGenerationOnly_AddNewEntity(GameEntityType.MessageSignpost, p, 1.0f, Random, CreationCollision.DoNormalCollision);
@@ -443,7 +443,7 @@ public class ChunkScriptStep_InsertAnySpecialObjects : ChunkScriptStep
 	/// </summary>
 	private void AddArmorySignpostToTile(GameEntityType EntityType, Chunk Chunk, Tile T, MersenneTwister Random, string Message)
 	{
-		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(0);
+		ZenmevelPoint p = T.CalculateEntityLowerCentralSeedSpot(1);
 		if (p.X > 0)
 		{
 			GameEntity entity = Chunk.ResultGenerationOnly_AddNewEntity(EntityType, p, 1.0f, Random, CreationCollision.DoNormalCollision);

@@ -133,7 +133,22 @@ public partial class GameEntityTypeActorSubData
                 this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient;
                 break;
 
-            // Traps, stairs, signposts, the command flare and the other placed actors.
+            // Signposts and tombstones hold a message to read, and characters walk past them. Interact
+            // at the armory's two opens the mage class or the perk choice.
+            case GameEntityType.ArmorySignpostMageClass:
+            case GameEntityType.ArmorySignpostPerks:
+            case GameEntityType.MessageSignpost:
+            case GameEntityType.MessageTombstone:
+                profile.SetBothStancesFromAttackStance( AttackStance.Neutral );
+                profile.IsImmuneToCharactersForCollisions = true;
+                if ( TypeData.Type == GameEntityType.ArmorySignpostMageClass )
+                    TypeData.PlayerInteractionInterfaceType = PlayerInteractionInterfaceType.MageClassSelection;
+                else if ( TypeData.Type == GameEntityType.ArmorySignpostPerks )
+                    TypeData.PlayerInteractionInterfaceType = PlayerInteractionInterfaceType.PerkSelection;
+                this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient;
+                break;
+
+            // Traps, stairs, the command flare and the other placed actors.
             default:
                 profile.SetBothStancesFromAttackStance( AttackStance.Neutral );
                 this.MultiplayerModelType = EntityMultiplayerModelType.MustBeSpawnedOnServerSimmedOnEachClient;

@@ -139,14 +139,21 @@ internal static class Drive
 	}
 
 	/// <summary>
-	/// From the start room down the keep's stairs to the atrium, through its left door into the armory, and
-	/// out by the armory's secret passage onto the world map.
+	/// From the start room down the keep's stairs to the atrium and through its left door into the armory.
 	/// </summary>
-	internal static void WalkOutOfTheKeepOntoTheWorldMap()
+	internal static void WalkToTheArmory()
 	{
 		for (int i = 0; i < 3; i++)
 			WalkOntoAndTake(GameEntityType.OverlordStairsDown);
 		WalkOntoAndTake(GameEntityType.OverlordSideDoorLeft);
+	}
+
+	/// <summary>
+	/// To the armory, and out by its secret passage onto the world map.
+	/// </summary>
+	internal static void WalkOutOfTheKeepOntoTheWorldMap()
+	{
+		WalkToTheArmory();
 		WalkOntoAndTake(GameEntityType.OverlordSecretPassageExitToWorldMap);
 	}
 }

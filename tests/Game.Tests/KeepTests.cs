@@ -5,8 +5,8 @@ using static Tests.Drive;
 namespace Tests;
 
 /// <summary>
-/// The keep a new game starts in, from the program's start: where the player comes in, the survivors
-/// waiting two floors down and what they say.
+/// The keep a new game starts in, from the program's start: where the player comes in, the start room's tombstone,
+/// the armory's signposts, the survivors waiting two floors down and what they say.
 /// </summary>
 [Collection("GUI windows")]
 public class KeepTests
@@ -45,4 +45,34 @@ public class KeepTests
 		}
 	}
 
+	[Fact]
+	public void TheTombstoneAndTheArmorySignpostsStandThereAndTheMageClassOneOpensTheChoice()
+	{
+		try
+		{
+			StartNewWorldAndPickACharacter("KeepTests Armory");
+			GameEntity tombstone = Player.CurrentChunk.FindFirstGameEntityOfType(GameEntityType.MessageTombstone, AbsenteeType.FullSimulationChecking);
+			Assert.Equal(Language.Current.GetValue("GraveStartingLadder"), tombstone.ActorInstanceSubData.MessageToShow);
+			Input.HeldKeys.Add(KeyCode.D);
+			Assert.True(FramesUntil(() => Player.GetCollidingMessageObject() == tombstone, 120));
+			Input.HeldKeys.Clear();
+
+			// Walking right past the armory's signposts to the prompt of the mage class one, Interact opens the choice.
+			WalkToTheArmory();
+			Assert.NotNull(Player.CurrentChunk.FindFirstGameEntityOfType(GameEntityType.ArmorySignpostPerks, AbsenteeType.FullSimulationChecking));
+			GameEntity signpost = Player.CurrentChunk.FindFirstGameEntityOfType(GameEntityType.ArmorySignpostMageClass, AbsenteeType.FullSimulationChecking);
+			Input.HeldKeys.Add(KeyCode.D);
+			Assert.True(FramesUntil(() => Player.GetCollidingEntityWithInteractionPossibility(PlayerInteractionInterfaceType.None) == signpost, 120));
+			Input.HeldKeys.Clear();
+			Assert.False(MageClassSelectionWindow.Instance.ShouldBeDrawnNextGUIFrame);
+			Press(KeyCode.E, 1);
+			Assert.True(MageClassSelectionWindow.Instance.ShouldBeDrawnNextGUIFrame);
+			Assert.False(MageClassSelectionWindow.Instance.IsForInitialCharacterCreation);
+		}
+		finally
+		{
+			MageClassSelectionWindow.Instance.Close();
+			QuitAndDelete("KeepTests Armory");
+		}
+	}
 }
