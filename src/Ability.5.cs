@@ -221,7 +221,11 @@ public partial class Ability
                 if ( UsingEntity == null )
                     return AbilityUseResultType.FailedDueToMissingTargetEntity;
                 if ( this.TypeData.RawType == AbilityType.ProcessDeathInChunkConsequences )
+                {
                     UsingEntity.CheckForDroppingItemsOnDeath( Result );
+                    if ( UsingEntity.CalculateIsMonster() )
+                        StatisticSet.RecordKill( UsingEntity.TypeData.Type, UsingEntity.TypeData.CollisionProfile.BossType );
+                }
                 UsingEntity.SecondsSinceDeathByProcessedByServer = 0f;
                 return AbilityUseResultType.Success;
             #endregion

@@ -327,10 +327,13 @@ public class OngoingConditionTypeData
 
     /// <summary>
     /// Adds one line describing the effect: its language text with the amount, scaled by the
-    /// equipment attribute's EffectivenessPercent when Multiplier is not negative.
+    /// equipment attribute's EffectivenessPercent (a fraction) when Multiplier is not negative.
+    /// None adds nothing.
     /// </summary>
     public void EnchantOnly_WriteDescriptionToBuffer( ZenmevelCharacterDoubleBuffer Buffer, OngoingCondition Instance, GameEntity Owner, float Multiplier )
     {
+        if ( this.Type == OngoingConditionType.None )
+            return;
         Buffer.Add( '\n' );
         if ( this.effectName == null )
         {
@@ -339,7 +342,7 @@ public class OngoingConditionTypeData
         }
         float amount = this.effectAmount;
         if ( Multiplier >= 0f )
-            amount = amount * Multiplier / 100f;
+            amount = amount * Multiplier;
         Buffer.Add( string.Format( Language.Current.GetValue( "OngoingConditionEffect_" + this.effectName ), amount.ToString( "0.#" ) ) );
     }
 

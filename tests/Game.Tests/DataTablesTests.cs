@@ -19,6 +19,20 @@ public class DataTablesTests
 	}
 
 	[Fact]
+	public void EquipmentNameGivesItsBenefitAtTheSizeItsConditionAppliesAndNoLineForAnEmptySecondSlot()
+	{
+		StartTests.EnsureStarted(); //the name reads the tables and the language loaded at the start
+		EquipmentPiece piece = null;
+		for (int seed = 0; piece == null || piece.Function != EquipmentFunctionType.Stoutness; seed++)
+			piece = EquipmentPiece.CreateBrandNewFromRandomSeed(seed);
+		float effectiveness = EquipmentAttributeTypeData.Lookup[(int)piece.Attribute].EffectivenessPercent;
+
+		string[] lines = piece.GetName(true).Split('\n');
+		Assert.Equal(3, lines.Length); //the name, "Benefits:" and Stoutness's one condition
+		Assert.Equal(string.Format(Language.Current.GetValue("OngoingConditionEffect_IncomingDamageReduction"), (30 * effectiveness).ToString("0.#")), lines[2]);
+	}
+
+	[Fact]
 	public void DungeonBranchesFromThePoppedHubAndKeepsItsTreeThroughSavingAndLoading()
 	{
 		// The overlord keep layout pops back to an earlier hub to branch (ChunkScriptStep_DungeonGeneration).

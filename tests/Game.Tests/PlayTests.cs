@@ -124,13 +124,14 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void PrimaryAttackKeyKillsAMonsterInFrontOfThePlayerAndTheChunkLetsItGo()
+	public void PrimaryAttackKeyKillsAHenchmanInFrontOfThePlayerWhichWinsItsKillAchievementAndTheChunkLetsItGo()
 	{
 		try
 		{
 			GameEntity player = StartNewWorldAndPickACharacter("PlayTests Attack");
+			Assert.False(Achievement.GetIsAlreadyComplete(AchievementType.KillFanzara));
 			int side = player.GetFacing() == ActorFacingDirection.West ? -1 : 1;
-			GameEntity monster = GameEntity.CreateNew(World.Instance.GetNextGameEntityPrimaryKeyID(GameEntityType.Sphinx), GameEntityType.Sphinx,
+			GameEntity monster = GameEntity.CreateNew(World.Instance.GetNextGameEntityPrimaryKeyID(GameEntityType.HenchmanFanzara), GameEntityType.HenchmanFanzara,
 				ZenmevelPoint.Create(player.CurrentLocation.X + side * 96, player.CurrentLocation.Y), 1f, null, player.CurrentChunk, CreationCollision.SkipBecauseAlreadyTested, -1);
 			Program.Frame();
 			float before = monster.CurrentStamina;
@@ -139,6 +140,8 @@ public class PlayTests
 			Assert.True(FramesUntil(() => monster.CurrentStamina < before, 30));
 			// Dead, it shrinks and, once its health bar has shown, goes on the chunk's list of entities to remove.
 			Assert.True(FramesUntil(() => player.CurrentChunk.GameEntitiesToRemove.Contains(monster), 240));
+			Assert.True(Achievement.GetIsAlreadyComplete(AchievementType.KillFanzara));
+			Assert.Equal(1, global::Game.Instance.GameSettings.AllTimeStatistics.KillsByEntityType.GetItemForKey(GameEntityType.HenchmanFanzara));
 		}
 		finally
 		{
