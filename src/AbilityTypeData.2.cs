@@ -306,7 +306,7 @@ public partial class AbilityTypeData {
                 atk.SlidingMultiplier = 1.25f;
             }
 
-            if ( KnockbackRate > 0 ) {
+            if ( atk.KnockbackRate > 0 ) {
 
                 // Adds 0.1 per 2400 of the damaging ability's knockback rate, so a rate of 1200
                 // gives 1.05 and 4800 gives 1.2.
@@ -596,7 +596,8 @@ public partial class AbilityTypeData {
                 sb.Append( atd.BaseAttack.ToString( "0.##" ) ).Append( "," );
                 if ( atd.UsesAmmo ) sb.Append( atd.AmmoRequired.ToString( "0" ) ).Append( "," ); else sb.Append( "," );
                 sb.Append( WriteInt( atd.atk.KnockbackRate ) ).Append( "," );
-                sb.Append( data.ActorSubData.Caliber ).Append( "," );
+                if ( data.ActorSubData != null ) sb.Append( data.ActorSubData.Caliber );
+                sb.Append( "," );
                 sb.Append( WriteFloat2( atd.atk.MovementSpeed ) ).Append( "," );
                 sb.Append( atd.atk.TimeToLive.ToString( "0.##" ) ).Append( "," );
                 sb.Append( WriteFloat2( atd.atk.MaximumDistanceTraveled ) ).Append( "," );
