@@ -285,8 +285,8 @@ public class BehaviorPattern {
     }
 
     /// <summary>
-    /// Shallow copy: the ability entries are shared, not cloned. ChangesIntoForm, TargetScaleSim
-    /// and PrecalculatedIndex are not copied, so the copy gets their defaults.
+    /// Shallow copy: the ability entries are shared, not cloned. PrecalculatedIndex is not
+    /// copied, so the copy gets its default.
     /// </summary>
     public BehaviorPattern Copy() {
         return new BehaviorPattern() {
@@ -311,6 +311,8 @@ public class BehaviorPattern {
             PursuitStartRangeWhenDamaged = this.PursuitStartRangeWhenDamaged,
             PursuitStopRangeWhenDamaged = this.PursuitStopRangeWhenDamaged,
             StaysOnThisPatternUntilInvalid = this.StaysOnThisPatternUntilInvalid,
+            ChangesIntoForm = this.ChangesIntoForm,
+            TargetScaleSim = this.TargetScaleSim,
         };
     }
 }
