@@ -1954,12 +1954,12 @@ public class Chunk
 		{
 			Entity.ActorInstanceSubData.SetFacing( Facing, true );
 			Entity.ActorInstanceSubData.Stance = Stance;
+			Entity.ActorInstanceSubData.TargetMovementDeltaX = MovementDX;
+			Entity.ActorInstanceSubData.TargetMovementDeltaY = MovementDY;
+			Entity.ActorInstanceSubData.PursuingTarget = HomingTarget;
+			Entity.ActorInstanceSubData.IsLockedOntoChaseTargetUntilWeDie = true;
+			Entity.ActorInstanceSubData.IsCurrentlyHoming = true;
 		}
-		Entity.ActorInstanceSubData.TargetMovementDeltaX = MovementDX;
-		Entity.ActorInstanceSubData.TargetMovementDeltaY = MovementDY;
-		Entity.ActorInstanceSubData.PursuingTarget = HomingTarget;
-		Entity.ActorInstanceSubData.IsLockedOntoChaseTargetUntilWeDie = true;
-		Entity.ActorInstanceSubData.IsCurrentlyHoming = true;
 
 		return Entity;
 	}
@@ -4712,7 +4712,7 @@ public class Chunk
             otherAccount = World.Instance.AllPlayerAccounts[i];
             if ( otherAccount.CurrentlyControlledEntity == null )
                 continue;
-            if ( otherAccount.CurrentlyControlledEntity.CurrentChunk == null )
+            if ( otherAccount.CurrentlyControlledEntity.CurrentChunk != this )
                 continue;
             if ( otherAccount.CurrentlyControlledEntity.GetIsConsideredAbsentFromChunk( AbsenteeType.FullSimulationChecking ) )
                 continue;
