@@ -75,10 +75,12 @@ public class ChunkScriptEntityTypeGroup
   /// <summary>
   /// Each possibility has equal weight, and ExtraRandomRange adds that many empty slots. For
   /// example, 3 possibilities with an extra range of 2 gives a 3 in 5 chance of a type and a 2 in 5
-  /// chance of None. This assumes EntityPossibilities is not null.
+  /// chance of None. A null EntityPossibilities yields None.
   /// </summary>
   public GameEntityType DrawTypeOutOfBag( ChunkScriptContext Context, MersenneTwister Random )
   {
+    if ( this.EntityPossibilities == null )
+      return GameEntityType.None;
     int unmodifiedChanceGuess = Random.Next(0, this.EntityPossibilities.Count + this.ExtraRandomRange);
     if ( unmodifiedChanceGuess < this.EntityPossibilities.Count )
     {
