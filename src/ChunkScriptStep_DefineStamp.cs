@@ -10,8 +10,8 @@ public class ChunkScriptStep_DefineStamp : ChunkScriptStep {
     public string StampName = null;
     public List<List<char>> Cells = null;
     /// <summary>
-    /// The width is the longest row. Shorter rows are not padded, so Execute's Cells[y][x] throws
-    /// on a ragged stamp.
+    /// The width is the longest row. Shorter rows are not padded; Execute gives them empty cells
+    /// past their end.
     /// </summary>
     private int WidthInCells = 0;
     private int HeightInCells = 0;
@@ -103,7 +103,7 @@ public class ChunkScriptStep_DefineStamp : ChunkScriptStep {
             toReturn.Cells.Add( row );
 
             for ( int x = 0; x < WidthInCells; x++ ) {
-                ChunkScriptVariable cell = Context.GetVariableByCharacter( Cells[ y ][ x ] );
+                ChunkScriptVariable cell = x < Cells[ y ].Count ? Context.GetVariableByCharacter( Cells[ y ][ x ] ) : null;
                 // An unknown character, or a tile locked by DoNotAlterTilesFurther, becomes an
                 // empty cell instead of one with a variable.
                 if ( cell == null || Chunk.Tiles[ y ][ x ].BehaviorType == TileBehaviorType.DoNotAlterTilesFurther ) {
