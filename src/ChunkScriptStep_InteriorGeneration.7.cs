@@ -297,7 +297,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep {
             SetTile( Cell, NotYetDefined, true );
             CountChanged++;
           } else if ( TileMatches( Cell, 0, 1, NotYetDefined, GroundBackground, GroundBackground, UndergroundTopSolidPlatform ) || TileMatches( Cell, 1, 0, NotYetDefined, GroundBackground, GroundBackground, UndergroundTopSolidPlatform ) || TileMatches( Cell, -1, 0, NotYetDefined, GroundBackground, GroundBackground, UndergroundTopSolidPlatform ) ) {
-            SetTile( Cell, NotYetDefined, true );
+            SetTile( Cell, GroundBackground, true );
             CountChanged++;
           } else if ( TileMatches( Cell, 0, 1, GroundBackground, UndergroundTopSolidPlatform ) || TileMatches( Cell, 1, 0, GroundBackground, UndergroundTopSolidPlatform ) || TileMatches( Cell, -1, 0, GroundBackground, UndergroundTopSolidPlatform ) ) {
             SetTile( Cell, GroundBackground, true );
