@@ -46,7 +46,7 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             if ( !cell.WorkingBool )
                 return cell;
         }
-        for ( int i = 0; i < Index; i++ )
+        for ( int i = 0; i < Index && i < Cells.Count; i++ )
         {
             cell = Cells[i];
             if ( !cell.WorkingBool )
