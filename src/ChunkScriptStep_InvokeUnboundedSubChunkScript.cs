@@ -148,12 +148,12 @@ public class ChunkScriptStep_InvokeUnboundedSubChunkScript : ChunkScriptStep
         int numberToExecute = this.MinimumNumberToExecute;
         if (this.MaximumNumberToExecute > this.MinimumNumberToExecute)
             numberToExecute = Random.Next(this.MinimumNumberToExecute,
-                                          this.MaximumNumberToExecute);
+                                          this.MaximumNumberToExecute + 1);
 
         int numberOfTimesToExecuteEach = this.MinimumNumberOfTimesToExecuteEach;
         if (this.MaximumNumberOfTimesToExecuteEach > this.MinimumNumberOfTimesToExecuteEach)
             numberOfTimesToExecuteEach = Random.Next(this.MinimumNumberOfTimesToExecuteEach,
-                                                     this.MaximumNumberOfTimesToExecuteEach);
+                                                     this.MaximumNumberOfTimesToExecuteEach + 1);
 
         this.ChosenSubScripts.Clear();
 
