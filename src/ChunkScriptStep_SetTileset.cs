@@ -96,13 +96,12 @@ public class ChunkScriptStep_SetTileset : ChunkScriptStep
             NewTileset = Context.CreateNewTileset( this.Name );
         }
 
-        // Assigns this step's own list, not a copy, so the additions below persist in
-        // LayerPossibilities and accumulate across executions.
+        // Assigns this step's own list; when a layer is chosen below, a copy is taken first so
+        // LayerPossibilities keeps only the defined layers.
         NewTileset.LayerPossibilities = this.LayerPossibilities;
         if ( this.ChooseOnlyOneLayerPossibilities != null && this.ChooseOnlyOneLayerPossibilities.Count > 0 )
         {
-            if ( NewTileset.LayerPossibilities == null )
-                NewTileset.LayerPossibilities = new List<ChunkScriptLayerPossibility>();
+            NewTileset.LayerPossibilities = NewTileset.LayerPossibilities == null ? new List<ChunkScriptLayerPossibility>() : new List<ChunkScriptLayerPossibility>( NewTileset.LayerPossibilities );
             // One possibility is drawn per execution and added NumberTimesToAddChooseOnlyOne
             // times, raising its weight among the layers.
             ChunkScriptLayerPossibility ToChooseFromAmong = this.ChooseOnlyOneLayerPossibilities[ Random.Next( 0, this.ChooseOnlyOneLayerPossibilities.Count ) ];
