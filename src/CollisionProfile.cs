@@ -244,11 +244,6 @@ public class CollisionProfile
         }
 
 
-        // A character never collides with a character-or-monster at this point. The same applies
-        // with the roles swapped. This makes the flag-driven block that follows, and the later
-        // character-or-monster block, reachable only by pairs where neither side is a character.
-        if (this.IsCharacterForCollisions && Other.IsCharacterOrMonsterForCollisions) return false;
-        if (Other.IsCharacterForCollisions && this.IsCharacterOrMonsterForCollisions) return false;
         if (this.IsCharacterOrMonsterForCollisions && Other.IsCharacterOrMonsterForCollisions)
         {
             //If either of us is a player, and the player-related flag is set, then skip! (copied from below for neatness)
