@@ -286,6 +286,7 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow
         }
         else
         {
+            if (customPositioning_yToPutNextControlAtAfterEndingCurrentRow < maxY) customPositioning_yToPutNextControlAtAfterEndingCurrentRow = maxY;
             if (customPositioning_xToPutNextControlAtAfterEndingCurrentVerticalGroupWithinRow < maxX) customPositioning_xToPutNextControlAtAfterEndingCurrentVerticalGroupWithinRow = maxX;
             if (customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow < maxY) customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow = maxY;
         }
@@ -295,12 +296,12 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow
         int AddedXSpacing, int AddedYSpacing)
     {
         int useLeftEdge = 0;
-        int useYCoordinateBecauseWeAreInARow = 0;
+        int useYCoordinateBecauseWeAreInARow = customPositioning_currentY;
         // In a row, Center and Left measure from the running X rather than from the window's left
         // edge. Right always uses the full window width.
         if (customPositioning_inRow) useLeftEdge = customPositioning_xToPutNextControlAtDuringCurrentRow;
-        // This Y is worked out but never used below; every case takes Y from currentY or from the
-        // last control.
+        // Inside a vertical group, Center, Left and Right take Y from the group instead of
+        // currentY; the other cases take Y from the last control.
         if (customPositioning_inVerticalGroupWithinRow) useYCoordinateBecauseWeAreInARow = customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow;
 
         switch (JustificationToUse)
@@ -309,15 +310,15 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow
                 // Centers within the space left to the right of useLeftEdge. With width 300, edge
                 // 100 and a control 50 wide, x = 100 + 100 - 25 = 175.
                 Control.childBounds.x = useLeftEdge + ((Bounds.width - useLeftEdge) / 2) - (Control.childBounds.width / 2) + AddedXSpacing;
-                Control.childBounds.y = customPositioning_currentY + AddedYSpacing;
+                Control.childBounds.y = useYCoordinateBecauseWeAreInARow + AddedYSpacing;
                 break;
             case CustomPositioning_Justification.Left:
                 Control.childBounds.x = useLeftEdge + AddedXSpacing;
-                Control.childBounds.y = customPositioning_currentY + AddedYSpacing;
+                Control.childBounds.y = useYCoordinateBecauseWeAreInARow + AddedYSpacing;
                 break;
             case CustomPositioning_Justification.Right:
                 Control.childBounds.x = Bounds.width - Control.childBounds.width + AddedXSpacing;
-                Control.childBounds.y = customPositioning_currentY + AddedYSpacing;
+                Control.childBounds.y = useYCoordinateBecauseWeAreInARow + AddedYSpacing;
                 break;
             // The "against last control" cases place the control relative to the previous control,
             // with a fixed 4px gap for the side-by-side ones. On the first control of a batch, the
@@ -365,7 +366,7 @@ public abstract class CustomPositioningWindow : AbstractZenmevelWindow
     public void CustomPositioning_BeginVerticalGroupWithinRow()
     {
         this.customPositioning_inVerticalGroupWithinRow = true;
-        customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow = 0;
+        customPositioning_yToPutNextControlAtDuringCurrentVerticalGroupWithinRow = customPositioning_currentY;
         // The group remembers the row's running X, so EndVerticalGroupWithinRow carries the
         // group's widest edge back into the row.
         customPositioning_xToPutNextControlAtAfterEndingCurrentVerticalGroupWithinRow = customPositioning_xToPutNextControlAtDuringCurrentRow;
