@@ -1436,7 +1436,8 @@ public class DispatchMissionTypeData
 
 	/// <summary>
 	/// On turn 1 any distance is allowed and the out values are 0. After that, the limit is the
-	/// class movement rate plus a bonus for each swamp castle in the world. For example, a rate of
+	/// class movement rate plus a bonus for each swamp castle in the world, times the range
+	/// multiplier. For example, with a multiplier of 1, a rate of
 	/// 3, a bonus of 1 and 2 castles give a limit of 5. A multiplier of 0 keeps the limit at 0, so
 	/// only the NPC's own tile is in range.
 	/// </summary>
@@ -1456,6 +1457,7 @@ public class DispatchMissionTypeData
 				{
 					max += totalNumberOfSwampCastles * classTypeData.ExtraMovementRatePerSwampCastle;
 				}
+				max *= NPCEligibilityRangeMultiplier;
 			}
 			distance = Mat.ManhattanDistance(NPC.AllyData.WorldMapLocation, targetPoint);
 			// The Manhattan distance is a cheap first filter; a real path cost is computed only
