@@ -191,8 +191,8 @@ public class DispatchSpecificNPCInterface : AbstractZenmevelWindow
     private WorkingNPCMissionStats GetCombinedStatsOfSelectedNPCs(out bool foundWillingNPC)
     {
 		// All selected characters must be willing and resolvable; the first failure returns null
-		// for the whole group. The stats returned are built from the first descriptor only, while
-		// the others are gathered but not combined.
+		// for the whole group. The stats returned are built from the first descriptor, and the IDs
+		// of the other selected characters are added to its NPCID list.
 		List<WorkingNPCMissionStats> NPCsToCheckWith = this.selectedItems;
         foundWillingNPC = false;
         List<NPCStateDescriptor> NPCs = new List<NPCStateDescriptor>();
@@ -212,7 +212,17 @@ public class DispatchSpecificNPCInterface : AbstractZenmevelWindow
             NPCs.Add(nssd);
 
         }
-        return WorkingNPCMissionStats.Create(NPCs.Count <= 0 ? null : NPCs[0], ForMissionTypeData, GetLocalTargetRegion(), true);
+        WorkingNPCMissionStats combined = WorkingNPCMissionStats.Create(NPCs.Count <= 0 ? null : NPCs[0], ForMissionTypeData, GetLocalTargetRegion(), true);
+        if (combined != null)
+        {
+            for (int k = 1; k < NPCsToCheckWith.Count; k++)
+            {
+                long otherID = NPCsToCheckWith[k].NPCID[0];
+                if (!combined.NPCID.Contains(otherID))
+                    combined.NPCID.Add(otherID);
+            }
+        }
+        return combined;
     }
 
 
