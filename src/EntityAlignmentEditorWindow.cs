@@ -110,6 +110,7 @@ public class EntityAlignmentEditorWindow : AbstractZenmevelWindow {
                 }
                 this.thisExtraPieceXTextbox.SetText( this.CurrentEntityType.ThisExtraPieceLocationOffsetX.ToString() );
                 this.thisExtraPieceYTextbox.SetText( this.CurrentEntityType.ThisExtraPieceLocationOffsetY.ToString() );
+                SetWeakspotDataFromSelected();
                 if ( this.CurrentEntityType.Category == GameEntityCategory.Actor )
                 {
                     // This reads Weakspots without a null check, so any Actor type is expected to
