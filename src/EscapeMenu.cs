@@ -322,7 +322,8 @@ public class EscapeMenu : AbstractZenmevelWindow
         
         // Both abandon and drop-equipment are shown only when the character is in a chunk and the
         // outer menu is active; drop-equipment also needs current equipment.
-        bool canAbandonCharacter = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null &&
+        bool canAbandonCharacter = Game.Instance.LocalPlayerAccount != null && Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity != null &&
+            Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity.CurrentChunk != null &&
             this.menuDisplay == EscapeMenuDisplay.OuterMenu;
 
         // Visibility is re-derived every frame here, overriding whatever SetMenuDisplay set for
