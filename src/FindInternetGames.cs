@@ -403,6 +403,7 @@ public class FindInternetGames : AbstractZenmevelWindow {
             // grid is shown.
             GetInternetServersWaitingOnResult = false;
             RefreshHostListGridFromData();
+            StopDiscovery();
         });
     }
 }
