@@ -573,11 +573,11 @@ public partial class Game {
                 img = GameImage.LoadingGameImages[i];
 
                 // CheckLoad runs again inside, so an image that finishes between the two checks is
-                // still removed. An image is removed at most once per pass thanks to the i--
-                // adjustment.
+                // still removed. An image is removed at most once per pass, since the loop moves
+                // on right after removing it.
                 if (img.IsCurrentlyLoading || img.CheckLoad()) {
                     if (img.CheckLoad()) {
-                        GameImage.LoadingGameImages.RemoveAt( i ); i--;
+                        GameImage.LoadingGameImages.RemoveAt( i ); i--; continue;
                     }
                 } else if (inProgressWWW > 0 && (highPriorityItemsToLoad <= 0 || img.IsHighPriorityLoad)) {
                     if (img.StartLoading()) {
