@@ -636,7 +636,7 @@ public partial class Game {
 
 		String URLAsString = Instance.ZenmevelClubURLBase + @"ProgramData/Versions/" + UpdateLoc;
         UpdateWWW = UnityWebRequest.Get(URLAsString);
-        UpdateWWW.timeout = 5;
+        UpdateWWW.timeout = 0;
 
         yield return UpdateWWW.SendWebRequest(); //wait
 
