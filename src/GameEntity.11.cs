@@ -482,11 +482,10 @@ public partial class GameEntity
                 TryToUseAbility(Ability.Create(AbilityType.RecreateDefunctChunk), (GameEntity)null);
             }
 
-            if (!interactionHandled)
+            if (!interactionHandled && CurrentChunk != null)
             {
                 int entranceIndex;
-                // This step assumes a chunk, since the checks above only skip on a chunk that is
-                // present.
+                // This step needs a chunk, so it is skipped when there is none.
                 GameEntity entrance = CurrentChunk.GetCollidingEntrance(GetCollisionRectangle(CollisionType.WithActor, CollisionFlavor.Regular), out entranceIndex);
                 if (entrance != null)
                 {
@@ -541,7 +540,7 @@ public partial class GameEntity
                 }
             }
 
-            if (!interactionHandled)
+            if (!interactionHandled && CurrentChunk != null)
             {
                 GameEntity target = GetCollidingEntityWithInteractionPossibility();
                 if (target != null)
