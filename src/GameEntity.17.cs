@@ -294,9 +294,12 @@ public partial class GameEntity
         if (Game.Instance.ProcessMode == ProcessMode.MultiplayerServer || Game.Instance.RunStatus == RunStatus.GameStart)
             return false;
 
-        // This expects a local account with a controlled entity, because neither is checked for
-        // null here.
+        // Sounds are only played when there is a local account with a controlled entity.
+        if (Game.Instance.LocalPlayerAccount == null)
+            return false;
         GameEntity localPlayer = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
+        if (localPlayer == null)
+            return false;
         if (localPlayer == this)
             return true;
 
