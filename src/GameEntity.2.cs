@@ -107,7 +107,7 @@ public partial class GameEntity
                 if (this.PlayerCharacterInstanceSubData != null)
                 {
                     PlayerAccount account = this.GetAssociatedPlayerAccount();
-                    if (account.IsThisPlayerPaused)
+                    if (account != null && account.IsThisPlayerPaused)
                         return true;
                 }
                 break;
