@@ -721,9 +721,9 @@ public partial class GameEntity
 						// overshoot. For example, with X = 0 and x = -10 the result is 30; with
 						// Right = 1000 and x = 1010 the result is 970.
 						if ( x < worldRectangle.X )
-							x = worldRectangle.X - (x + x + x);
+							x = worldRectangle.X + (worldRectangle.X - x) + (worldRectangle.X - x) + (worldRectangle.X - x);
 						if ( y < worldRectangle.Y )
-							y = worldRectangle.Y - (y + y + y);
+							y = worldRectangle.Y + (worldRectangle.Y - y) + (worldRectangle.Y - y) + (worldRectangle.Y - y);
 						if ( x > worldRectangle.Right )
 							x = worldRectangle.Right - (x - worldRectangle.Right) - (x - worldRectangle.Right) - (x - worldRectangle.Right);
 						if ( y > worldRectangle.Bottom )
@@ -792,7 +792,7 @@ public partial class GameEntity
 					if ( this.TypeData.Category == GameEntityCategory.Actor ) 
 					{
 						this.ActorInstanceSubData.LastMovedYUnadjusted += y - this.CurrentLocationF.Y;
-						this.ActorInstanceSubData.LastMovedXAdjusted += ( y - this.CurrentLocationF.Y ) / Game.Instance.GameDeltaTime;
+						this.ActorInstanceSubData.LastMovedYAdjusted += ( y - this.CurrentLocationF.Y ) / Game.Instance.GameDeltaTime;
 					}
 					this.ActuallySetLocationY( y );
 				}
