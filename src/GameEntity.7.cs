@@ -68,8 +68,11 @@ public partial class GameEntity {
 				OtherEntity.ActorInstanceSubData.LastBlockedSpellWhenNotTelegraphing = DateTime.Now;
 				CreateFloatingTextForMinorEvent(Language.Current.GetValue("BlockedByNotBeingCloseEnough"), ColorMath.LightRed, 14f, 0.75f);
 			}
+
+			//reset
+			OtherEntity = null;
 		}
-		else {
+		{
 			// The speed is the absolute value of X plus Y, not a vector length. Opposite
 			// components cancel: rates of +5 and -5 read as 0, so such a target counts as not
 			// moving.
