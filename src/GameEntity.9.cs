@@ -288,7 +288,7 @@ public partial class GameEntity
                         if ( IsAttackingWithVampiricHealingAttack && EntityUsingAbility != null )
                             EntityUsingAbility.AddToStamina( DamageOrHealingDoneToTarget, StaminaChangeType.Healing );
 
-                        Result.RecordDamageDoneToTarget( FinalDamage, CurrentStamina <= 0, GetLostStamina() <= 0, ReflectedNonZeroDamage, WasCriticalHit, WasDamageBlockedByRecentlyHitInvincibility, DidDamageCauseRecentlyHitInvincibility );
+                        Result.RecordDamageDoneToTarget( DamageOrHealingDoneToTarget, CurrentStamina <= 0, GetLostStamina() <= 0, ReflectedNonZeroDamage, WasCriticalHit, WasDamageBlockedByRecentlyHitInvincibility, DidDamageCauseRecentlyHitInvincibility );
 
                         // Reflected hits count as player damage even though stamina did not
                         // change.
