@@ -731,6 +731,8 @@ public partial class GameEntity
                                 this.ActorInstanceSubData.CurrentCalculatedSpeedModifier *= 0.25f;
                             else if ( FoundLaterEntity )
                                 this.ActorInstanceSubData.CurrentCalculatedSpeedModifier *= 1.25f;
+                            FoundLaterEntity = false;
+                            FoundEarlierEntity = false;
                         }
                     }
                     if ( this.TypeData.CollisionProfile.IsCharacterForCollisions &&
@@ -1305,7 +1307,7 @@ public partial class GameEntity
                         }
 
                         //do generic auto-ability logic
-                        if ( this.TypeData.Category == GameEntityCategory.Actor && this.TypeData.ActorSubData.UsesSpecialAbilityOnTouchingThisEntityType != GameEntityType.None )
+                        if ( this.TypeData.Category == GameEntityCategory.Actor && this.TilesUnderCollisionFootprint != null && this.TypeData.ActorSubData.UsesSpecialAbilityOnTouchingThisEntityType != GameEntityType.None )
                         {
                             if ( this.TypeData.ActorSubData.DoesNotCheckForTouchSpecialAbilityUntilTimeToLiveLessThan <= 0 ||
                                  this.ActorInstanceSubData.TimeToLive < this.TypeData.ActorSubData.DoesNotCheckForTouchSpecialAbilityUntilTimeToLiveLessThan )
