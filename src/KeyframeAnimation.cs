@@ -84,9 +84,9 @@ public class KeyframeAnimation
 				{
 					num2 = num;
 				}
-				// A frame line without a property part fails here, outside the try, and throws
-				// from the constructor.
-				text2 = array2[1];
+				// A frame line without a property part gets an empty property, so it is logged
+				// below like other bad lines.
+				text2 = (array2.Length > 1) ? array2[1] : "";
 				try
 				{
 					text3 = array2[2];
