@@ -139,7 +139,7 @@ public class LoadGameMenu : AbstractZenmevelWindow
             {
                 string directoryNameWithoutPath = Path.GetFileName(allFoundWorldFiles[i]);
                 if (!directoryNameWithoutPath.StartsWith("."))
-                    tempFileDataList.Add(new FileData(Path.GetFileNameWithoutExtension(directoryNameWithoutPath), File.GetLastWriteTime(allFoundWorldFiles[i])));
+                    tempFileDataList.Add(new FileData(directoryNameWithoutPath, File.GetLastWriteTime(allFoundWorldFiles[i])));
             }
 
             // Any file system error leaves the list as it was, because the catch below swallows
