@@ -167,11 +167,10 @@ public class PickNewCharacterMenu : AbstractZenmevelWindow
             return;
         if (Game.Instance.LocalPlayerAccount == null || Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity == null)
             return;
-        if (Index < 0)
+        if (Index < 0 || Index >= AvailableEntities.Count)
             return; //don't actually allow sending new character until there's one
 
-        // No bounds check against AvailableEntities.Count; a slot past the list's end would throw
-        // here.
+        // Index was checked against AvailableEntities.Count above, so an empty slot does nothing.
         GameEntity e = AvailableEntities[Index];
 
         RenameNewCharacterWindow.Instance.Show(e);
