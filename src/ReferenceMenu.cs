@@ -285,8 +285,8 @@ public class ReferenceMenu : AbstractZenmevelWindow
                                             ReferenceMenu.Instance.SetSectionDisplay( ReferenceMenu.ReferenceSection.StrategicOverview );
                                         } );
 
-                        // Uses local without a null check, unlike the undo block above.
-                        if ( local.IsCorrupted &&
+                        // Uses local only when a local target region exists, like the undo block above.
+                        if ( local != null && local.IsCorrupted &&
                                 ( World.Instance.CheatsAreCurrentlyEnabled || ( Game.Instance.IsDeveloperMode && World.Instance.IsTestWorld ) ) )
                             this.Add( Language.Current.GetValue( "Ref_CheatPurify" ),
                                             "",
@@ -320,7 +320,7 @@ public class ReferenceMenu : AbstractZenmevelWindow
                             // Mercenary purification costs 100 from the global coin counter; the
                             // label varies with affordability but the option is listed either way,
                             // and the click checks the counter again.
-                            if ( local.IsCorrupted
+                            if ( local != null && local.IsCorrupted
                                 && local.TypeData.CanBeIndirectlyPurified )
                                 this.Add( String.Format( Language.Current.GetValue( World.Instance.MercenaryCoinGlobalCounter >= 100 ? "Ref_MercenaryPurifyCan" : "Ref_MercenaryPurifyCannot" ), 100 ),
                                         "",
@@ -715,6 +715,9 @@ public class ReferenceMenu : AbstractZenmevelWindow
         // section change.
         data.PreShow();
 
+        CurrentButtonHeight = 40;
+        CurrentButtonWidth = ( this.section == ReferenceSection.Tips_MultiplayerGeneralCommands || this.section == ReferenceSection.Tips_MultiplayerAdminCommands ) ? 480 : 360;
+
         var itemsPerPage = this.CurrentItemsPerPage;
 
         // With no items CeilToInt gives 0 pages, so the clamp below sets currentPage to -1 and
@@ -880,8 +883,8 @@ public class ReferenceMenu : AbstractZenmevelWindow
         get
         {
             // Depends on CurrentButtonWidth and CurrentButtonHeight, which SetUpControls changes
-            // per section, so SetCurrentPage reads this before those are updated for a newly
-            // chosen section.
+            // per section, so SetCurrentPage sets those for the chosen section before reading
+            // this.
             return this.CurrentNumberOfColumns * this.CurrentNumberOfRows;
         }
     }
