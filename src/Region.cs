@@ -1463,8 +1463,25 @@ public partial class Region
         this.WorldMapCoordinateX = NewX;
         this.WorldMapCoordinateY = NewY;
 
+        this.regionName = "";
+        for ( int i = 0; i < World.Instance.AllRegions.Count; i++ )
+            World.Instance.AllRegions[i].ResetAdjacentRegionCache();
+
         this.MarkAsNeedingToBeSavedToDisk();
         this.FinalizeRegionInitialization();
+    }
+
+    private void ResetAdjacentRegionCache()
+    {
+        RegionToNorth = null;
+        RegionToSouth = null;
+        RegionToEast = null;
+        RegionToWest = null;
+        RegionToNortheast = null;
+        RegionToNorthwest = null;
+        RegionToSoutheast = null;
+        RegionToSouthwest = null;
+        lastRegionCountAtCalculateAdjacentRegions = 0;
     }
 
     public MacrogameEnvironmentalThreat GetMacrogameEnvironmentalThreatBasedHere()
