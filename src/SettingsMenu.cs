@@ -802,6 +802,7 @@ public class SettingsMenu : AbstractZenmevelWindow
 		// passed on.
 		if (Bind == KeyBind.Cancel)
 		{
+			this.RevertToStartingVolume();
 			this.Close();
 			return true;
 		}
