@@ -159,15 +159,15 @@ public class StrategicOverviewAdviceTypeData
         WorldMapTileTypeData Type = WorldMapTileTypeData.Lookup[(int)TileType];
         GeneralBuildingType targetBuildingType = Type.BuildingType;
 
-        // Each of the seven delegates is stored under the tile's building type, so a later lookup
+        // Each of the seven delegates is stored under the tile type, so a later lookup
         // must pass the same numeric index to reach the delegate built here.
-        Helper_ConstructDelegatesForFindingRelevantStatusesOfBuildingType(TileType, out purifiedDelegateArray[(int)targetBuildingType],
-                                                                          out accessibleDelegateArray[(int)targetBuildingType],
-                                                                          out scoutedDelegateArray[(int)targetBuildingType],
-                                                                          out unscoutedDelegateArray[(int)targetBuildingType],
-                                                                          out nonPurifiedButScoutedDelegateArray[(int)targetBuildingType],
-                                                                          out destroyedDelegateArray[(int)targetBuildingType],
-                                                                          out inaccessibleButScoutedDelegateArray[(int)targetBuildingType]);
+        Helper_ConstructDelegatesForFindingRelevantStatusesOfBuildingType(TileType, out purifiedDelegateArray[(int)TileType],
+                                                                          out accessibleDelegateArray[(int)TileType],
+                                                                          out scoutedDelegateArray[(int)TileType],
+                                                                          out unscoutedDelegateArray[(int)TileType],
+                                                                          out nonPurifiedButScoutedDelegateArray[(int)TileType],
+                                                                          out destroyedDelegateArray[(int)TileType],
+                                                                          out inaccessibleButScoutedDelegateArray[(int)TileType]);
     }
 
     /// <summary>
