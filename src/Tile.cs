@@ -539,7 +539,14 @@ public class Tile
     {
         if (!ForceDrillOut && this.BehaviorType == TileBehaviorType.DoNotAlterTilesFurther)
             return;
-        DrillOutLayer(this.LayersThatCanIncludeNulls[Index]);
+        TileLayer forcedLayer = this.LayersThatCanIncludeNulls[Index];
+        if (ForceDrillOut && forcedLayer != null && forcedLayer.TypeData.Type != TileLayerType.None)
+        {
+            forcedLayer.PerformPostDropToDiskLogic();
+            this.LayersThatCanIncludeNulls[(int)forcedLayer.TypeData.LayerFunction] = null;
+            return;
+        }
+        DrillOutLayer(forcedLayer);
     }
     /// <summary>
     /// The layer's own tile is checked again here, so direct callers also respect
