@@ -314,21 +314,21 @@ public class TileLayer
 
         // All edge pieces are placed 32 units up and left of the tile corner. The index modulo the
         // list count picks the variant: index 57 with 3 variants gives variant 0.
-        if ( Data.UseTop && TypeData.TopOverlays != null )
+        if ( Data.UseTop && TypeData.TopOverlays != null && TypeData.TopOverlays.Count > 0 )
             R.DrawImage( TypeData.TopOverlays[this.Tile.Index_Top % TypeData.TopOverlays.Count], this.Tile.LeftInWorldCoordinates - 32, this.Tile.TopInWorldCoordinates - 32, EffectiveDiffuseColor, EffectiveShaderType, 0, 0, DrawFrom.UpperLeftGameUnits, EffectiveDrawLayer );
         // Side pieces sit 2 draw layers below the overlay layer. Bottom pieces sit 3 below and
         // angled tops 1 below, which fixes how overlapping pieces stack.
-        if ( Data.UseSideNormal && TypeData.SideOverlays != null )
+        if ( Data.UseSideNormal && TypeData.SideOverlays != null && TypeData.SideOverlays.Count > 0 )
             R.DrawImage( TypeData.SideOverlays[this.Tile.Index_Left % TypeData.SideOverlays.Count], this.Tile.LeftInWorldCoordinates - 32, this.Tile.TopInWorldCoordinates - 32, EffectiveDiffuseColor, EffectiveShaderType, 0, 0, DrawFrom.UpperLeftGameUnits, EffectiveDrawLayer - 2 );
         // The same side art is mirrored on X for the opposite side.
-        if ( Data.UseSideFlipped && TypeData.SideOverlays != null )
+        if ( Data.UseSideFlipped && TypeData.SideOverlays != null && TypeData.SideOverlays.Count > 0 )
             R.DrawImage( TypeData.SideOverlays[this.Tile.Index_Right % TypeData.SideOverlays.Count], this.Tile.LeftInWorldCoordinates - 32, this.Tile.TopInWorldCoordinates - 32, EffectiveDiffuseColor, EffectiveShaderType, 0, 0, true, false, false, DrawFrom.UpperLeftGameUnits, EffectiveDrawLayer - 2 );
-        if ( Data.UseBottom && TypeData.BottomOverlays != null )
+        if ( Data.UseBottom && TypeData.BottomOverlays != null && TypeData.BottomOverlays.Count > 0 )
             R.DrawImage( TypeData.BottomOverlays[this.Tile.Index_Bottom % TypeData.BottomOverlays.Count], this.Tile.LeftInWorldCoordinates - 32, this.Tile.TopInWorldCoordinates - 32, EffectiveDiffuseColor, EffectiveShaderType, 0, 0, DrawFrom.UpperLeftGameUnits, EffectiveDrawLayer - 3 );
         // Angled pieces mirror on X when the angle is flipped, which is the NW and SW cases.
-        if ( Data.UseTopAngled && TypeData.TopAngledOverlays != null )
+        if ( Data.UseTopAngled && TypeData.TopAngledOverlays != null && TypeData.TopAngledOverlays.Count > 0 )
             R.DrawImage( TypeData.TopAngledOverlays[this.Tile.Index_TopAngled % TypeData.TopAngledOverlays.Count], this.Tile.LeftInWorldCoordinates - 32, this.Tile.TopInWorldCoordinates - 32, EffectiveDiffuseColor, EffectiveShaderType, 0, 0, Data.IsAngleFlipped, false, false, DrawFrom.UpperLeftGameUnits, EffectiveDrawLayer - 1 );
-        if ( Data.UseBottomAngled && TypeData.BottomAngledOverlays != null )
+        if ( Data.UseBottomAngled && TypeData.BottomAngledOverlays != null && TypeData.BottomAngledOverlays.Count > 0 )
             R.DrawImage( TypeData.BottomAngledOverlays[this.Tile.Index_BottomAngled % TypeData.BottomAngledOverlays.Count], this.Tile.LeftInWorldCoordinates - 32, this.Tile.TopInWorldCoordinates - 32, EffectiveDiffuseColor, EffectiveShaderType, 0, 0, Data.IsAngleFlipped, false, false, DrawFrom.UpperLeftGameUnits, EffectiveDrawLayer - 3 );
         
     }
