@@ -31,7 +31,6 @@ public class WarpPointWindow : AbstractZenmevelWindow
     private List<List<ZenmevelButton>> warpButtonLists = new List<List<ZenmevelButton>>();
     protected override void SubclassInit()
     {
-        // This first header call passes format arguments; the call in SubclassPreRender does not.
         this.ToolbarText = string.Format(Language.Current.GetValue("WarpPointWindow_Header"), 1, 1 );
 
         base.BeginRow();
@@ -89,7 +88,7 @@ public class WarpPointWindow : AbstractZenmevelWindow
 
     protected override bool SubclassPreRender()
     {
-        this.ToolbarText = string.Format(Language.Current.GetValue("WarpPointWindow_Header") );
+        this.ToolbarText = string.Format(Language.Current.GetValue("WarpPointWindow_Header"), this.currentListIndex + 1, GetNumberOfWarpPointLists() );
 
         this.CenterWindow();
 
@@ -114,7 +113,7 @@ public class WarpPointWindow : AbstractZenmevelWindow
 
         // The cursor runs through the warp points in order across every button; the first null
         // hides that button and all the ones after it.
-        int cursor = 0;
+        int cursor = Mathf.Max(0, this.currentListIndex) * WarpButtonsPerList;
         bool foundTheVeryEnd = false;
         for (int i = 0; i < this.warpButtonLists.Count; i++)
         {
@@ -127,8 +126,8 @@ public class WarpPointWindow : AbstractZenmevelWindow
                 Region nextPoint;
                 if (!foundTheVeryEnd)
                 {
-                    // Each column shows warp points in order starting at cursor 0, whatever
-                    // currentListIndex is.
+                    // Each column shows warp points in order starting at the first point of the
+                    // list at currentListIndex.
                     nextPoint = World.Instance.GetPurifiedWarpPointByIndex(cursor);
                     cursor++;
                 }
@@ -211,7 +210,7 @@ public class WarpPointWindow : AbstractZenmevelWindow
                     //not on the right, so get out!
                     return false;
                 //otherwise, if there is another list to right, go to it!
-                if (this.currentListIndex < (GetNumberOfWarpPointLists()-6))
+                if (this.currentListIndex < (GetNumberOfWarpPointLists()-ListsToShowAtOnce))
                 {
                     Game.Instance.PlaySound("TabChange", SoundType.Interface);
                     this.SetCurrentListIndex((this.currentListIndex + 1), false);
