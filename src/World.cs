@@ -543,8 +543,7 @@ public partial class World
       if ( loadedWorldVersion >= 136 )
       {
          int numWorldMapMonsters = InputBuffer.ReadInt32();
-         // The monsters are read but not added to AllWorldMapMonsters here, so this list stays as
-         // it was before the call.
+         // DeserializeFrom adds each monster to AllWorldMapMonsters itself.
          for ( int i = 0; i < numWorldMapMonsters; i++ )
             WorldMapMonster.DeserializeFrom( InputBuffer, loadedWorldVersion, IsFromTheNetwork );
       }
@@ -2569,8 +2568,8 @@ public partial class World
    {
       int internalLevelIndex = Level - 1; //since we are serializing an array that starts at 0, and Level here starts at 1
 
-      // Accepts indexes up to 16 while the table built for new worlds has 16 entries (0 to 15).
-      if ( internalLevelIndex < 0 || internalLevelIndex > 16 )
+      // Accepts only indexes that exist in the table.
+      if ( internalLevelIndex < 0 || internalLevelIndex >= this.AvailablePerksByLevel.Count )
          return PerkType.None;
 
       List<PerkType> Possibilities = this.AvailablePerksByLevel[internalLevelIndex];
