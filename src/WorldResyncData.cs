@@ -128,6 +128,8 @@ public class WorldResyncData {
             // would hit a null OutputBuffer.
             outputBuffersCurrentlyInUse.Remove( this.OutputBuffer );
             this.OutputBuffer = null;
+            inputBuffersCurrentlyInUse.Remove( this.InputBuffer );
+            this.InputBuffer = null;
         }
     }
 
