@@ -25,7 +25,7 @@ public static class ZenmevelArrayMethods
         if (Array == null)
             return false;
         for (int i = 0; i < Array.Length; i++)
-            if (Array[i].Equals(Item))
+            if (object.Equals(Array[i], Item))
                 return true;
         return false;
     }
