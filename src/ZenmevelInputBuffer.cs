@@ -112,7 +112,7 @@ public class ZenmevelInputBuffer
             return 0f;
         }
 
-        int currentTotal = 0;
+        double currentTotal = 0;
         bool foundADigit = false;
         bool hadNegativeSignFirst = false;
 
@@ -124,7 +124,7 @@ public class ZenmevelInputBuffer
         }
 
         int postDecimalPlaceCount = -1; //-1 means haven't found the decimal yet
-        int postDecimalDenominator = 1;
+        double postDecimalDenominator = 1;
         while (nextDataIndex < buffer.Length)
         {
             char data = buffer[nextDataIndex];
@@ -192,10 +192,10 @@ public class ZenmevelInputBuffer
         if (hadNegativeSignFirst)
             currentTotal = -currentTotal;
 
-        float toReturn = currentTotal;
+        float toReturn = (float)currentTotal;
         if (postDecimalDenominator > 1)
         {
-            toReturn /= postDecimalDenominator;
+            toReturn = (float)(currentTotal / postDecimalDenominator);
         }
 
         WasSuccessful = true;
