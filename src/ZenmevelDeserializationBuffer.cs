@@ -3,9 +3,9 @@ using System;
 /// <summary>
 /// Reads back, in order, what a ZenmevelSerializationBuffer wrote: each value is followed by one
 /// separator character (',' or '\n'), which a read steps over. Ints and longs are an optional '-'
-/// and digits; bools are '1' or '0'; floats are the floored whole part, '.', and the remainder in
-/// ten-thousandths without leading zeros ("2.500" is 2.05); strings are "0" when empty, otherwise
-/// their length, ',', and the raw text.
+/// and digits; bools are '1' or '0'; floats are an optional '-', the whole part, '.', and four
+/// digits of fraction ("2.0500" is 2.05); strings are "0" when empty, otherwise their length, ',',
+/// and the raw text.
 /// </summary>
 public class ZenmevelDeserializationBuffer
 {
@@ -72,22 +72,24 @@ public class ZenmevelDeserializationBuffer
 	}
 
 	/// <summary>
-	/// The whole part (which carries the sign, being floored) plus the ten-thousandths after the
-	/// point: "-2.7500" is -1.25.
+	/// Reads the sign, the whole part, '.' and the digits after it as a decimal: "-1.2500" is -1.25.
 	/// </summary>
 	public float ReadFloat()
 	{
 		int startIndex = nextDataIndex;
-		long wholePart = ReadDigits("ReadFloat", true);
+		bool isNegative = nextDataIndex < buffer.Length && buffer[nextDataIndex] == '-';
+		long wholePart = Math.Abs(ReadDigits("ReadFloat", true));
 		if (nextDataIndex >= buffer.Length || buffer[nextDataIndex] != '.')
 		{
 			nextDataIndex = startIndex;
 			throw new FormatException("ReadFloat: no '.' after the whole part at " + startIndex + ": " + DebugOnly_GetRemainingContentsAsSeparateString());
 		}
 		nextDataIndex++;
-		long tenThousandths = ReadDigits("ReadFloat", false);
+		int fractionStart = nextDataIndex;
+		long fraction = ReadDigits("ReadFloat", false);
+		double value = wholePart + fraction / Math.Pow(10, nextDataIndex - fractionStart);
 		SkipSeparator();
-		return (float)(wholePart + tenThousandths / 10000.0);
+		return (float)(isNegative ? -value : value);
 	}
 
 	public string ReadString()

@@ -237,12 +237,35 @@ public class ZenmevelSerializationBuffer
 			throw new Exception("ZenmevelCharacterBuffer.Add(float,NumberOfPlacesAfterTheDecimal) called with NumberOfPlacesAfterTheDecimal != 4; if you want numbers other than 4 supported, add the support ;)");
 		case 4:
 		{
-			// Written as whole part, '.', then four-digit fraction via the int writer, so leading
-			// zeros in the fraction are dropped: 2.05 becomes "2.500".
-			float num = Mathf.Floor(Item);
+			// Written as sign, whole part of the magnitude, '.', then the fraction padded to four
+			// digits: 2.05 becomes "2.0500".
+			float num = Mathf.Floor(Mathf.Abs(Item));
 			int num2 = Mathf.RoundToInt(num);
-			int num3 = Mathf.RoundToInt((Item - num) * 10000f);
-			Add(num2).Add('.').Add(num3);
+			int num3 = Mathf.RoundToInt((Mathf.Abs(Item) - num) * 10000f);
+			// Rounding can carry into the whole part: 2.99996 gives 3.0000.
+			if (num3 >= 10000)
+			{
+				num2++;
+				num3 -= 10000;
+			}
+			if (Item < 0f)
+			{
+				Add('-');
+			}
+			Add(num2).Add('.');
+			if (num3 < 1000)
+			{
+				Add('0');
+			}
+			if (num3 < 100)
+			{
+				Add('0');
+			}
+			if (num3 < 10)
+			{
+				Add('0');
+			}
+			Add(num3);
 			return this;
 		}
 		}
