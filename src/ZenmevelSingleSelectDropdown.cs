@@ -76,6 +76,17 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
                         if ( maxHeight < t.height )
                             maxHeight = t.height;
                     }
+                    else if ( o is GameImage )
+                    {
+                        GameImage g = (GameImage)o;
+                        if ( g.Texture != null )
+                        {
+                            if ( maxWidth < g.Texture.width )
+                                maxWidth = g.Texture.width;
+                            if ( maxHeight < g.Texture.height )
+                                maxHeight = g.Texture.height;
+                        }
+                    }
                     else if ( o is GameImage[] )
                     {
                         GameImage[] gi = (GameImage[])o;
@@ -290,7 +301,7 @@ public class ZenmevelSingleSelectDropdown<ItemType> : AbstractZenmevelControl
             o = Language.NoneSelected;
         else if ( this.itemDelegate == null )
         {
-            o = this.items[this.selectedIndex].ToString();
+            o = this.items[this.selectedIndex] == null ? null : this.items[this.selectedIndex].ToString();
         }
         else
         {
