@@ -172,7 +172,7 @@ public class ZenmevelTextbox : AbstractZenmevelControl
         if ( ZenmevelGUIManager.Instance.ActiveTextbox != this )
         {
             R.Draw9PartSprite( Game.defTextbox, Mathf.RoundToInt( adjustedRect.x + 7 ), Mathf.RoundToInt( adjustedRect.y + 8 ), Mathf.RoundToInt( adjustedRect.width - 16 ), Mathf.RoundToInt( adjustedRect.height - 16 ), true, DrawIn.ScreenUnits, DrawColor, DrawLayer );
-            Game.Instance.renderer.DrawSpriteText( content, (int)Mathf.Round( adjustedRect.x + 6 ), (int)Mathf.Round( adjustedRect.y + 4 ), 14f, ColorMath.MenuTextColor * DrawColor, BitmapFontType.SommetLight, DrawIn.ScreenUnits, DrawLayer );
+            Game.Instance.renderer.DrawSpriteText( IsPasswordField ? new string( '*', content.Length ) : content, (int)Mathf.Round( adjustedRect.x + 6 ), (int)Mathf.Round( adjustedRect.y + 4 ), 14f, ColorMath.MenuTextColor * DrawColor, BitmapFontType.SommetLight, DrawIn.ScreenUnits, DrawLayer );
         }
     }
 
