@@ -7,9 +7,10 @@ namespace Tests;
 
 /// <summary>
 /// Menus and windows from the started program, through host's frame loop and real mouse clicks and key
-/// presses: the settings window saves and gives the main menu back, so does the updater window's Cancel, one
-/// click on a saved world only selects it, a popup shown over the licence window takes a click, and in a game
-/// Escape opens the escape menu, whose Quit to Title returns to the main menu.
+/// presses: the settings window saves and gives the main menu back, Escape there takes back a volume only tried,
+/// the updater window's Cancel gives the main menu back, one click on a saved world (a dot in its name) only
+/// selects it, a popup shown over the licence window takes a click, and in a game Escape opens the escape menu,
+/// whose Quit to Title returns to the main menu.
 /// </summary>
 [Collection("GUI windows")]
 public class MenuTests
@@ -92,6 +93,22 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void EscapeClosesTheSettingsAndTakesBackAVolumeOnlyTriedThere()
+	{
+		AtTheMainMenu();
+		int before = global::Game.Instance.GameSettings.SoundVolume;
+		Click(MainMenu.Instance, Language.Current.GetValue("MainMen_btnSetting"));
+		Click(SettingsMenu.Instance, Language.Current.GetValue("AudioSettings"));
+		ZenmevelHorizontalSlider<int> sound = (ZenmevelHorizontalSlider<int>)Field(SettingsMenu.Instance, "soundVolumeSlider");
+		Click(SettingsMenu.Instance, new Rect(sound.childBounds.x, sound.childBounds.y, 2, sound.childBounds.height)); //its left end: silent
+		Assert.Equal(0, global::Game.Instance.GameSettings.SoundVolume);
+
+		Press(KeyCode.Escape);
+		Assert.False(SettingsMenu.Instance.ShouldBeDrawnNextGUIFrame);
+		Assert.Equal(before, global::Game.Instance.GameSettings.SoundVolume);
+	}
+
+	[Fact]
 	public void APopupShownWhileTheLicenceWindowIsUpClosesOnAClickOnItsOK()
 	{
 		AtTheMainMenu();
@@ -128,7 +145,7 @@ public class MenuTests
 	[Fact]
 	public void OneClickOnASavedWorldSelectsItWithoutLoadingIt()
 	{
-		string folder = Configuration.CurrentDirectory + "Worlds/UiTests Select/";
+		string folder = Configuration.CurrentDirectory + "Worlds/UiTests Select 1.5/";
 		Directory.CreateDirectory(folder);
 		try
 		{
@@ -140,10 +157,10 @@ public class MenuTests
 
 			ZenmevelButtonToggleSet<LoadGameMenu.FileData> worlds = LoadGameMenu.Instance.controls.OfType<ZenmevelButtonToggleSet<LoadGameMenu.FileData>>().First();
 			// The list holds the folders of Worlds/ in the order the file system gives them, hidden ones left out.
-			int index = Directory.GetDirectories(Configuration.CurrentDirectory + "Worlds/").Select(Path.GetFileName).Where(n => !n.StartsWith(".")).ToList().IndexOf("UiTests Select");
+			int index = Directory.GetDirectories(Configuration.CurrentDirectory + "Worlds/").Select(Path.GetFileName).Where(n => !n.StartsWith(".")).ToList().IndexOf("UiTests Select 1.5");
 			Click(LoadGameMenu.Instance, new Rect(worlds.childBounds.x, worlds.childBounds.y + index * worlds.ItemSize.Height, worlds.ItemSize.Width, worlds.ItemSize.Height));
 
-			Assert.Equal("UiTests Select", worlds.GetFirstSelectedItemOrNull().Filename);
+			Assert.Equal("UiTests Select 1.5", worlds.GetFirstSelectedItemOrNull().Filename);
 			Assert.True(LoadGameMenu.Instance.ShouldBeDrawnNextGUIFrame); //a double click would have gone on to load it
 		}
 		finally

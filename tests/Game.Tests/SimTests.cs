@@ -99,6 +99,20 @@ public class SimTests : IDisposable
 	}
 
 	[Fact]
+	public void APlayerWalkingIntoAMonsterIsStoppedByIt()
+	{
+		Chunk chunk = MakeChunk(20, 10);
+		GameEntity player = SpawnPlayer(chunk, 5 * 64, 8 * 64);
+		GameEntity monster = Spawn(chunk, GameEntityType.HenchmanFanzara, 9 * 64, 8 * 64);
+		monster.ProcessSimStep();
+
+		for (int i = 0; i < 10; i++)
+			player.AddToCurrentLocation(64, 0, CollisionType.WithActor, MovementType.ActorMovement);
+
+		Assert.True(player.CurrentLocation.X < monster.CurrentLocation.X);
+	}
+
+	[Fact]
 	public void MeleeHitOnAnOverlappingMonsterLowersItsHealthAndAtZeroRemovesIt()
 	{
 		Chunk chunk = MakeChunk(20, 10);
