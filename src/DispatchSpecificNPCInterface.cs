@@ -400,9 +400,9 @@ public class DispatchSpecificNPCInterface : AbstractZenmevelWindow
             if (isWaitingOnResponseFromServer) return;
             Region RegionToUse = GetLocalTargetRegion();
             if (RegionToUse == null) return; //shouldn't be possible, but be careful
-            int warningLevelSevolt;
+            int expectedScrapCost;
 			List<AbilityUseResultType> ResultTypes 
-				= DispatchMissionInterface.Instance.GetResultTypeIfDispatchMissionWereAttempted( this.ForMissionTypeData, RegionToUse, out warningLevelSevolt );
+				= DispatchMissionInterface.Instance.GetResultTypeIfDispatchMissionWereAttempted( this.ForMissionTypeData, RegionToUse, out expectedScrapCost );
 
             // Any result type from the trial check stops the order and explains why instead of
             // sending it.
