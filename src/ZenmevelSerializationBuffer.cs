@@ -77,23 +77,17 @@ public class ZenmevelSerializationBuffer
 		}
 		if (Item == 0)
 		{
-			char[] array = buffer;
-			int num = indexOfNextCharacter;
-			indexOfNextCharacter = num + 1;
-			array[num] = '0';
+			buffer[indexOfNextCharacter++] = '0';
 		}
 		else
 		{
 			if (Item < 0)
 			{
-				char[] array = buffer;
-				int num = indexOfNextCharacter;
-				indexOfNextCharacter = num + 1;
-				array[num] = '-';
+				buffer[indexOfNextCharacter++] = '-';
 				// Digits are written least significant first into scratch, then copied in reverse.
 				Item = -Item;
 			}
-			int num2 = 0;
+			int digitCount = 0;
 			while (Item > 0)
 			{
 				char c;
@@ -133,15 +127,12 @@ public class ZenmevelSerializationBuffer
 					c = '9';
 					break;
 				}
-				temporaryInt32ReadingArray[num2++] = c;
+				temporaryInt32ReadingArray[digitCount++] = c;
 				Item /= 10;
 			}
-			for (int i = num2 - 1; i >= 0; i--)
+			for (int i = digitCount - 1; i >= 0; i--)
 			{
-				char[] array = buffer;
-				int num = indexOfNextCharacter;
-				indexOfNextCharacter = num + 1;
-				array[num] = temporaryInt32ReadingArray[i];
+				buffer[indexOfNextCharacter++] = temporaryInt32ReadingArray[i];
 			}
 		}
 		return this;
@@ -155,22 +146,16 @@ public class ZenmevelSerializationBuffer
 		}
 		if (Item == 0L)
 		{
-			char[] array = buffer;
-			int num = indexOfNextCharacter;
-			indexOfNextCharacter = num + 1;
-			array[num] = '0';
+			buffer[indexOfNextCharacter++] = '0';
 		}
 		else
 		{
 			if (Item < 0)
 			{
-				char[] array = buffer;
-				int num = indexOfNextCharacter;
-				indexOfNextCharacter = num + 1;
-				array[num] = '-';
+				buffer[indexOfNextCharacter++] = '-';
 				Item = -Item;
 			}
-			int num2 = 0;
+			int digitCount = 0;
 			while (Item > 0)
 			{
 				char c;
@@ -210,15 +195,12 @@ public class ZenmevelSerializationBuffer
 					c = '9';
 					break;
 				}
-				temporaryInt64ReadingArray[num2++] = c;
+				temporaryInt64ReadingArray[digitCount++] = c;
 				Item /= 10;
 			}
-			for (int i = num2 - 1; i >= 0; i--)
+			for (int i = digitCount - 1; i >= 0; i--)
 			{
-				char[] array = buffer;
-				int num = indexOfNextCharacter;
-				indexOfNextCharacter = num + 1;
-				array[num] = temporaryInt64ReadingArray[i];
+				buffer[indexOfNextCharacter++] = temporaryInt64ReadingArray[i];
 			}
 		}
 		return this;
@@ -239,33 +221,33 @@ public class ZenmevelSerializationBuffer
 		{
 			// Written as sign, whole part of the magnitude, '.', then the fraction padded to four
 			// digits: 2.05 becomes "2.0500".
-			float num = Mathf.Floor(Mathf.Abs(Item));
-			int num2 = Mathf.RoundToInt(num);
-			int num3 = Mathf.RoundToInt((Mathf.Abs(Item) - num) * 10000f);
+			float floor = Mathf.Floor(Mathf.Abs(Item));
+			int intPortion = Mathf.RoundToInt(floor);
+			int decimalPortion = Mathf.RoundToInt((Mathf.Abs(Item) - floor) * 10000f);
 			// Rounding can carry into the whole part: 2.99996 gives 3.0000.
-			if (num3 >= 10000)
+			if (decimalPortion >= 10000)
 			{
-				num2++;
-				num3 -= 10000;
+				intPortion++;
+				decimalPortion -= 10000;
 			}
 			if (Item < 0f)
 			{
 				Add('-');
 			}
-			Add(num2).Add('.');
-			if (num3 < 1000)
+			Add(intPortion).Add('.');
+			if (decimalPortion < 1000)
 			{
 				Add('0');
 			}
-			if (num3 < 100)
+			if (decimalPortion < 100)
 			{
 				Add('0');
 			}
-			if (num3 < 10)
+			if (decimalPortion < 10)
 			{
 				Add('0');
 			}
-			Add(num3);
+			Add(decimalPortion);
 			return this;
 		}
 		}
@@ -277,10 +259,7 @@ public class ZenmevelSerializationBuffer
 		{
 			ResizeForAdditionalLength(1);
 		}
-		char[] array = buffer;
-		int num = indexOfNextCharacter;
-		indexOfNextCharacter = num + 1;
-		array[num] = Item;
+		buffer[indexOfNextCharacter++] = Item;
 		return this;
 	}
 
@@ -312,24 +291,21 @@ public class ZenmevelSerializationBuffer
 		}
 		for (int i = 0; i < length; i++)
 		{
-			char[] array = buffer;
-			int num = indexOfNextCharacter;
-			indexOfNextCharacter = num + 1;
-			array[num] = RawString[i];
+			buffer[indexOfNextCharacter++] = RawString[i];
 		}
 		return this;
 	}
 
 	private void ResizeForAdditionalLength(int NeedsToAccomodateThisMuchMore)
 	{
-		int num = 1;
+		int doublings = 1;
 		// Doubles the size repeatedly until the pending write fits with at least one character
 		// spare.
-		while (indexOfNextCharacter + NeedsToAccomodateThisMuchMore >= buffer.Length << num)
+		while (indexOfNextCharacter + NeedsToAccomodateThisMuchMore >= buffer.Length << doublings)
 		{
-			num++;
+			doublings++;
 		}
-		ResizeTo(buffer.Length << num);
+		ResizeTo(buffer.Length << doublings);
 	}
 
 	private void ResizeTo(int NewSize)
@@ -340,12 +316,12 @@ public class ZenmevelSerializationBuffer
 		{
 			GC.Collect();
 		}
-		char[] array = new char[NewSize];
+		char[] resized = new char[NewSize];
 		for (int i = 0; i < buffer.Length; i++)
 		{
-			array[i] = buffer[i];
+			resized[i] = buffer[i];
 		}
-		buffer = array;
+		buffer = resized;
 	}
 
 	public override string ToString()
@@ -373,17 +349,17 @@ public class ZenmevelSerializationBuffer
 
 	public string DebugOnly_GetStringAfterLength(int Length)
 	{
-		int num = indexOfNextCharacter - Length;
-		if (num <= 0)
+		int count = indexOfNextCharacter - Length;
+		if (count <= 0)
 		{
 			return "";
 		}
-		char[] array = new char[num];
-		for (int i = 0; i < num; i++)
+		char[] characters = new char[count];
+		for (int i = 0; i < count; i++)
 		{
-			array[i] = buffer[Length + i];
+			characters[i] = buffer[Length + i];
 		}
-		return new string(array);
+		return new string(characters);
 	}
 
 	public string DebugOnly_GetInternalBuffer()
