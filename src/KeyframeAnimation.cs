@@ -14,7 +14,7 @@ public class KeyframeAnimation
 		// Spaces are removed and CR/LF are folded into single newlines, so CRLF files and blank
 		// lines split into the same commands.
 		CommandsToParse = CommandsToParse.Replace(" ", "").Replace("\r", "\n").Replace("\n\n", "\n");
-		string[] array = CommandsToParse.Split(new char[]
+		string[] lines = CommandsToParse.Split(new char[]
 		{
 			'\n'
 		});
@@ -22,30 +22,30 @@ public class KeyframeAnimation
 		{
 			NameToShowWithErrors = "(" + NameToShowWithErrors + ") ";
 		}
-		KeyframeAnimationFrame keyframeAnimationFrame = null;
-		int num = 0;
-		string text = "";
-		string text2 = "";
-		string text3 = "";
-		int num2 = 0;
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		foreach (string text4 in array)
+		KeyframeAnimationFrame keyframe = null;
+		int frameIndex = 0;
+		string command = "";
+		string property = "";
+		string value = "";
+		int highestFrameIndex = 0;
+		bool doesRotation = false;
+		bool doesScaling = false;
+		bool doesMovement = false;
+		foreach (string line in lines)
 		{
-			if (text4.Length != 0)
+			if (line.Length != 0)
 			{
-				string[] array2 = text4.Split(new char[]
+				string[] parts = line.Split(new char[]
 				{
 					':'
 				});
-				text = array2[0];
-				switch (text)
+				command = parts[0];
+				switch (command)
 				{
 				case "FrameMS":
 					try
 					{
-						this.TimeInMSBetweenFrames = Convert.ToInt32(array2[1]);
+						this.TimeInMSBetweenFrames = Convert.ToInt32(parts[1]);
 					}
 					catch
 					{
@@ -53,7 +53,7 @@ public class KeyframeAnimation
 						{
 							NameToShowWithErrors,
 							"Invalid FrameMS '",
-							(array2.Length > 1) ? array2[1] : "",
+							(parts.Length > 1) ? parts[1] : "",
 							"'"
 						}), Verbosity.Displayed);
 					}
@@ -64,68 +64,68 @@ public class KeyframeAnimation
 				}
 				try
 				{
-					num = Convert.ToInt32(text);
+					frameIndex = Convert.ToInt32(command);
 				}
 				catch
 				{
-					ZenmevelDebugging.ZenmevelDebugLogSingleLine(NameToShowWithErrors + "Invalid Overall Command '" + text + "'", Verbosity.Displayed);
+					ZenmevelDebugging.ZenmevelDebugLogSingleLine(NameToShowWithErrors + "Invalid Overall Command '" + command + "'", Verbosity.Displayed);
 					continue;
 				}
-				if (this.KeyFrameDictionary.ContainsKey(num))
+				if (this.KeyFrameDictionary.ContainsKey(frameIndex))
 				{
-					keyframeAnimationFrame = this.KeyFrameDictionary[num];
+					keyframe = this.KeyFrameDictionary[frameIndex];
 				}
 				else
 				{
-					keyframeAnimationFrame = new KeyframeAnimationFrame(num);
-					this.KeyFrameDictionary[num] = keyframeAnimationFrame;
+					keyframe = new KeyframeAnimationFrame(frameIndex);
+					this.KeyFrameDictionary[frameIndex] = keyframe;
 				}
-				if (num > num2)
+				if (frameIndex > highestFrameIndex)
 				{
-					num2 = num;
+					highestFrameIndex = frameIndex;
 				}
 				// A frame line without a property part gets an empty property, so it is logged
 				// below like other bad lines.
-				text2 = (array2.Length > 1) ? array2[1] : "";
+				property = (parts.Length > 1) ? parts[1] : "";
 				try
 				{
-					text3 = array2[2];
-					switch (text2)
+					value = parts[2];
+					switch (property)
 					{
 					case "Alpha":
-						keyframeAnimationFrame.Alpha = FInt.CreateFromDoubleNonSim(double.Parse(text3, CultureInfo.InvariantCulture));
+						keyframe.Alpha = FInt.CreateFromDoubleNonSim(double.Parse(value, CultureInfo.InvariantCulture));
 						break;
 					case "Rotation":
-						keyframeAnimationFrame.RotationDegrees = (FInt)Convert.ToInt32(text3);
-						flag = true;
+						keyframe.RotationDegrees = (FInt)Convert.ToInt32(value);
+						doesRotation = true;
 						break;
 					case "ScaleX":
-						keyframeAnimationFrame.ScaleX = FInt.CreateFromDoubleNonSim(double.Parse(text3, CultureInfo.InvariantCulture));
-						flag2 = true;
+						keyframe.ScaleX = FInt.CreateFromDoubleNonSim(double.Parse(value, CultureInfo.InvariantCulture));
+						doesScaling = true;
 						break;
 					case "ScaleY":
-						keyframeAnimationFrame.ScaleY = FInt.CreateFromDoubleNonSim(double.Parse(text3, CultureInfo.InvariantCulture));
-						flag2 = true;
+						keyframe.ScaleY = FInt.CreateFromDoubleNonSim(double.Parse(value, CultureInfo.InvariantCulture));
+						doesScaling = true;
 						break;
 					case "ScaleAnchor":
-						keyframeAnimationFrame.ScaleAnchor = (AnchorLocation)Enum.Parse(typeof(AnchorLocation), text3);
+						keyframe.ScaleAnchor = (AnchorLocation)Enum.Parse(typeof(AnchorLocation), value);
 						break;
 					case "RotateAnchor":
-						keyframeAnimationFrame.RotateAnchor = (AnchorLocation)Enum.Parse(typeof(AnchorLocation), text3);
+						keyframe.RotateAnchor = (AnchorLocation)Enum.Parse(typeof(AnchorLocation), value);
 						break;
 					case "XOffset":
-						keyframeAnimationFrame.XOffset = (FInt)Convert.ToInt32(text3);
-						flag3 = true;
+						keyframe.XOffset = (FInt)Convert.ToInt32(value);
+						doesMovement = true;
 						break;
 					case "YOffset":
-						keyframeAnimationFrame.YOffset = (FInt)Convert.ToInt32(text3);
-						flag3 = true;
+						keyframe.YOffset = (FInt)Convert.ToInt32(value);
+						doesMovement = true;
 						break;
 					case "FlipX":
-						keyframeAnimationFrame.FlipX = true;
+						keyframe.FlipX = true;
 						break;
 					case "FlipY":
-						keyframeAnimationFrame.FlipY = true;
+						keyframe.FlipY = true;
 						break;
 					}
 				}
@@ -135,9 +135,9 @@ public class KeyframeAnimation
 					{
 						NameToShowWithErrors,
 						"Invalid Value '",
-						text3,
+						value,
 						"' for property '",
-						text2,
+						property,
 						"'"
 					}), Verbosity.Displayed);
 				}
@@ -145,12 +145,12 @@ public class KeyframeAnimation
 		}
 		// With no frame above 0, FullFramesList stays null, so callers must not play such an
 		// animation.
-		if (num2 <= 0)
+		if (highestFrameIndex <= 0)
 		{
 			return;
 		}
-		num2++;
-		this.FullFramesList = new KeyframeAnimationFrame[num2];
+		highestFrameIndex++;
+		this.FullFramesList = new KeyframeAnimationFrame[highestFrameIndex];
 		if (this.KeyFrameDictionary.ContainsKey(0))
 		{
 			this.FullFramesList[0] = this.KeyFrameDictionary[0];
@@ -160,78 +160,78 @@ public class KeyframeAnimation
 			// A missing frame 0 gets default values, but takes its anchors from the first real
 			// keyframe, so interpolation does not swing between anchor points.
 			this.FullFramesList[0] = new KeyframeAnimationFrame(0);
-			KeyframeAnimationFrame keyframeAnimationFrame2 = this.FindNextKeyframe(1);
-			if (keyframeAnimationFrame2 != null)
+			KeyframeAnimationFrame firstKeyframe = this.FindNextKeyframe(1);
+			if (firstKeyframe != null)
 			{
-				this.FullFramesList[0].RotateAnchor = keyframeAnimationFrame2.RotateAnchor;
-				this.FullFramesList[0].ScaleAnchor = keyframeAnimationFrame2.ScaleAnchor;
+				this.FullFramesList[0].RotateAnchor = firstKeyframe.RotateAnchor;
+				this.FullFramesList[0].ScaleAnchor = firstKeyframe.ScaleAnchor;
 			}
 		}
-		KeyframeAnimationFrame keyframeAnimationFrame3 = this.FullFramesList[0];
-		KeyframeAnimationFrame keyframeAnimationFrame4 = null;
-		num = 1;
-		while (num < this.FullFramesList.Length)
+		KeyframeAnimationFrame previousKeyframe = this.FullFramesList[0];
+		KeyframeAnimationFrame nextKeyframe = null;
+		frameIndex = 1;
+		while (frameIndex < this.FullFramesList.Length)
 		{
-			if (this.KeyFrameDictionary.ContainsKey(num))
+			if (this.KeyFrameDictionary.ContainsKey(frameIndex))
 			{
-				this.FullFramesList[num] = this.KeyFrameDictionary[num];
-				keyframeAnimationFrame3 = this.FullFramesList[num];
-				keyframeAnimationFrame4 = null;
+				this.FullFramesList[frameIndex] = this.KeyFrameDictionary[frameIndex];
+				previousKeyframe = this.FullFramesList[frameIndex];
+				nextKeyframe = null;
 			}
 			else
 			{
-				if (keyframeAnimationFrame4 == null)
+				if (nextKeyframe == null)
 				{
-					keyframeAnimationFrame4 = this.FindNextKeyframe(num + 1);
+					nextKeyframe = this.FindNextKeyframe(frameIndex + 1);
 				}
-				keyframeAnimationFrame = new KeyframeAnimationFrame(num);
-				this.FullFramesList[num] = keyframeAnimationFrame;
-				FInt fint;
+				keyframe = new KeyframeAnimationFrame(frameIndex);
+				this.FullFramesList[frameIndex] = keyframe;
+				FInt factor;
 				// With no later keyframe, the in-between frame holds the previous keyframe's
 				// values. Anchors come from the next keyframe; flips come from the previous one.
 				// Example: keys at 2 and 6 give frame 4 a factor of (4-2)/(6-2) = 0.5.
-				if (keyframeAnimationFrame4 == null || keyframeAnimationFrame4.FrameIndex <= keyframeAnimationFrame3.FrameIndex)
+				if (nextKeyframe == null || nextKeyframe.FrameIndex <= previousKeyframe.FrameIndex)
 				{
-					fint = Mat.Zero;
+					factor = Mat.Zero;
 				}
 				else
 				{
-					fint = (FInt)(num - keyframeAnimationFrame3.FrameIndex) / (FInt)(keyframeAnimationFrame4.FrameIndex - keyframeAnimationFrame3.FrameIndex);
+					factor = (FInt)(frameIndex - previousKeyframe.FrameIndex) / (FInt)(nextKeyframe.FrameIndex - previousKeyframe.FrameIndex);
 				}
-				keyframeAnimationFrame.Alpha = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.Alpha : this.GetAdjustedValue(keyframeAnimationFrame3.Alpha, keyframeAnimationFrame4.Alpha, fint));
-				keyframeAnimationFrame.RotationDegrees = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.RotationDegrees : this.GetAdjustedValue(keyframeAnimationFrame3.RotationDegrees, keyframeAnimationFrame4.RotationDegrees, fint));
-				keyframeAnimationFrame.RotateAnchor = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.RotateAnchor : keyframeAnimationFrame4.RotateAnchor);
-				keyframeAnimationFrame.ScaleX = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.ScaleX : this.GetAdjustedValue(keyframeAnimationFrame3.ScaleX, keyframeAnimationFrame4.ScaleX, fint));
-				keyframeAnimationFrame.ScaleY = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.ScaleY : this.GetAdjustedValue(keyframeAnimationFrame3.ScaleY, keyframeAnimationFrame4.ScaleY, fint));
-				keyframeAnimationFrame.ScaleAnchor = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.ScaleAnchor : keyframeAnimationFrame4.ScaleAnchor);
-				keyframeAnimationFrame.XOffset = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.XOffset : this.GetAdjustedValue(keyframeAnimationFrame3.XOffset, keyframeAnimationFrame4.XOffset, fint));
-				keyframeAnimationFrame.YOffset = ((keyframeAnimationFrame4 == null) ? keyframeAnimationFrame3.YOffset : this.GetAdjustedValue(keyframeAnimationFrame3.YOffset, keyframeAnimationFrame4.YOffset, fint));
-				keyframeAnimationFrame.FlipX = keyframeAnimationFrame3.FlipX;
-				keyframeAnimationFrame.FlipY = keyframeAnimationFrame3.FlipY;
+				keyframe.Alpha = ((nextKeyframe == null) ? previousKeyframe.Alpha : this.GetAdjustedValue(previousKeyframe.Alpha, nextKeyframe.Alpha, factor));
+				keyframe.RotationDegrees = ((nextKeyframe == null) ? previousKeyframe.RotationDegrees : this.GetAdjustedValue(previousKeyframe.RotationDegrees, nextKeyframe.RotationDegrees, factor));
+				keyframe.RotateAnchor = ((nextKeyframe == null) ? previousKeyframe.RotateAnchor : nextKeyframe.RotateAnchor);
+				keyframe.ScaleX = ((nextKeyframe == null) ? previousKeyframe.ScaleX : this.GetAdjustedValue(previousKeyframe.ScaleX, nextKeyframe.ScaleX, factor));
+				keyframe.ScaleY = ((nextKeyframe == null) ? previousKeyframe.ScaleY : this.GetAdjustedValue(previousKeyframe.ScaleY, nextKeyframe.ScaleY, factor));
+				keyframe.ScaleAnchor = ((nextKeyframe == null) ? previousKeyframe.ScaleAnchor : nextKeyframe.ScaleAnchor);
+				keyframe.XOffset = ((nextKeyframe == null) ? previousKeyframe.XOffset : this.GetAdjustedValue(previousKeyframe.XOffset, nextKeyframe.XOffset, factor));
+				keyframe.YOffset = ((nextKeyframe == null) ? previousKeyframe.YOffset : this.GetAdjustedValue(previousKeyframe.YOffset, nextKeyframe.YOffset, factor));
+				keyframe.FlipX = previousKeyframe.FlipX;
+				keyframe.FlipY = previousKeyframe.FlipY;
 			}
-			num++;
+			frameIndex++;
 		}
 		// These flags are set for every frame once any frame uses that property, so the renderer
 		// treats the whole animation the same way.
-		if (flag)
+		if (doesRotation)
 		{
-			foreach (KeyframeAnimationFrame keyframeAnimationFrame5 in this.FullFramesList)
+			foreach (KeyframeAnimationFrame frame in this.FullFramesList)
 			{
-				keyframeAnimationFrame5.DoesRotation = true;
+				frame.DoesRotation = true;
 			}
 		}
-		if (flag2)
+		if (doesScaling)
 		{
-			foreach (KeyframeAnimationFrame keyframeAnimationFrame6 in this.FullFramesList)
+			foreach (KeyframeAnimationFrame frame in this.FullFramesList)
 			{
-				keyframeAnimationFrame6.DoesScaling = true;
+				frame.DoesScaling = true;
 			}
 		}
-		if (flag3)
+		if (doesMovement)
 		{
-			foreach (KeyframeAnimationFrame keyframeAnimationFrame7 in this.FullFramesList)
+			foreach (KeyframeAnimationFrame frame in this.FullFramesList)
 			{
-				keyframeAnimationFrame7.DoesMovement = true;
+				frame.DoesMovement = true;
 			}
 		}
 	}
@@ -272,8 +272,8 @@ public class KeyframeAnimation
 	/// </summary>
 	public void FixedTimingUpdate()
 	{
-		int num = (int)Math.Round((DateTime.Now - this.TimeOfLastFrameChange).TotalMilliseconds);
-		if (num < this.TimeInMSBetweenFrames)
+		int elapsedMS = (int)Math.Round((DateTime.Now - this.TimeOfLastFrameChange).TotalMilliseconds);
+		if (elapsedMS < this.TimeInMSBetweenFrames)
 		{
 			return;
 		}
