@@ -211,7 +211,7 @@ public class FindInternetGames : AbstractZenmevelWindow {
                     Popup.Instance.Show( Language.Current.GetValue("CannotConnectToServer"),
                                             Language.Current.GetValue("CannotConnectToServer_HadSamePublicIP"), false,
                                             OptOutType.None );
-                } else if (entryForDelegate.GameVersion != 1500) {
+                } else if (entryForDelegate.GameVersion != Game.GameVersion) {
                     Popup.Instance.Show( Language.Current.GetValue("CannotConnectToServer"),
                                             Language.Current.GetValue("CannotConnectToServer_GameVersionMismatch"),
                                             false, OptOutType.None );
