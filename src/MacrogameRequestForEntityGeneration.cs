@@ -9,8 +9,8 @@ public class MacrogameRequestForEntityGeneration
   private MacrogameRequestForEntityGeneration() { }
   public static MacrogameRequestForEntityGeneration Create()
   {
-    // Every request made here is stamped with version 1500, whatever its Type.
-    return new MacrogameRequestForEntityGeneration() { GameVersionRequestWasCreatedIn = 1500 };
+    // Every request made here is stamped with Game.GameVersion, whatever its Type.
+    return new MacrogameRequestForEntityGeneration() { GameVersionRequestWasCreatedIn = Game.GameVersion };
   }
 
   public void SerializeTo(ZenmevelSerializationBuffer Buffer)

@@ -322,8 +322,8 @@ public partial class World
    public void SerializeWorldMetadataTo( ZenmevelSerializationBuffer OutputBuffer, bool IsForSendingOverNetwork )
    {
       // The first value is the game version the reader checks. DeserializeWorldMetadataFrom
-      // refuses files whose value is above 1500.
-      OutputBuffer.Add( 1500 ); //<-- smallid
+      // refuses files whose value is above Game.GameVersion.
+      OutputBuffer.Add( Game.GameVersion ); //<-- smallid
       OutputBuffer.AddDelimiterAnd( WORLD_SERIALIZATION_VERSION );
 
       OutputBuffer.AddDelimiterAnd( GlobalLastPlayerPrimaryKeyID );
@@ -490,7 +490,7 @@ public partial class World
    {
       int deserializingGameVersion = InputBuffer.ReadInt32();
       // The game version is shown divided by 1000, so 1500 displays as "1.500".
-      if ( deserializingGameVersion > 1500 )
+      if ( deserializingGameVersion > Game.GameVersion )
       {
          Popup.Instance.Show( "", string.Format( Language.Current.GetValue("CannotLoadLaterVersionWorld"), ((double)deserializingGameVersion / 1000.0d).ToString("0.000") , Game.GameVersionString ), false, OptOutType.None );
 
