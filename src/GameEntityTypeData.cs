@@ -63,7 +63,7 @@ public class GameEntityTypeData
     public bool ClearsAnyTopSolidTilesBehindSelf = false;
     public bool IsImmuneToHostileTerrain = false;
     /// <summary>
-    /// Passes the movement solver may spend on one move (GameEntity.5.cs); grounded actors get
+    /// Passes the movement solver may spend on one move (GameEntity.CollisionResolutionAndHostility.cs); grounded actors get
     /// two upward nudges and then burn the rest, so it must be above 2.
     /// </summary>
     public int NumberPositionRechecksAllowed = 10;
