@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// A struct that stores a pair of ints: an X and a Y position, in pixels or tiles depending on the
-/// caller. The file ZenmevelPoint.cs holds ZenmevelSize and ZenmevelRectangle; this one holds the
+/// caller. The file ZenmevelRectangle.cs holds ZenmevelSize and ZenmevelRectangle; this one holds the
 /// point itself. (0,0) doubles as "no point found" for some search helpers.
 /// </summary>
 public struct ZenmevelPoint
