@@ -50,43 +50,43 @@ public partial class AbilityTypeData
 		{
 			gameEntity = Game.Instance.LocalPlayerAccount.CurrentlyControlledEntity;
 		}
-		float num = 0f;
+		float longestCooldown = 0f;
 		for (int i = 0; i < Cooldowns.Length; i++)
 		{
 			AbilityTypeCooldownEntry abilityTypeCooldownEntry = Cooldowns[i];
 			// Rounded to two places so entries that differ only by float noise compare equal and
 			// share one group.
 			abilityTypeCooldownEntry.WorkingFloat = (float)Math.Round(abilityTypeCooldownEntry.GetEffectiveCooldownFor(gameEntity, this, Modifiers), 2);
-			if (abilityTypeCooldownEntry.WorkingFloat > num)
+			if (abilityTypeCooldownEntry.WorkingFloat > longestCooldown)
 			{
-				num = abilityTypeCooldownEntry.WorkingFloat;
+				longestCooldown = abilityTypeCooldownEntry.WorkingFloat;
 			}
 		}
-		float num2 = num;
-		float num3 = 0f;
-		bool flag = true;
-		// Each pass prints every entry equal to num2 and marks it -1, collecting the next-largest
-		// value in num3; the loop ends once nothing above zero is left. E.g. 3, 1.5, 3 prints "3:
-		// A, C" then "1.5: B".
-		for (; num2 > 0f; num2 = num3)
+		float currentGroupCooldown = longestCooldown;
+		float nextGroupCooldown = 0f;
+		bool needsBaseCooldownHeading = true;
+		// Each pass prints every entry equal to currentGroupCooldown and marks it -1, collecting the
+		// next-largest value in nextGroupCooldown; the loop ends once nothing above zero is left.
+		// E.g. 3, 1.5, 3 prints "3: A, C" then "1.5: B".
+		for (; currentGroupCooldown > 0f; currentGroupCooldown = nextGroupCooldown)
 		{
-			num3 = 0f;
-			bool flag3 = true;
+			nextGroupCooldown = 0f;
+			bool isFirstInGroup = true;
 			for (int j = 0; j < Cooldowns.Length; j++)
 			{
 				AbilityTypeCooldownEntry abilityTypeCooldownEntry = Cooldowns[j];
-				if (abilityTypeCooldownEntry.WorkingFloat == num2)
+				if (abilityTypeCooldownEntry.WorkingFloat == currentGroupCooldown)
 				{
 					// The "base cooldown" heading is written once, before the first group only.
-					if (flag)
+					if (needsBaseCooldownHeading)
 					{
 						Buffer.Add("\n[#999999]").Add(Language.Current.GetValue("CharacterMenu_Items_BaseCooldown")).Add(":");
-						flag = false;
+						needsBaseCooldownHeading = false;
 					}
-					if (flag3)
+					if (isFirstInGroup)
 					{
 						Buffer.Add(" [#fffc26]").Add(abilityTypeCooldownEntry.WorkingFloat.ToString("0.0#")).Add(": [#ffffff]");
-						flag3 = false;
+						isFirstInGroup = false;
 					}
 					else
 					{
@@ -95,34 +95,34 @@ public partial class AbilityTypeData
 					abilityTypeCooldownEntry.WorkingFloat = -1f;
 					Buffer.Add(Language.Current.GetValue("CooldownType_Name_" + abilityTypeCooldownEntry.CooldownType));
 				}
-				else if (abilityTypeCooldownEntry.WorkingFloat > num3)
+				else if (abilityTypeCooldownEntry.WorkingFloat > nextGroupCooldown)
 				{
-					num3 = abilityTypeCooldownEntry.WorkingFloat;
+					nextGroupCooldown = abilityTypeCooldownEntry.WorkingFloat;
 				}
 			}
 		}
-		string text = "";
+		string elementName = "";
 		if (Element != MagicElement.None)
 		{
 			MagicElementData magicElementData = MagicElementData.Lookup[(int)Element];
-			text = magicElementData.Name;
+			elementName = magicElementData.Name;
 		}
 		float effectiveAttackStrengthForEntity = GetEffectiveAttackStrengthForEntity(gameEntity, false, Modifiers);
 		if (effectiveAttackStrengthForEntity > 0f)
 		{
 			Buffer.Add("\n[#999999]").Add(Language.Current.GetValue("CharacterMenu_Items_MagicalPower")).Add(": [#ffffff]")
 				.Add(effectiveAttackStrengthForEntity.ToString("#,##0.#"));
-			if (text != "")
+			if (elementName != "")
 			{
-				Buffer.Add(" ").Add(text);
+				Buffer.Add(" ").Add(elementName);
 			}
 			// Damage per second divides by the longest cooldown. With power 120 and cooldowns 3
 			// and 1.5 this shows 40; with no positive cooldown the line is skipped.
-			if (num > 0f)
+			if (longestCooldown > 0f)
 			{
-				float num4 = effectiveAttackStrengthForEntity / num;
+				float damagePerSecond = effectiveAttackStrengthForEntity / longestCooldown;
 				Buffer.Add("\n[#999999]").Add(Language.Current.GetValue("CharacterMenu_Items_DamagePerSecond")).Add(": [#ffffff]")
-					.Add(num4.ToString("#,##0.#"));
+					.Add(damagePerSecond.ToString("#,##0.#"));
 			}
 		}
 		float effectiveSecondsEffectLasts = GetEffectiveSecondsEffectLasts();
@@ -168,7 +168,7 @@ public partial class AbilityTypeData
 			ZenmevelDebugging.TellTheDeveloper("Null entity passed to GetEffectiveAttackStrengthForEntity! " + RawType);
 			return 1f;
 		}
-		float num = 1f;
+		float strengthMultiplier = 1f;
 		if (!ShouldSkipEntitysAttackStrength)
 		{
 			// A positive override replaces the whole calculation, so element and behavior-pattern
@@ -177,76 +177,76 @@ public partial class AbilityTypeData
 			{
 				return EntityUsingAbility.OverridingAttackPower;
 			}
-			num = EntityUsingAbility.GetEffectiveAttackStrengthPercentage();
+			strengthMultiplier = EntityUsingAbility.GetEffectiveAttackStrengthPercentage();
 		}
-		bool flag = false;
+		bool isNPCOrMonsterAlly = false;
 		if (EntityUsingAbility.TypeData.ActorSubData != null)
 		{
-			flag = EntityUsingAbility.TypeData.ActorSubData.GetCanBeNPC(true, true, false);
-			if (!flag)
+			isNPCOrMonsterAlly = EntityUsingAbility.TypeData.ActorSubData.GetCanBeNPC(true, true, false);
+			if (!isNPCOrMonsterAlly)
 			{
-				flag = (int)EntityUsingAbility.TypeData.ActorSubData.MonsterAllyType > 0;
+				isNPCOrMonsterAlly = (int)EntityUsingAbility.TypeData.ActorSubData.MonsterAllyType > 0;
 			}
 		}
-		if (!flag)
+		if (!isNPCOrMonsterAlly)
 		{
-			num *= World.Instance.GetWorldTurnScalingFactorForEnemyStrength(EntityUsingAbility.CurrentChunk?.Region, false);
+			strengthMultiplier *= World.Instance.GetWorldTurnScalingFactorForEnemyStrength(EntityUsingAbility.CurrentChunk?.Region, false);
 		}
-		float num2 = BaseAttack * num;
+		float attackStrength = BaseAttack * strengthMultiplier;
 		// Self-targeted abilities flagged to opt out skip the element multiplier; every other call
 		// applies it.
 		if (!IsTargetingSelf || !ShouldNotGetEnchantLikeDamageModifiersWhenTargetingSelf)
 		{
-			num2 *= EntityUsingAbility.GetEffectiveOutgoingDamageMultiplierForElement(Element, Modifiers, MageClassAbilityCategory);
+			attackStrength *= EntityUsingAbility.GetEffectiveOutgoingDamageMultiplierForElement(Element, Modifiers, MageClassAbilityCategory);
 		}
 		// Only non-player actors with behavior patterns take this path; the chosen power starts at
 		// 1 so it never lowers the result.
 		if (EntityUsingAbility.TypeData.ActorSubData != null && EntityUsingAbility.TypeData.ActorSubData.BehaviorPatterns != null && EntityUsingAbility.PlayerCharacterInstanceSubData == null)
 		{
 			bool isHealthBelowHalf = EntityUsingAbility.GetIsHealthConsideredBelowHalf();
-			float num3 = 1f;
+			float behaviorPatternPower = 1f;
 			for (int i = 0; i < EntityUsingAbility.TypeData.ActorSubData.BehaviorPatterns.Count; i++)
 			{
 				BehaviorPattern behaviorPattern = EntityUsingAbility.TypeData.ActorSubData.BehaviorPatterns[i];
 				if (UseMonsterBehaviorPatternMeleeStrength || (behaviorPattern.MeleeAttack != null && behaviorPattern.MeleeAttack.RawType == RawType))
 				{
-					if (behaviorPattern.MeleeAttackPower > num3)
+					if (behaviorPattern.MeleeAttackPower > behaviorPatternPower)
 					{
-						num3 = behaviorPattern.MeleeAttackPower;
+						behaviorPatternPower = behaviorPattern.MeleeAttackPower;
 					}
 				}
 				if (isHealthBelowHalf)
 				{
-					if (behaviorPattern.RangedAttackBelowHalfHealth != null && behaviorPattern.RangedAttackBelowHalfHealth.RawType == RawType && behaviorPattern.RangedAttackPower > num3)
+					if (behaviorPattern.RangedAttackBelowHalfHealth != null && behaviorPattern.RangedAttackBelowHalfHealth.RawType == RawType && behaviorPattern.RangedAttackPower > behaviorPatternPower)
 					{
-						num3 = behaviorPattern.RangedAttackPower;
+						behaviorPatternPower = behaviorPattern.RangedAttackPower;
 					}
 				}
-				else if (behaviorPattern.RangedAttackAboveHalfHealth != null && behaviorPattern.RangedAttackAboveHalfHealth.RawType == RawType && behaviorPattern.RangedAttackPower > num3)
+				else if (behaviorPattern.RangedAttackAboveHalfHealth != null && behaviorPattern.RangedAttackAboveHalfHealth.RawType == RawType && behaviorPattern.RangedAttackPower > behaviorPatternPower)
 				{
-					num3 = behaviorPattern.RangedAttackPower;
+					behaviorPatternPower = behaviorPattern.RangedAttackPower;
 				}
 			}
 			// No pattern matched this ability with power above 1, so the largest melee or ranged
 			// power among all patterns is used instead.
-			if (num3 <= 1f)
+			if (behaviorPatternPower <= 1f)
 			{
 				for (int i = 0; i < EntityUsingAbility.TypeData.ActorSubData.BehaviorPatterns.Count; i++)
 				{
 					BehaviorPattern behaviorPattern = EntityUsingAbility.TypeData.ActorSubData.BehaviorPatterns[i];
-					if (behaviorPattern.MeleeAttackPower > num3)
+					if (behaviorPattern.MeleeAttackPower > behaviorPatternPower)
 					{
-						num3 = behaviorPattern.MeleeAttackPower;
+						behaviorPatternPower = behaviorPattern.MeleeAttackPower;
 					}
-					if (behaviorPattern.RangedAttackPower > num3)
+					if (behaviorPattern.RangedAttackPower > behaviorPatternPower)
 					{
-						num3 = behaviorPattern.RangedAttackPower;
+						behaviorPatternPower = behaviorPattern.RangedAttackPower;
 					}
 				}
 			}
-			num2 *= num3 * EntityUsingAbility.CurrentScaleSim;
+			attackStrength *= behaviorPatternPower * EntityUsingAbility.CurrentScaleSim;
 		}
-		return num2;
+		return attackStrength;
 	}
 
 	public bool GetHasCooldownOfType(CooldownType CooldownType)
@@ -269,15 +269,15 @@ public partial class AbilityTypeData
 	/// </summary>
 	private static int mr(AbilityTypeData First, AbilityTypeData Second)
 	{
-		int num = First.IsUsedByMageClassOfTier.CompareTo(Second.IsUsedByMageClassOfTier);
-		if (num != 0)
+		int comparison = First.IsUsedByMageClassOfTier.CompareTo(Second.IsUsedByMageClassOfTier);
+		if (comparison != 0)
 		{
-			return num;
+			return comparison;
 		}
-		num = First.IsUsedByMageClassType.CompareTo(Second.IsUsedByMageClassType);
-		if (num != 0)
+		comparison = First.IsUsedByMageClassType.CompareTo(Second.IsUsedByMageClassType);
+		if (comparison != 0)
 		{
-			return num;
+			return comparison;
 		}
 		return Second.GetFinalAttackQuotient().CompareTo(First.GetFinalAttackQuotient());
 	}
