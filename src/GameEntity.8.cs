@@ -71,10 +71,10 @@ public partial class GameEntity
 					}
 					for (int j = 0; j < gameEntities.Count; j++)
 					{
-						GameEntity gameEntity2 = gameEntities[j];
+						GameEntity otherEntity = gameEntities[j];
 						// Hide this unit if any present unit with the same flag stands further
 						// toward the parent, so only the nearest one to the parent renders.
-						if (gameEntity2.TypeData.Category == GameEntityCategory.Actor && gameEntity2.TypeData.ActorSubData.IsInvisibleIfAnotherUnitWithThisFlagExistsTowardTheParentNode && ((trueIfLookingWest && gameEntity2.CurrentLocation.X < this.CurrentLocation.X) || (!trueIfLookingWest && gameEntity2.CurrentLocation.X > this.CurrentLocation.X)) && !gameEntity2.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
+						if (otherEntity.TypeData.Category == GameEntityCategory.Actor && otherEntity.TypeData.ActorSubData.IsInvisibleIfAnotherUnitWithThisFlagExistsTowardTheParentNode && ((trueIfLookingWest && otherEntity.CurrentLocation.X < this.CurrentLocation.X) || (!trueIfLookingWest && otherEntity.CurrentLocation.X > this.CurrentLocation.X)) && !otherEntity.GetIsConsideredAbsentFromChunk(AbsenteeType.FullSimulationChecking))
 						{
 							this.ActorInstanceSubData.ShouldSkipRendering = true;
 							break;
@@ -94,13 +94,13 @@ public partial class GameEntity
 		ZenmevelPoint currentLocation = this.CurrentLocation;
 		// Shift by 6 turns world units into 64-unit tile indices.
 		int x = currentLocation.X >> 6;
-		int num = currentLocation.Y >> 6;
+		int tileY = currentLocation.Y >> 6;
 		// Outside the tile grid no tile can be read, so the unit is treated as not above ground.
-		if (x < 0 || num < 0 || x >= this.CurrentChunk.CurrentWidthInTiles || num >= this.CurrentChunk.CurrentHeightInTiles)
+		if (x < 0 || tileY < 0 || x >= this.CurrentChunk.CurrentWidthInTiles || tileY >= this.CurrentChunk.CurrentHeightInTiles)
 		{
 			return false;
 		}
-		TileLayerTypeData layerTypeData = this.CurrentChunk.Tiles[num][x].GetLayerTypeData(TileLayerFunction.CenterWalls);
+		TileLayerTypeData layerTypeData = this.CurrentChunk.Tiles[tileY][x].GetLayerTypeData(TileLayerFunction.CenterWalls);
 		if (!layerTypeData.CollisionProfile.IsAngled)
 		{
 			if (layerTypeData.CollisionProfile.IsGround || layerTypeData.CollisionProfile.IsFloor)
@@ -109,12 +109,12 @@ public partial class GameEntity
 			}
 			// Also check the tile just below, so a unit standing on a tile's top edge still
 			// counts.
-			num++;
-			if (num >= this.CurrentChunk.CurrentHeightInTiles)
+			tileY++;
+			if (tileY >= this.CurrentChunk.CurrentHeightInTiles)
 			{
 				return false;
 			}
-			layerTypeData = this.CurrentChunk.Tiles[num][x].GetLayerTypeData(TileLayerFunction.CenterWalls);
+			layerTypeData = this.CurrentChunk.Tiles[tileY][x].GetLayerTypeData(TileLayerFunction.CenterWalls);
 			if (layerTypeData.CollisionProfile.IsGround || layerTypeData.CollisionProfile.IsFloor)
 			{
 				return true;
@@ -133,8 +133,8 @@ public partial class GameEntity
 		}
 		// Start far beyond any cutoff so that, with no rendered generator, the result falls
 		// through to 0.
-		float num = 1000000f;
-		float num2 = 1000000f;
+		float nearestDistance = 1000000f;
+		float generatorDistance = 1000000f;
 		for (int i = 0; i < this.CurrentChunk.GameEntitiesThatAreWindstormGenerators.Count; i++)
 		{
 			GameEntity gameEntity = this.CurrentChunk.GameEntitiesThatAreWindstormGenerators[i];
@@ -146,47 +146,47 @@ public partial class GameEntity
 					{
 						// More than 5 seconds after death the generator counts as 100000 away, far
 						// past the 2000 cutoff, so it adds no wind.
-						num2 = 100000f;
+						generatorDistance = 100000f;
 					}
 					else
 					{
 						// Fading-out generator: 1200 times seconds-since-death divided by 1.5 is
 						// added to the horizontal gap, e.g. 0.75 s after death adds 600, so its
 						// reach shrinks over time.
-						num2 = (1f - (1.5f - gameEntity.SecondsSinceDeathByProcessedByServer) / 1.5f) * 1200f + Mathf.Abs((float)(gameEntity.CurrentLocation.X - this.CurrentLocation.X));
+						generatorDistance = (1f - (1.5f - gameEntity.SecondsSinceDeathByProcessedByServer) / 1.5f) * 1200f + Mathf.Abs((float)(gameEntity.CurrentLocation.X - this.CurrentLocation.X));
 					}
 				}
 				else
 				{
-					num2 = Mathf.Abs((float)(gameEntity.CurrentLocation.X - this.CurrentLocation.X));
+					generatorDistance = Mathf.Abs((float)(gameEntity.CurrentLocation.X - this.CurrentLocation.X));
 				}
-				if (num2 < num)
+				if (generatorDistance < nearestDistance)
 				{
-					num = num2;
+					nearestDistance = generatorDistance;
 				}
 			}
 		}
 		// Only horizontal distance counts; vertical position never affects storm strength.
-		if (num < 800f)
+		if (nearestDistance < 800f)
 		{
 			return 1f;
 		}
-		if (num > 2000f)
+		if (nearestDistance > 2000f)
 		{
 			return 0f;
 		}
 		// Linear falloff between 800 and 2000 units of horizontal distance, e.g. 1400 away gives 1
 		// - 600/1200 = 0.5.
-		float num3 = 1f - (num - 800f) / 1200f;
-		if (num3 < 0f)
+		float intensity = 1f - (nearestDistance - 800f) / 1200f;
+		if (intensity < 0f)
 		{
 			return 0f;
 		}
-		if (num3 > 1f)
+		if (intensity > 1f)
 		{
 			return 1f;
 		}
-		return num3;
+		return intensity;
 	}
 
 	private FourDirection CalculateIsBeingBlownInWindstorm()
@@ -220,17 +220,17 @@ public partial class GameEntity
 	{
 		// Checks at half the collision height above the given point, i.e. the body's middle, not
 		// the feet.
-		int num = this.GetEffectiveCollisionWithActorHeight() >> 1;
+		int halfCollisionHeight = this.GetEffectiveCollisionWithActorHeight() >> 1;
 		ZenmevelPoint zenmevelPoint = LocationToCheckFrom;
-		zenmevelPoint.Y -= num;
+		zenmevelPoint.Y -= halfCollisionHeight;
 		int x = zenmevelPoint.X >> 6;
-		int num2 = zenmevelPoint.Y >> 6;
-		if (x < 0 || num2 < 0 || x >= this.CurrentChunk.CurrentWidthInTiles || num2 >= this.CurrentChunk.CurrentHeightInTiles)
+		int tileY = zenmevelPoint.Y >> 6;
+		if (x < 0 || tileY < 0 || x >= this.CurrentChunk.CurrentWidthInTiles || tileY >= this.CurrentChunk.CurrentHeightInTiles)
 		{
 			return WaterType.None;
 		}
 		// Water is read from the BG layer, not from the wall layer.
-		return this.CurrentChunk.Tiles[num2][x].GetLayerTypeData(TileLayerFunction.BG).CollisionProfile.WaterType;
+		return this.CurrentChunk.Tiles[tileY][x].GetLayerTypeData(TileLayerFunction.BG).CollisionProfile.WaterType;
 	}
 
 	public DisplaySideType CalculateAngleBeingStoodOn(bool CareIfCanFly)
@@ -291,13 +291,13 @@ public partial class GameEntity
 			return DisplaySideType.None;
 		}
 		ZenmevelPoint currentLocation = this.CurrentLocation;
-		int num = (currentLocation.X + XOffset) >> 6;
-		int num2 = currentLocation.Y >> 6;
-		if (num < 0 || num2 < 0 || num >= this.CurrentChunk.CurrentWidthInTiles || num2 >= this.CurrentChunk.CurrentHeightInTiles)
+		int tileX = (currentLocation.X + XOffset) >> 6;
+		int tileY = currentLocation.Y >> 6;
+		if (tileX < 0 || tileY < 0 || tileX >= this.CurrentChunk.CurrentWidthInTiles || tileY >= this.CurrentChunk.CurrentHeightInTiles)
 		{
 			return DisplaySideType.None;
 		}
-		TileLayer layerOrNull = this.CurrentChunk.Tiles[num2][num].GetLayerOrNull(TileLayerFunction.CenterWalls);
+		TileLayer layerOrNull = this.CurrentChunk.Tiles[tileY][tileX].GetLayerOrNull(TileLayerFunction.CenterWalls);
 		if (layerOrNull != null && layerOrNull.TypeData.CollisionProfile.IsAngled)
 		{
 			DisplaySideType sideType = layerOrNull.SideType;
@@ -315,23 +315,23 @@ public partial class GameEntity
 		{
 			// Units that can land on top-solid tiles check the row at the given Y offset; if that
 			// row is the same one, it was already checked.
-			int num3 = (currentLocation.Y + YOffsetOfSecondary) >> 6;
-			if (num3 == num2)
+			int secondaryTileY = (currentLocation.Y + YOffsetOfSecondary) >> 6;
+			if (secondaryTileY == tileY)
 			{
 				return DisplaySideType.None;
 			}
-			num2 = num3;
+			tileY = secondaryTileY;
 		}
 		else
 		{
 			// Units that cannot land on top-solid tiles always check exactly one row below.
-			num2++;
+			tileY++;
 		}
-		if (num2 >= this.CurrentChunk.CurrentHeightInTiles)
+		if (tileY >= this.CurrentChunk.CurrentHeightInTiles)
 		{
 			return DisplaySideType.None;
 		}
-		layerOrNull = this.CurrentChunk.Tiles[num2][num].GetLayerOrNull(TileLayerFunction.CenterWalls);
+		layerOrNull = this.CurrentChunk.Tiles[tileY][tileX].GetLayerOrNull(TileLayerFunction.CenterWalls);
 		if (layerOrNull != null && layerOrNull.TypeData.CollisionProfile.IsAngled)
 		{
 			DisplaySideType sideType2 = layerOrNull.SideType;
@@ -426,15 +426,15 @@ public partial class GameEntity
 		}
 		ZenmevelPoint currentLocation = this.CurrentLocation;
 		currentLocation.Y++;
-		bool flag = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.None, true) != InvalidLocationTypeFlags.None;
-		if (flag)
+		bool isStandingOnSolidGround = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.None, true) != InvalidLocationTypeFlags.None;
+		if (isStandingOnSolidGround)
 		{
 			this.ActorInstanceSubData.SecondsHasBeenTouchingSolidGround += Game.Instance.GameDeltaTime;
 			// Ground only counts after it has been touched for the set time, so a brief touch
 			// cannot start a jump.
 			if (this.ActorInstanceSubData.SecondsHasBeenTouchingSolidGround < this.TypeData.ActorSubData.AmountOfTimeMustBeOnSolidGroundBeforeJumping)
 			{
-				flag = false;
+				isStandingOnSolidGround = false;
 			}
 		}
 		else
@@ -442,8 +442,8 @@ public partial class GameEntity
 			// Leaving the ground resets the timer, so the time must build up again each landing.
 			this.ActorInstanceSubData.SecondsHasBeenTouchingSolidGround = 0f;
 		}
-		this.ActorInstanceSubData.IsStandingOnSolidGround = flag;
-		if (flag)
+		this.ActorInstanceSubData.IsStandingOnSolidGround = isStandingOnSolidGround;
+		if (isStandingOnSolidGround)
 		{
 			this.ActorInstanceSubData.HasEverTouchedGround = true;
 			this.ActorInstanceSubData.HasTouchedGroundSinceLastSecondaryJump = true;
@@ -472,8 +472,8 @@ public partial class GameEntity
 		currentLocation.Y++;
 		// Same probe as the ground check, but the last argument is false, so top-solid platforms
 		// can give a different result.
-		bool flag = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.None, false) != InvalidLocationTypeFlags.None;
-		this.ActorInstanceSubData.IsStandingOnSolidGroundNoTopSolidAllowed = flag;
+		bool isStandingOnSolidGroundNoTopSolid = this.CurrentChunk.GetIsValidLocationForExistingEntity(this, currentLocation, true, CollisionType.WithActor, CollisionFlags.None, false) != InvalidLocationTypeFlags.None;
+		this.ActorInstanceSubData.IsStandingOnSolidGroundNoTopSolidAllowed = isStandingOnSolidGroundNoTopSolid;
 	}
 
 	private bool CalculateCanWalkOrJumpUpInTargetDirection(bool CalculateTargetDirectionByWanderPoint)
@@ -572,16 +572,16 @@ public partial class GameEntity
 		{
 			// Passed by ref to each CreateEffect call and reset every time around the loop, so no
 			// call sees a value changed by the one before.
-			float num = 10000f;
+			float accumulatedSeconds = 10000f;
 			if (Profile.ShouldStayRelativeToEntity)
 			{
 				// Relative effects are placed at a zero offset from the entity, not at its world
 				// position.
-				Profile.CreateEffect(this, ZenmevelPoint.Create(0, 0), TargetRelativeFacingX, TargetRelativeFacingY, ref num);
+				Profile.CreateEffect(this, ZenmevelPoint.Create(0, 0), TargetRelativeFacingX, TargetRelativeFacingY, ref accumulatedSeconds);
 			}
 			else
 			{
-				Profile.CreateEffect(this.CurrentChunk, this, zenmevelPoint, TargetRelativeFacingX, TargetRelativeFacingY, ref num);
+				Profile.CreateEffect(this.CurrentChunk, this, zenmevelPoint, TargetRelativeFacingX, TargetRelativeFacingY, ref accumulatedSeconds);
 			}
 		}
 	}
