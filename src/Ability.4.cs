@@ -16,10 +16,10 @@ public partial class Ability
 		NPC.AllyData.IsAllowedToUndoMove = false;
 		// Both powers are captured before any damage is applied, so each side's hit uses its
 		// pre-combat strength. Taking damage first would let the first hit weaken the return blow.
-		int num = Monster.CurrentPower;
-		int num2 = NPC.AllyData.CurrentPower;
-		Monster.TakeDamage(num2, Result);
-		NPC.TakeDamage(num, Result);
+		int monsterPower = Monster.CurrentPower;
+		int npcPower = NPC.AllyData.CurrentPower;
+		Monster.TakeDamage(npcPower, Result);
+		NPC.TakeDamage(monsterPower, Result);
 		if (Monster.CurrentPower <= 0)
 		{
 			World.Instance.CurrentMorale += Monster.TypeData.MoraleGainForKilling;
@@ -38,26 +38,26 @@ public partial class Ability
 			// The morale loss of 5 is mirrored in Int1 below, so the event shows the same amount
 			// that was taken. Keep the two in step.
 			World.Instance.CurrentMorale -= 5;
-			TurnEvent turnEvent2 = TurnEvent.Create(TurnEventType.NPCKilledByMonster);
-			turnEvent2.String1 = NPC.Entity.GetEffectiveEntityName();
-			turnEvent2.MonsterType = Monster.TypeData.Type;
-			turnEvent2.Int1 = 5;
-			turnEvent2.TileType = InRegion.TypeData.TileType;
-			turnEvent2.TileCoordinates1 = InRegion.GetWorldCoordinatesAsZenmevelPoint();
-			pendingTurnEventsRecord.AddEvent(turnEvent2);
+			TurnEvent killedEvent = TurnEvent.Create(TurnEventType.NPCKilledByMonster);
+			killedEvent.String1 = NPC.Entity.GetEffectiveEntityName();
+			killedEvent.MonsterType = Monster.TypeData.Type;
+			killedEvent.Int1 = 5;
+			killedEvent.TileType = InRegion.TypeData.TileType;
+			killedEvent.TileCoordinates1 = InRegion.GetWorldCoordinatesAsZenmevelPoint();
+			pendingTurnEventsRecord.AddEvent(killedEvent);
 			Ability.QueueTextInterjectionForAllPlayers(TextInterjectionType.ResistanceMemberKilledByWorldMapMonster, NPC.Entity.GetEffectiveEntityName());
 		}
 		else
 		{
-			TurnEvent turnEvent3 = TurnEvent.Create(TurnEventType.NPCHurtByMonster);
-			turnEvent3.String1 = NPC.Entity.GetEffectiveEntityName();
-			turnEvent3.MonsterType = Monster.TypeData.Type;
+			TurnEvent hurtEvent = TurnEvent.Create(TurnEventType.NPCHurtByMonster);
+			hurtEvent.String1 = NPC.Entity.GetEffectiveEntityName();
+			hurtEvent.MonsterType = Monster.TypeData.Type;
 			// The hurt event reports the damage dealt, which is the monster's power before the
 			// fight, not its remaining power.
-			turnEvent3.Int1 = num;
-			turnEvent3.TileType = InRegion.TypeData.TileType;
-			turnEvent3.TileCoordinates1 = InRegion.GetWorldCoordinatesAsZenmevelPoint();
-			pendingTurnEventsRecord.AddEvent(turnEvent3);
+			hurtEvent.Int1 = monsterPower;
+			hurtEvent.TileType = InRegion.TypeData.TileType;
+			hurtEvent.TileCoordinates1 = InRegion.GetWorldCoordinatesAsZenmevelPoint();
+			pendingTurnEventsRecord.AddEvent(hurtEvent);
 		}
 	}
 
@@ -104,7 +104,7 @@ public partial class Ability
 	private static int Helper_HaveOverlordKillAllSurvivorsOnTile(AbilityUseResult Result, List<NPCStateDescriptor> ListOfAllRecruitedLivingSurivors, Region TargetRegion)
 	{
 		TurnEventsRecord pendingTurnEventsRecord = World.Instance.PendingTurnEventsRecord;
-		int num = 0;
+		int killedCount = 0;
 		int i = 0;
 		while (i < World.Instance.NPCStateDescriptors.Count)
 		{
@@ -133,7 +133,7 @@ public partial class Ability
 									// do not target them again.
 									ListOfAllRecruitedLivingSurivors.Remove(nPCStateDescriptor);
 									World.Instance.CurrentMorale -= 5;
-									num++;
+									killedCount++;
 									// Interjections are queued only by the process that generates
 									// the result, so replaying a result does not announce the same
 									// death twice.
@@ -149,24 +149,24 @@ public partial class Ability
 			}
 			i++;
 		}
-		return num;
+		return killedCount;
 	}
 
 	private static void HelperHelper_TryToDoImplicitMission(int QueuedAbilityUseMessageID, AbilityUseResult Result, NPCStateDescriptor npc, DispatchMissionType missionType)
 	{
 		DispatchMissionTypeData dispatchMissionTypeData = DispatchMissionTypeData.Lookup[(int)missionType];
 		Region worldMapLocationRegion = npc.GetWorldMapLocationRegion();
-		bool flag;
-		int num;
+		bool foundDisplayBlockingResultType;
+		int expectedScrapCost;
 		// Eligibility is tested against the NPC's current region with no dispatching entity. Any
 		// result other than Unknown means the mission cannot run, and it is skipped silently.
-		AbilityUseResultType isEligibleToExecute = dispatchMissionTypeData.GetIsEligibleToExecute(null, false, worldMapLocationRegion, null, out flag, out num, null);
+		AbilityUseResultType isEligibleToExecute = dispatchMissionTypeData.GetIsEligibleToExecute(null, false, worldMapLocationRegion, null, out foundDisplayBlockingResultType, out expectedScrapCost, null);
 		if (isEligibleToExecute != AbilityUseResultType.Unknown)
 		{
 			return;
 		}
-		string text;
-		dispatchMissionTypeData.Execute(npc, worldMapLocationRegion, Result, QueuedAbilityUseMessageID, out text);
+		string resultsMessage;
+		dispatchMissionTypeData.Execute(npc, worldMapLocationRegion, Result, QueuedAbilityUseMessageID, out resultsMessage);
 	}
 
 	private static AbilityUseResultType TryExecuteInner_SendNPCOnDispatchMissionHelper(GameEntity UsingEntity, NPCStateDescriptor NPCs, Region TargetRegion, QueuedAbilityUse QueuedAbilityUse, AbilityUseResult Result, out string ResultsMessage)
@@ -217,16 +217,16 @@ public partial class Ability
 		{
 			return;
 		}
-		int num = Creator.CharacterInstanceSubData.TotalShotTimeToLiveModifierPercentFromOngoingConditions;
-		num += OngoingConditionTypeData.GetTotalTimeToLiveModifierPercentFromModifierList(this.Modifiers);
-		if (num == 0)
+		int timeToLiveModifierPercent = Creator.CharacterInstanceSubData.TotalShotTimeToLiveModifierPercentFromOngoingConditions;
+		timeToLiveModifierPercent += OngoingConditionTypeData.GetTotalTimeToLiveModifierPercentFromModifierList(this.Modifiers);
+		if (timeToLiveModifierPercent == 0)
 		{
 			return;
 		}
-		Shot.ActorInstanceSubData.TimeToLive += Shot.ActorInstanceSubData.TimeToLive * (float)num / 100f;
+		Shot.ActorInstanceSubData.TimeToLive += Shot.ActorInstanceSubData.TimeToLive * (float)timeToLiveModifierPercent / 100f;
 		if (Shot.ActorInstanceSubData.RemainingDistanceToLive > 0.0)
 		{
-			Shot.ActorInstanceSubData.RemainingDistanceToLive += Shot.ActorInstanceSubData.RemainingDistanceToLive * (double)num / 100.0;
+			Shot.ActorInstanceSubData.RemainingDistanceToLive += Shot.ActorInstanceSubData.RemainingDistanceToLive * (double)timeToLiveModifierPercent / 100.0;
 		}
 	}
 
@@ -336,18 +336,18 @@ public partial class Ability
 
 	private void ApplyCreatorShotSpeedModifiers(GameEntity Creator, GameEntity Shot)
 	{
-		int num = 0;
-		num += OngoingConditionTypeData.GetTotalShotSpeedModifierPercentFromModifierList(Creator.OngoingConditions, this.TypeData.MageClassAbilityCategory);
-		num += OngoingConditionTypeData.GetTotalShotSpeedModifierPercentFromModifierList(this.Modifiers, this.TypeData.MageClassAbilityCategory);
+		int shotSpeedModifierPercent = 0;
+		shotSpeedModifierPercent += OngoingConditionTypeData.GetTotalShotSpeedModifierPercentFromModifierList(Creator.OngoingConditions, this.TypeData.MageClassAbilityCategory);
+		shotSpeedModifierPercent += OngoingConditionTypeData.GetTotalShotSpeedModifierPercentFromModifierList(this.Modifiers, this.TypeData.MageClassAbilityCategory);
 		// Positive and negative totals go to separate buckets, so a speed-up and a slow-down are
 		// tracked apart. The ability type's flat extra speed always goes into the positive bucket.
-		if (num > 0)
+		if (shotSpeedModifierPercent > 0)
 		{
-			Shot.ActorInstanceSubData.BonusPositiveMoveSpeedMultiplierPercentFromPermanentSources += num;
+			Shot.ActorInstanceSubData.BonusPositiveMoveSpeedMultiplierPercentFromPermanentSources += shotSpeedModifierPercent;
 		}
-		else if (num < 0)
+		else if (shotSpeedModifierPercent < 0)
 		{
-			Shot.ActorInstanceSubData.BonusNegativeMoveSpeedMultiplierPercentFromPermanentSources += num;
+			Shot.ActorInstanceSubData.BonusNegativeMoveSpeedMultiplierPercentFromPermanentSources += shotSpeedModifierPercent;
 		}
 		Shot.ActorInstanceSubData.BonusPositiveMoveSpeedMultiplierPercentFromPermanentSources += this.TypeData.PercentageAdditionalShotSpeed;
 	}
@@ -587,11 +587,11 @@ public partial class Ability
 		}
 		Ability ability = new Ability();
 		ability.TypeData = AbilityTypeData.Lookup[(int)abilityType];
-		int num = InputBuffer.ReadInt32();
-		if (num > 0)
+		int modifierCount = InputBuffer.ReadInt32();
+		if (modifierCount > 0)
 		{
 			ability.Modifiers = new List<OngoingConditionType>();
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < modifierCount; i++)
 			{
 				OngoingConditionType modifierType = (OngoingConditionType)InputBuffer.ReadInt32();
 				if (!Enum.IsDefined(typeof(OngoingConditionType), modifierType))
