@@ -53,10 +53,10 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                 Context.SetTilesetEvenIfAlreadySet(TilesetType.WaterOrLava.ToString(), string.Empty, TileLayerType.WaterFlowing.ToString());
                 break;
         }
-        // flag selects the interior palette below. flag2 sends an outdoor chunk through the
-        // cavern-hole branch even when it is not underground.
-        bool flag = true;
-        bool flag2 = false;
+        // usesInteriorPalette selects the interior palette below. getsCavernHoles sends an outdoor
+        // chunk through the cavern-hole branch even when it is not underground.
+        bool usesInteriorPalette = true;
+        bool getsCavernHoles = false;
         // This switch runs after the region switch. Overlord Keep horizontal and switch rooms
         // therefore get flowing water even though the OverlordKeep region set lava just before.
         switch (Chunk.Metadata.DungeonNode.NodeType)
@@ -68,18 +68,19 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         case DungeonNodeType.OverlordKeepSwitchRoom3:
             Context.SetTilesetEvenIfAlreadySet(TilesetType.WaterOrLava.ToString(), string.Empty, TileLayerType.WaterFlowing.ToString());
             break;
-        // Nomad burrows clear flag, so they take the outdoor palette even when IsInterior is true.
+        // Nomad burrows clear usesInteriorPalette, so they take the outdoor palette even when
+        // IsInterior is true.
         case DungeonNodeType.UndergroundNomadBurrow:
-            flag = false;
+            usesInteriorPalette = false;
             break;
-        // Exterior courtyards also take the outdoor palette, and flag2 gives them cavern holes for
-        // doors and stairs.
+        // Exterior courtyards also take the outdoor palette, and getsCavernHoles gives them cavern
+        // holes for doors and stairs.
         case DungeonNodeType.ExteriorCourtyard:
-            flag = false;
-            flag2 = true;
+            usesInteriorPalette = false;
+            getsCavernHoles = true;
             break;
         }
-        if (this.IsInterior && flag)
+        if (this.IsInterior && usesInteriorPalette)
         {
             InteriorGenerationData effectiveInteriorGenerationData = Chunk.Metadata.DungeonNode.GetEffectiveInteriorGenerationData(Chunk.Region);
             // Without a background type the step stops here. FillMap never runs for this chunk and
@@ -245,10 +246,10 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
             });
             // Underground chunks and courtyards replace doors and stairs with cavern holes. Other
             // outdoor chunks only get a down staircase.
-            if (this.IsUnderground || flag2)
+            if (this.IsUnderground || getsCavernHoles)
             {
-                GameEntityType gameEntityType = GameEntityType.CavernHoleSideLeft;
-                GameEntityType gameEntityType2 = GameEntityType.CavernHoleSideRight;
+                GameEntityType doorLeftType = GameEntityType.CavernHoleSideLeft;
+                GameEntityType doorRightType = GameEntityType.CavernHoleSideRight;
                 // Vertical chunks use downward holes on both sides. Horizontal chunks keep the
                 // side holes set just above unless an escape variant applies.
                 if (this.IsGoingToBeVertical)
@@ -258,59 +259,59 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
                     // the plain hole even with an extra exit.
                     if (Chunk.Metadata.DungeonNode.HasExtraExit == FourDirection.West && Chunk.Region.TypeData.BuildingType == GeneralBuildingType.Cavern)
                     {
-                        gameEntityType = GameEntityType.CavernHoleDownLeftEscapeToMap;
+                        doorLeftType = GameEntityType.CavernHoleDownLeftEscapeToMap;
                     }
                     else
                     {
-                        gameEntityType = GameEntityType.CavernHoleDownLeft;
+                        doorLeftType = GameEntityType.CavernHoleDownLeft;
                     }
                     if (Chunk.Metadata.DungeonNode.HasExtraExit == FourDirection.East && Chunk.Region.TypeData.BuildingType == GeneralBuildingType.Cavern)
                     {
-                        gameEntityType2 = GameEntityType.CavernHoleDownRightEscapeToMap;
+                        doorRightType = GameEntityType.CavernHoleDownRightEscapeToMap;
                     }
                     else
                     {
-                        gameEntityType2 = GameEntityType.CavernHoleDownRight;
+                        doorRightType = GameEntityType.CavernHoleDownRight;
                     }
                 }
                 else
                 {
                     if (Chunk.Metadata.DungeonNode.HasExtraExit == FourDirection.West && Chunk.Region.TypeData.BuildingType == GeneralBuildingType.Cavern)
                     {
-                        gameEntityType = GameEntityType.CavernHoleSideLeftEscapeToMap;
+                        doorLeftType = GameEntityType.CavernHoleSideLeftEscapeToMap;
                     }
                     if (Chunk.Metadata.DungeonNode.HasExtraExit == FourDirection.East && Chunk.Region.TypeData.BuildingType == GeneralBuildingType.Cavern)
                     {
-                        gameEntityType2 = GameEntityType.CavernHoleSideRightEscapeToMap;
+                        doorRightType = GameEntityType.CavernHoleSideRightEscapeToMap;
                     }
                 }
-                GameEntityType gameEntityType3 = GameEntityType.CavernHoleUp;
-                GameEntityType gameEntityType4 = GameEntityType.CavernHoleDown;
+                GameEntityType staircaseUpType = GameEntityType.CavernHoleUp;
+                GameEntityType staircaseDownType = GameEntityType.CavernHoleDown;
                 // Any HasExtraExit value other than FourDirection.Length makes the up hole an
                 // escape, unless the parent lies north. The side does not matter here, unlike the
                 // left and right holes.
                 if (Chunk.Metadata.DungeonNode.HasExtraExit != FourDirection.Length && Chunk.Metadata.DungeonNode.ParentDirection != FourDirection.North && Chunk.Region.TypeData.BuildingType == GeneralBuildingType.Cavern)
                 {
-                    gameEntityType3 = GameEntityType.CavernHoleUpEscapeToMap;
+                    staircaseUpType = GameEntityType.CavernHoleUpEscapeToMap;
                 }
                 // For the same reason, the down hole escapes unless the parent lies south.
                 if (Chunk.Metadata.DungeonNode.HasExtraExit != FourDirection.Length && Chunk.Metadata.DungeonNode.ParentDirection != FourDirection.South && Chunk.Region.TypeData.BuildingType == GeneralBuildingType.Cavern)
                 {
-                    gameEntityType4 = GameEntityType.CavernHoleDownEscapeToMap;
+                    staircaseDownType = GameEntityType.CavernHoleDownEscapeToMap;
                 }
-                this.DoorLeft = SetNonContextVariable(Chunk, gameEntityType, string.Empty, TileBehaviorType.Normal, new string[]
+                this.DoorLeft = SetNonContextVariable(Chunk, doorLeftType, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
-                this.DoorRight = SetNonContextVariable(Chunk, gameEntityType2, string.Empty, TileBehaviorType.Normal, new string[]
+                this.DoorRight = SetNonContextVariable(Chunk, doorRightType, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
-                this.StaircaseUp = SetNonContextVariable(Chunk, gameEntityType3, string.Empty, TileBehaviorType.Normal, new string[]
+                this.StaircaseUp = SetNonContextVariable(Chunk, staircaseUpType, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
-                this.StaircaseDown = SetNonContextVariable(Chunk, gameEntityType4, string.Empty, TileBehaviorType.Normal, new string[]
+                this.StaircaseDown = SetNonContextVariable(Chunk, staircaseDownType, string.Empty, TileBehaviorType.Normal, new string[]
                 {
                     "Tileset_GroundBackground"
                 });
@@ -426,76 +427,76 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         {
             "CopyBGFromFirstNonEmptySide"
         });
-        // text serves props, traps and bosses. text2 serves enemy placements, and the two split
-        // only for underground chunks.
-        string text = "CopyBGFromFirstNonEmptySide";
-        string text2 = "CopyBGFromFirstNonEmptySide";
+        // propTileset serves props, traps and bosses. enemyTileset serves enemy placements, and the
+        // two split only for underground chunks.
+        string propTileset = "CopyBGFromFirstNonEmptySide";
+        string enemyTileset = "CopyBGFromFirstNonEmptySide";
         // Underground enemies sit on the ground background tileset instead of copying from a
         // neighbour side.
         if (this.IsUnderground)
         {
-            text2 = "Tileset_GroundBackground";
+            enemyTileset = "Tileset_GroundBackground";
         }
         this.Special1 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie1, new string[]
         {
-            text
+            propTileset
         });
         this.Special2 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie2, new string[]
         {
-            text
+            propTileset
         });
         this.Special3 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie3, new string[]
         {
-            text
+            propTileset
         });
         this.Special4 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie4, new string[]
         {
-            text
+            propTileset
         });
         this.Special5 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie5, new string[]
         {
-            text
+            propTileset
         });
         this.Special6 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie6, new string[]
         {
-            text
+            propTileset
         });
         this.Special7 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie7, new string[]
         {
-            text
+            propTileset
         });
         this.Special8 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie8, new string[]
         {
-            text
+            propTileset
         });
         this.Special9 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie9, new string[]
         {
-            text
+            propTileset
         });
         this.Special0 = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntitySpecialGoodie0, new string[]
         {
-            text
+            propTileset
         });
         // The grave variables map to boss-death behaviours, not to jump or dash behaviours.
         this.GraveDoubleJump = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveDoubleJump, new string[]
         {
-            text
+            propTileset
         });
         this.GraveTripleJump = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveTripleJump, new string[]
         {
-            text
+            propTileset
         });
         this.GraveWaterDash = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveWaterDash, new string[]
         {
-            text
+            propTileset
         });
         this.GraveMinature = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.GraveMinature, new string[]
         {
-            text
+            propTileset
         });
         this.ChasmWarningSign = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.ChasmWarningSign, new string[]
         {
-            text
+            propTileset
         });
         // Slice connector hints carry an empty tileset entry and no behaviour.
         this.SliceConnectorHintNormal = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.Normal, new string[]
@@ -508,21 +509,21 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         });
         this.EnemyFlyingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyFlyingSmall, new string[]
         {
-            text2
+            enemyTileset
         });
         this.EnemyFlyingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyFlyingLarge, new string[]
         {
-            text2
+            enemyTileset
         });
         this.EnemyWalkingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyWalkingSmall, new string[]
         {
-            text2
+            enemyTileset
         });
         this.EnemyWalkingLarge = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyWalkingLarge, new string[]
         {
-            text2
+            enemyTileset
         });
-        // Swimming enemies always sit on the water-or-lava tileset, whatever text2 holds.
+        // Swimming enemies always sit on the water-or-lava tileset, whatever enemyTileset holds.
         this.EnemySwimmingSmall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemySwimmingSmall, new string[]
         {
             "Tileset_WaterOrLava"
@@ -533,42 +534,42 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         });
         this.EnemyCeilingClinger = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyCeilingClinger, new string[]
         {
-            text2
+            enemyTileset
         });
         this.EnemyStationaryFloor = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyStationaryFloor, new string[]
         {
-            text2
+            enemyTileset
         });
         this.EnemyStationaryFlying = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyStationaryFlying, new string[]
         {
-            text2
+            enemyTileset
         });
         this.EnemyLeapingCrazy = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyLeapingCrazy, new string[]
         {
-            text2
+            enemyTileset
         });
         this.EnemyWallFloorCeilCrawler = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EnemyWallFloorCeilCrawler, new string[]
         {
-            text2
+            enemyTileset
         });
         this.TreasureMediumRare = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.TreasureMediumRare, new string[]
         {
-            text
+            propTileset
         });
         this.WindstormGenerator = SetNonContextVariable(Chunk, GameEntityType.WindstormGenerator, string.Empty, TileBehaviorType.Normal, new string[]
         {
-            text
+            propTileset
         });
         this.ResistanceHidingSpot = SetNonContextVariable(Chunk, GameEntityType.EnemyResistanceHideSpotGeneratorOneTime, string.Empty, TileBehaviorType.Normal, new string[]
         {
-            text
+            propTileset
         });
         this.SpikeTrap = SetNonContextVariable(Chunk, "SpikeTrap", TileBehaviorType.Normal, new string[]
         {
-            text
+            propTileset
         });
         // Dangerfall uses the wall tileset for interior steps and the ground background otherwise.
-        // This goes by IsInterior, not by the flag chosen above.
+        // This goes by IsInterior, not by usesInteriorPalette chosen above.
         this.Dangerfall = SetNonContextVariable(Chunk, string.Empty, TileBehaviorType.EntityDangerfall, new string[]
         {
             (!this.IsInterior) ? "Tileset_GroundBackground" : "Tileset_BGWall"
@@ -577,12 +578,12 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         // entries.
         this.BladeTrapVertical = SetNonContextVariable(Chunk, "BladeTrapVerticalNormal,BladeTrapVerticalNormal,BladeTrapVerticalNormal,BladeTrapVerticalSlow,BladeTrapVerticalSlow,BladeTrapVerticalFast", TileBehaviorType.Normal, new string[]
         {
-            text
+            propTileset
         });
         // Horizontal blade traps use the same 3/2/1 split as vertical ones.
         this.BladeTrapHorizontal = SetNonContextVariable(Chunk, "BladeTrapHorizontalNormal,BladeTrapHorizontalNormal,BladeTrapHorizontalNormal,BladeTrapHorizontalSlow,BladeTrapHorizontalSlow,BladeTrapHorizontalFast", TileBehaviorType.Normal, new string[]
         {
-            text
+            propTileset
         });
         // Exterior chunks get only stationary mines. Elsewhere the list holds 2 stationary entries
         // and 1 moving.
@@ -590,19 +591,19 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         {
             this.FloatingMines = SetNonContextVariable(Chunk, "MineStationary", TileBehaviorType.Normal, new string[]
             {
-                text
+                propTileset
             });
         }
         else
         {
             this.FloatingMines = SetNonContextVariable(Chunk, "MineStationary,MineStationary,MineMoving", TileBehaviorType.Normal, new string[]
             {
-                text
+                propTileset
             });
         }
         // The timer is read here, after the palette is set up, so the measured time covers only
         // FillMap.
-        long elapsedMilliseconds = MapGenerator.timer.ElapsedMilliseconds;
+        long fillStartMilliseconds = MapGenerator.timer.ElapsedMilliseconds;
         if (Chunk.Metadata == null)
         {
             ZenmevelDebugging.ZenmevelDebugLog("Null metadata on new chunk for interior generation!", Verbosity.Displayed);
@@ -623,15 +624,15 @@ public partial class ChunkScriptStep_InteriorGeneration : ChunkScriptStep
         {
             ZenmevelDebugging.ZenmevelDebugLogSingleLine("Finished FillMap", Verbosity.Silent);
         }
-        long elapsedMilliseconds2 = MapGenerator.timer.ElapsedMilliseconds;
+        long fillEndMilliseconds = MapGenerator.timer.ElapsedMilliseconds;
         // Multiplayer servers never log generation times.
         if (Game.Instance.ProcessMode != ProcessMode.MultiplayerServer)
         {
-            long num = elapsedMilliseconds2 - elapsedMilliseconds;
+            long fillMilliseconds = fillEndMilliseconds - fillStartMilliseconds;
             // Only fills longer than 100 ms are logged. A fill of exactly 100 ms is not.
-            if (num > 100L)
+            if (fillMilliseconds > 100L)
             {
-                ZenmevelDebugging.ZenmevelDebugLog("InteriorGeneration Elapsed MS: " + num, DebugLogDestination.ChunkGenTimes, Verbosity.Silent);
+                ZenmevelDebugging.ZenmevelDebugLog("InteriorGeneration Elapsed MS: " + fillMilliseconds, DebugLogDestination.ChunkGenTimes, Verbosity.Silent);
             }
         }
     }
