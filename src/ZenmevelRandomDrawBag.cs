@@ -26,10 +26,10 @@ public class ZenmevelRandomDrawBag<T>
 		{
 			return;
 		}
-		int num = GetIndexOfItem(Item);
-		if (num >= 0)
+		int existingIndex = GetIndexOfItem(Item);
+		if (existingIndex >= 0)
 		{
-			internalList[num].RightItem += Count;
+			internalList[existingIndex].RightItem += Count;
 		}
 		else
 		{
@@ -71,15 +71,15 @@ public class ZenmevelRandomDrawBag<T>
 		{
 			return default(T);
 		}
-		// With the loop stopping once num reaches zero or below, a 0 and a 1 both select the first
+		// With the loop stopping once roll reaches zero or below, a 0 and a 1 both select the first
 		// item, giving it one extra chance in totalCount+1. E.g. counts 2 and 3: values 0-2 pick
 		// the first, 3-5 the second.
-		int num = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
+		int roll = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
 		for (int i = 0; i < internalList.Count; i++)
 		{
 			RefPair<T, int> refPair = internalList[i];
-			num -= refPair.RightItem;
-			if (num <= 0)
+			roll -= refPair.RightItem;
+			if (roll <= 0)
 			{
 				return refPair.LeftItem;
 			}
@@ -94,12 +94,12 @@ public class ZenmevelRandomDrawBag<T>
 		{
 			return default(T);
 		}
-		int num = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
+		int roll = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
 		for (int i = 0; i < internalList.Count; i++)
 		{
 			RefPair<T, int> refPair = internalList[i];
-			num -= refPair.RightItem;
-			if (num <= 0)
+			roll -= refPair.RightItem;
+			if (roll <= 0)
 			{
 				T leftItem = refPair.LeftItem;
 				// Decrements one unit; an item whose count reaches zero is removed.
@@ -162,16 +162,16 @@ public class ZenmevelRandomDrawBag<T>
 
 	public int GetTotalCountOfItemInListHasItem(T Item)
 	{
-		int num = 0;
+		int itemCount = 0;
 		for (int i = 0; i < internalList.Count; i++)
 		{
 			RefPair<T, int> refPair = internalList[i];
 			if (refPair.LeftItem.Equals(Item))
 			{
-				num += refPair.RightItem;
+				itemCount += refPair.RightItem;
 			}
 		}
-		return num;
+		return itemCount;
 	}
 
 	public void RemoveAnyItemsMatching(T Item)
