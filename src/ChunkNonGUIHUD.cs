@@ -200,7 +200,7 @@ public class ChunkNonGUIHUD
         if (closest != null && closest.TypeData.ActorSubData != null &&
             (closest.TypeData.CollisionProfile.BossType == BossType.Henchman || closest.TypeData.CollisionProfile.BossType == BossType.OverlordWithHealthBar))
         {
-            float hp2 = closest.CurrentStamina;
+            float bossHP = closest.CurrentStamina;
             maxHP = closest.GetEffectiveMaxStamina(HealthMaxType.Normal);
             int divisions;
             if (closest.TypeData.CollisionProfile.BossType == BossType.Henchman)
@@ -233,17 +233,17 @@ public class ChunkNonGUIHUD
                 // Extends the bar to cover all segments. Example: 3 divisions, 200 base HP,
                 // weakest at 120: bar 120 + 400 = 520 out of 600.
                 float extraHP = baseHP * (divisions - 1);
-                hp2 += extraHP;
+                bossHP += extraHP;
                 maxHP += extraHP;
 
                 // Segments for henchmen no longer present are removed from the current value.
                 // Continuing the example with only 2 present: 520 - 200 = 320 out of 600.
                 if (divisions > effectiveHenchmanCountForUI)
-                    hp2 -= (divisions - effectiveHenchmanCountForUI) * baseHP;
+                    bossHP -= (divisions - effectiveHenchmanCountForUI) * baseHP;
             }
             
             
-            percHP2 = hp2 / maxHP;
+            percHP2 = bossHP / maxHP;
             // Clamped because the subtraction above can push the value below zero, and stamina may
             // exceed the normal maximum.
             if (percHP2 > 1)
@@ -431,16 +431,16 @@ public class ChunkNonGUIHUD
         // allows negatives.
         if (NumberToShow >= 0 || BarType == PercentBarType.AllowNegatives)
         {
-            string num = NumberToShow.ToString("#,##0");
+            string numberText = NumberToShow.ToString("#,##0");
             switch (BarType)
             {
                 case PercentBarType.DrawPercentSign:
-                    num += "%";
+                    numberText += "%";
                     break;
             }
             if (NumberToShowPrefix != "")
-                num = NumberToShowPrefix + num;
-            ZenmevelSize size = R.MeasureSpriteText(num, BitmapFontType.SommetBlackOutline, 12);
+                numberText = NumberToShowPrefix + numberText;
+            ZenmevelSize size = R.MeasureSpriteText(numberText, BitmapFontType.SommetBlackOutline, 12);
 
             // Below half full, the label is right-aligned into the empty part of the bar;
             // otherwise it sits at the left over the fill.
@@ -448,7 +448,7 @@ public class ChunkNonGUIHUD
             Color color = InnerColor;
             int X = flipped ? Width - size.Width - 2 :  2;
             int Y = (Height - size.Height) / 2;
-            R.DrawSpriteText(num, LocationX + X, LocationY + Y + 2, 12, color, BitmapFontType.SommetBlackOutline,
+            R.DrawSpriteText(numberText, LocationX + X, LocationY + Y + 2, 12, color, BitmapFontType.SommetBlackOutline,
                 DrawIn, Layer);
 
         }
