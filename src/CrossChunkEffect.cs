@@ -127,9 +127,9 @@ public class CrossChunkEffect
 			{
 				Game.Instance.renderer = new UnityRenderer();
 			}
-			float num = LastPercentLight;
+			float lightPercent = LastPercentLight;
 			Game.Instance.renderer.BaseUseDiffuseAlternative = true;
-			Game.Instance.renderer.DiffuseAlternative = new Color(num, num, num);
+			Game.Instance.renderer.DiffuseAlternative = new Color(lightPercent, lightPercent, lightPercent);
 		}
 	}
 

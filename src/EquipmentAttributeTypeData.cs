@@ -105,10 +105,10 @@ public class EquipmentAttributeTypeData
             if ( parts.Length < 2 ) throw new Exception( "EquipmentAttributeTypeData::ctor: incorrect format for enum value '" + this.Type + "', must have at least 2 parts delimited by underscore." );
 
             string secondHalf = parts[ parts.Length - 1 ];
-            if ( !int.TryParse( secondHalf, out int num ) ) throw new Exception( "EquipmentAttributeTypeData::ctor: incorrect format for enum value '" + this.Type + "', last part must be 32-bit int." );
+            if ( !int.TryParse( secondHalf, out int percent ) ) throw new Exception( "EquipmentAttributeTypeData::ctor: incorrect format for enum value '" + this.Type + "', last part must be 32-bit int." );
 
             // For example, EffectivenessPercent_135 gives 1.35, and _30 gives 0.3.
-            this.EffectivenessPercent = (float)num / 100.0f;
+            this.EffectivenessPercent = (float)percent / 100.0f;
             // The key uses the full enum name, for example
             // "EquipmentAttributeType_Name_EffectivenessPercent_50".
             this.Name = Language.Current.GetValue( "EquipmentAttributeType_Name_" + this.Type.ToString() );
