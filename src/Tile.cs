@@ -539,26 +539,19 @@ public class Tile
     {
         if (!ForceDrillOut && this.BehaviorType == TileBehaviorType.DoNotAlterTilesFurther)
             return;
-        TileLayer forcedLayer = this.LayersThatCanIncludeNulls[Index];
-        if (ForceDrillOut && forcedLayer != null && forcedLayer.TypeData.Type != TileLayerType.None)
-        {
-            forcedLayer.PerformPostDropToDiskLogic();
-            this.LayersThatCanIncludeNulls[(int)forcedLayer.TypeData.LayerFunction] = null;
-            return;
-        }
-        DrillOutLayer(forcedLayer);
+        DrillOutLayer(this.LayersThatCanIncludeNulls[Index], ForceDrillOut);
     }
     /// <summary>
-    /// The layer's own tile is checked again here, so direct callers also respect
+    /// Unless forced, the layer's own tile is checked again here, so direct callers also respect
     /// DoNotAlterTilesFurther. The slot that gets cleared is chosen by the layer type's
     /// LayerFunction.
     /// </summary>
-    public static void DrillOutLayer(TileLayer layer)
+    public static void DrillOutLayer(TileLayer layer, bool ForceDrillOut = false)
     {
         if (layer == null ||
             layer.TypeData.Type == TileLayerType.None)
             return;
-        if (layer.Tile.BehaviorType == TileBehaviorType.DoNotAlterTilesFurther)
+        if (!ForceDrillOut && layer.Tile.BehaviorType == TileBehaviorType.DoNotAlterTilesFurther)
             return;
         Tile parentTile = layer.Tile;
         layer.PerformPostDropToDiskLogic();
