@@ -7,12 +7,16 @@ using Xunit;
 internal static class TestSetup
 {
 	/// <summary>
-	/// The game keeps its settings and logs in the per-user folder; tests get a folder of their own, so a
-	/// player's settings are not changed by a test run.
+	/// The game keeps its settings, logs and achievements in the per-user folder; tests get a folder of their
+	/// own, emptied at each run's start, so a player's settings are not changed by a test run and an
+	/// achievement won in one run is not already complete in the next.
 	/// </summary>
 	[ModuleInitializer]
 	internal static void UseAPerUserFolderOfTheTestsOwn()
 	{
-		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "GameTestsUserData"));
+		string folder = Path.Combine(Path.GetTempPath(), "GameTestsUserData");
+		if (Directory.Exists(folder))
+			Directory.Delete(folder, true);
+		Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
 	}
 }
