@@ -970,10 +970,10 @@ namespace Zenmevel.Front.Logic {
                             if ( OriginalPower > 0 )
                                 AffectedEntity.ActorInstanceSubData.BonusPositiveMoveSpeedMultiplierPercentFromOngoingConditions += Mathf.RoundToInt( OriginalPower * prototypeMultiplierAdjustment );
                             else if ( OriginalPower < 0 ) {
-                                int num = Mathf.RoundToInt( OriginalPower * prototypeMultiplierAdjustment );
-                                if ( TypeData.ComesFromEquipment && num < -80 )
-                                    num = -80;
-                                AffectedEntity.ActorInstanceSubData.BonusNegativeMoveSpeedMultiplierPercentFromOngoingConditions += num;
+                                int scaledAmount = Mathf.RoundToInt( OriginalPower * prototypeMultiplierAdjustment );
+                                if ( TypeData.ComesFromEquipment && scaledAmount < -80 )
+                                    scaledAmount = -80;
+                                AffectedEntity.ActorInstanceSubData.BonusNegativeMoveSpeedMultiplierPercentFromOngoingConditions += scaledAmount;
                                 if ( AffectedEntity.TypeData.ActorSubData.MinimumNegativeMoveSpeedMultiplierPercentFromOngoingConditions
                                     > AffectedEntity.ActorInstanceSubData.BonusNegativeMoveSpeedMultiplierPercentFromOngoingConditions ) {
                                     AffectedEntity.ActorInstanceSubData.BonusNegativeMoveSpeedMultiplierPercentFromOngoingConditions
@@ -985,25 +985,25 @@ namespace Zenmevel.Front.Logic {
 
                     if ( AffectedEntity.CharacterInstanceSubData != null ) {
                         if ( TypeData.IncomingDamageModifierPercent != 0 ) {
-                            int num = Mathf.RoundToInt( TypeData.IncomingDamageModifierPercent * prototypeMultiplierAdjustment );
+                            int scaledAmount = Mathf.RoundToInt( TypeData.IncomingDamageModifierPercent * prototypeMultiplierAdjustment );
                             // Equipment-sourced penalties are limited to -80 per condition on
                             // incoming damage, jump, outgoing damage, shot time-to-live, max
                             // health and max ammo.
-                            if ( TypeData.ComesFromEquipment && num < -80 )
-                                num = -80;
-                            AffectedEntity.CharacterInstanceSubData.TotalIncomingDamageModifierPercentFromOngoingConditions += num;
+                            if ( TypeData.ComesFromEquipment && scaledAmount < -80 )
+                                scaledAmount = -80;
+                            AffectedEntity.CharacterInstanceSubData.TotalIncomingDamageModifierPercentFromOngoingConditions += scaledAmount;
                         }
                         if ( TypeData.JumpModifierPercent != 0 ) {
-                            int num = Mathf.RoundToInt( TypeData.JumpModifierPercent * prototypeMultiplierAdjustment );
-                            if ( TypeData.ComesFromEquipment && num < -80 )
-                                num = -80;
-                            AffectedEntity.CharacterInstanceSubData.TotalJumpModifierPercentFromOngoingConditions += num;
+                            int scaledAmount = Mathf.RoundToInt( TypeData.JumpModifierPercent * prototypeMultiplierAdjustment );
+                            if ( TypeData.ComesFromEquipment && scaledAmount < -80 )
+                                scaledAmount = -80;
+                            AffectedEntity.CharacterInstanceSubData.TotalJumpModifierPercentFromOngoingConditions += scaledAmount;
                         }
                         if ( TypeData.OutgoingDamageModifierPercent != 0 ) {
-                            int num = Mathf.RoundToInt( TypeData.OutgoingDamageModifierPercent * prototypeMultiplierAdjustment );
-                            if ( TypeData.ComesFromEquipment && num < -80 )
-                                num = -80;
-                            AffectedEntity.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions += num;
+                            int scaledAmount = Mathf.RoundToInt( TypeData.OutgoingDamageModifierPercent * prototypeMultiplierAdjustment );
+                            if ( TypeData.ComesFromEquipment && scaledAmount < -80 )
+                                scaledAmount = -80;
+                            AffectedEntity.CharacterInstanceSubData.TotalOutgoingDamageModifierPercentFromOngoingConditions += scaledAmount;
                         }
                         if ( TypeData.PrimaryAttackDamageModifierPercent != 0 )
                             AffectedEntity.CharacterInstanceSubData.TotalPrimaryAttackDamageModifierPercentFromOngoingConditions += Mathf.RoundToInt( TypeData.PrimaryAttackDamageModifierPercent * prototypeMultiplierAdjustment );
@@ -1026,10 +1026,10 @@ namespace Zenmevel.Front.Logic {
                         if ( TypeData.SecondaryAttackShotSpeedModifierPercent != 0 )
                             AffectedEntity.CharacterInstanceSubData.TotalSecondaryAttackShotSpeedModifierPercentFromOngoingConditions += Mathf.RoundToInt( TypeData.SecondaryAttackShotSpeedModifierPercent * prototypeMultiplierAdjustment );
                         if ( TypeData.ShotTimeToLiveModifierPercent != 0 ) {
-                            int num = Mathf.RoundToInt( TypeData.ShotTimeToLiveModifierPercent * prototypeMultiplierAdjustment );
-                            if ( TypeData.ComesFromEquipment && num < -80 )
-                                num = -80;
-                            AffectedEntity.CharacterInstanceSubData.TotalShotTimeToLiveModifierPercentFromOngoingConditions += num;
+                            int scaledAmount = Mathf.RoundToInt( TypeData.ShotTimeToLiveModifierPercent * prototypeMultiplierAdjustment );
+                            if ( TypeData.ComesFromEquipment && scaledAmount < -80 )
+                                scaledAmount = -80;
+                            AffectedEntity.CharacterInstanceSubData.TotalShotTimeToLiveModifierPercentFromOngoingConditions += scaledAmount;
                         }
                         if ( TypeData.CooldownModifierPercent != 0 )
                             AffectedEntity.CharacterInstanceSubData.TotalCooldownModifierPercentFromOngoingConditions += Mathf.RoundToInt( TypeData.CooldownModifierPercent * prototypeMultiplierAdjustment );
@@ -1044,30 +1044,30 @@ namespace Zenmevel.Front.Logic {
                         if ( TypeData.SwimmingPenaltyReductionPercent != 0 )
                             AffectedEntity.CharacterInstanceSubData.TotalSwimmingPenaltyReductionPercentFromOngoingConditions += Mathf.RoundToInt( TypeData.SwimmingPenaltyReductionPercent * prototypeMultiplierAdjustment );
                         if ( TypeData.MaxHealthModifierPercent != 0 ) {
-                            int num = Mathf.RoundToInt( TypeData.MaxHealthModifierPercent * prototypeMultiplierAdjustment );
-                            if ( TypeData.ComesFromEquipment && num < -80 )
-                                num = -80;
+                            int scaledAmount = Mathf.RoundToInt( TypeData.MaxHealthModifierPercent * prototypeMultiplierAdjustment );
+                            if ( TypeData.ComesFromEquipment && scaledAmount < -80 )
+                                scaledAmount = -80;
                             // Max health and max ammo are also held at -95 for any source, so one
                             // condition cannot remove the whole pool.
-                            if ( num < -95 ) //always capping it for sure
-                                num = -95;
-                            AffectedEntity.CharacterInstanceSubData.TotalMaxHealthModifierPercentFromOngoingConditions += num;
+                            if ( scaledAmount < -95 ) //always capping it for sure
+                                scaledAmount = -95;
+                            AffectedEntity.CharacterInstanceSubData.TotalMaxHealthModifierPercentFromOngoingConditions += scaledAmount;
                         }
                         if ( TypeData.MaxAmmoModifierPercent != 0 ) {
-                            int num = Mathf.RoundToInt( TypeData.MaxAmmoModifierPercent * prototypeMultiplierAdjustment );
-                            if ( TypeData.ComesFromEquipment && num < -80 )
-                                num = -80;
-                            if ( num < -95 ) //always capping it for sure
-                                num = -95;
-                            AffectedEntity.CharacterInstanceSubData.TotalMaxAmmoModifierPercentFromOngoingConditions += num;
+                            int scaledAmount = Mathf.RoundToInt( TypeData.MaxAmmoModifierPercent * prototypeMultiplierAdjustment );
+                            if ( TypeData.ComesFromEquipment && scaledAmount < -80 )
+                                scaledAmount = -80;
+                            if ( scaledAmount < -95 ) //always capping it for sure
+                                scaledAmount = -95;
+                            AffectedEntity.CharacterInstanceSubData.TotalMaxAmmoModifierPercentFromOngoingConditions += scaledAmount;
                         }
                         if ( TypeData.ExtraShots != 0 ) {
-                            int num = Mathf.RoundToInt( TypeData.ExtraShots * prototypeMultiplierAdjustment );
+                            int scaledAmount = Mathf.RoundToInt( TypeData.ExtraShots * prototypeMultiplierAdjustment );
                             // Equipment extra shots round to at least 1, even when the multiplier
                             // scales them down toward zero.
-                            if ( TypeData.ComesFromEquipment && num < 1 )
-                                num = 1;
-                            AffectedEntity.CharacterInstanceSubData.TotalExtraShotsFromOngoingConditions += num;
+                            if ( TypeData.ComesFromEquipment && scaledAmount < 1 )
+                                scaledAmount = 1;
+                            AffectedEntity.CharacterInstanceSubData.TotalExtraShotsFromOngoingConditions += scaledAmount;
                         }
                         if ( TypeData.MakesChararaterAbleToSeeMonstersOnMinimap )
                             AffectedEntity.CharacterInstanceSubData.IsAbleToSeeMonstersOnMinimapFromOngoingConditions = true;
