@@ -261,8 +261,7 @@ public class TurnEventsRecord
 
     /// <summary>
     /// For combined scavenging the scrap amount is read from Int2, while every other case uses
-    /// Int1. Food that could not be stored is subtracted from scrap, while scrap that could not be
-    /// stored is added.
+    /// Int1. Scrap that could not be stored is subtracted.
     /// </summary>
     public int TotalDeltaScrap
     {
@@ -278,8 +277,7 @@ public class TurnEventsRecord
                     case TurnEventType.FoodAndScrapScavengedByNPC: toReturn += ev.Int2; break;
                     case TurnEventType.JustScrapScavengedByNPC: toReturn += ev.Int1; break;
                     case TurnEventType.ScrapProducedByNPC: toReturn += ev.Int1; break;
-                    case TurnEventType.ScrapCouldNotKeepDueToLackOfStorage: toReturn += ev.Int1; break;
-                    case TurnEventType.FoodCouldNotKeepDueToLackOfStorage: toReturn -= ev.Int1; break;
+                    case TurnEventType.ScrapCouldNotKeepDueToLackOfStorage: toReturn -= ev.Int1; break;
                     case TurnEventType.NPCSpentScrapConvertingTile: toReturn -= ev.Int1; break;
                 }
             }

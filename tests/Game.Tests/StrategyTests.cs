@@ -178,10 +178,14 @@ public class StrategyTests
 
 			// A trip into a region: the turn ends as the player is back on the world map. The
 			// survivors eat and may act again, and the turn's events show.
-			int food = World.Instance.StockpiledFood;
+			// More scrap than storage holds (it comes from scavenging): what is lost shows as a loss.
+			int food = World.Instance.StockpiledFood, scrap = World.Instance.StockpiledScrap = 5000;
 			TripIntoARegionAndBack();
 			Assert.Equal(2, World.Instance.GameTurn);
 			Assert.True(World.Instance.StockpiledFood < food);
+			Program.Frame();
+			Assert.Equal(string.Format(Language.Current.GetValue("EndTurnSummary_Scrap_StockpileDecreasing"), World.Instance.StockpiledScrap - scrap),
+				(string)Field(((List<ZenmevelButton>)Field(TurnEventsDisplay.Instance, "categoryButtons"))[1], "text"));
 			Assert.False(survivor.AllyData.HasActedThisTurn);
 			Assert.NotEmpty(World.Instance.MostRecentTurnEventsRecord.Events);
 			Assert.True(TurnEventsDisplay.Instance.ShouldBeDrawnNextGUIFrame);
