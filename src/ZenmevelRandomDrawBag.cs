@@ -58,9 +58,7 @@ public class ZenmevelRandomDrawBag<T>
 		Clear();
 		for (int i = 0; i < OtherBag.internalList.Count; i++)
 		{
-			// Shares the same pair objects as the other bag, so draws without replacement in one
-			// bag change counts seen by the other.
-			internalList.Add(OtherBag.internalList[i]);
+			internalList.Add(RefPair<T, int>.Create(OtherBag.internalList[i].LeftItem, OtherBag.internalList[i].RightItem));
 		}
 		totalCount = OtherBag.totalCount;
 	}
@@ -71,10 +69,9 @@ public class ZenmevelRandomDrawBag<T>
 		{
 			return default(T);
 		}
-		// With the loop stopping once roll reaches zero or below, a 0 and a 1 both select the first
-		// item, giving it one extra chance in totalCount+1. E.g. counts 2 and 3: values 0-2 pick
-		// the first, 3-5 the second.
-		int roll = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
+		// The loop stops once roll reaches zero or below. E.g. counts 2 and 3: values 1-2 pick the
+		// first, 3-5 the second.
+		int roll = RandomToUse.NextWithInclusiveUpperBound(1, totalCount);
 		for (int i = 0; i < internalList.Count; i++)
 		{
 			RefPair<T, int> refPair = internalList[i];
@@ -94,7 +91,7 @@ public class ZenmevelRandomDrawBag<T>
 		{
 			return default(T);
 		}
-		int roll = RandomToUse.NextWithInclusiveUpperBound(0, totalCount);
+		int roll = RandomToUse.NextWithInclusiveUpperBound(1, totalCount);
 		for (int i = 0; i < internalList.Count; i++)
 		{
 			RefPair<T, int> refPair = internalList[i];

@@ -115,4 +115,30 @@ public class ChunkTests
 		}
 		Assert.True(chunk.Tiles[0][4].GetIsCompletelyEmpty());
 	}
+
+	/// <summary>
+	/// The bag that interior generation draws its slices from: an item comes up as often as its
+	/// count says, with or without replacement, and a copy draws without touching the original.
+	/// </summary>
+	[Fact]
+	public void DrawBagPicksInProportionToCountsAndACopyDrawsApart()
+	{
+		MersenneTwister random = new MersenneTwister(3);
+		ZenmevelRandomDrawBag<string> bag = ZenmevelRandomDrawBag<string>.Create();
+		bag.AddItem("a", 1);
+		bag.AddItem("b", 3);
+		int replaced = 0, notReplaced = 0;
+		for (int i = 0; i < 4000; i++)
+		{
+			if (bag.PickRandomItemAndReplace(random) == "a")
+				replaced++;
+			ZenmevelRandomDrawBag<string> copy = ZenmevelRandomDrawBag<string>.Create();
+			copy.CopyFrom(bag);
+			if (copy.PickRandomItemAndDoNotReplace(random) == "a")
+				notReplaced++;
+		}
+		Assert.InRange(replaced, 900, 1100);
+		Assert.InRange(notReplaced, 900, 1100);
+		Assert.Equal(3, bag.GetTotalCountOfItemInListHasItem("b"));
+	}
 }
