@@ -58,16 +58,15 @@ public class MapGenerator
                 throw new Exception( Text );
             }
 
-            // Main menu backgrounds skip the script fallback, so a null script there fails at the
-            // size checks below.
+            if ( chunkPopulationScript == null )
+            {
+                ZenmevelDebugging.ZenmevelDebugLog( "Null PopulationScript!", Verbosity.Displayed );
+                chunkPopulationScript = new ChunkPopulationScript();
+            }
+
+            // Main menu backgrounds do not mark their region as entered.
             if ( CreationType != ChunkCreationType.MainMenuBackground )
             {
-                if ( chunkPopulationScript == null )
-                {
-                    ZenmevelDebugging.ZenmevelDebugLog( "Null PopulationScript!", Verbosity.Displayed );
-                    chunkPopulationScript = new ChunkPopulationScript();
-                }
-
                 if ( !Region.HasBeenEnteredByHumanPlayer )
                     Region.HasBeenEnteredByHumanPlayer = true;
             }
