@@ -161,7 +161,7 @@ public class NPCStateDescriptor
 
     /// <summary>
     /// Reads the ID, then hands the rest to the matching descriptor. If none matches, the ally data
-    /// after the ID is left unread.
+    /// after the ID is read and dropped.
     /// </summary>
     public static void ApplyResyncData(WorldResyncData Result, List<NPCStateDescriptor> list)
     {
@@ -175,5 +175,7 @@ public class NPCStateDescriptor
                 return;
             }
         }
+        if (entityID != -1)
+            new NPCAllyData(false, null).HandleResyncData(Result, false);
     }
 }
