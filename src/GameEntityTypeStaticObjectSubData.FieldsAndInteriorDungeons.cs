@@ -91,8 +91,8 @@ public partial class GameEntityTypeStaticObjectSubData {
         /// <summary>
         /// Turns this type into an enterable building: picks a dungeon style from the base type,
         /// stores it in InteriorGen, and loosens collision so the building never blocks seeding or
-        /// movement. SetSeedingType and SetCollidesWithWater are not read here; seeding is always
-        /// forced to AbsolutelyAnywhere.
+        /// movement. SetSeedingType forces seeding to AbsolutelyAnywhere; SetCollidesWithWater is
+        /// not read here.
         /// </summary>
         private void SetInteriorFloorplanScript( GameEntityTypeData TypeData, TileLayerType InteriorBackgroundType,
                                                    bool SetSeedingType, bool SetCollidesWithWater )
@@ -180,7 +180,8 @@ public partial class GameEntityTypeStaticObjectSubData {
             InteriorGen = new InteriorGenerationData(TypeData.FinalType, DunGen, InteriorBackgroundType);
             // From here on, the building ignores floor and ground, skips its own collisions and is
             // left alone by monsters, so placing it never fails on terrain.
-            TypeData.CollisionProfile.SeedingType = EntitySeedingType.AbsolutelyAnywhere;
+            if ( SetSeedingType )
+                TypeData.CollisionProfile.SeedingType = EntitySeedingType.AbsolutelyAnywhere;
             TypeData.CollisionProfile.CollidesWithFloor = false;
             TypeData.CollisionProfile.CollidesWithGround = false;
             TypeData.SkipsAllCollisionsFromSelf = true;
@@ -210,9 +211,9 @@ public partial class GameEntityTypeStaticObjectSubData {
 
             ChunkScriptStep_DungeonGeneration DungeonGen = new ChunkScriptStep_DungeonGeneration();
             DungeonGen.GenData = this.InteriorGen.DungeonGeneration;
-            // Execute is expected to fill CurrentDungeon; a null result means no usable layout,
-            // checked next.
-            DungeonGen.Execute( InteriorGen.DungeonGeneration.GenerationStyle );
+            // FillDungeon, seeded from the building's ID, is expected to fill CurrentDungeon; a null
+            // result means no usable layout, checked next.
+            DungeonGen.FillDungeon( World.Instance.GetNextDungeonPrimaryKeyID(), InteriorGen.DungeonGeneration.GenerationStyle, workingRandom.Next() );
             if ( DungeonGen.CurrentDungeon == null )
                 return null;
 
