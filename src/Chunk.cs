@@ -4119,7 +4119,7 @@ public class Chunk
 		if ( !Metadata.DungeonNode.IsInterior )
 			return false;
 		InteriorGenerationStyle style = ChunkMetadata.CalculateInteriorGenerationStyle( Metadata.DungeonNode, Region );
-		return true;
+		return style == InteriorGenerationStyle.InteriorShortSmall;
 	}
 	public bool CalculateIsUndergroundOrLargeInterior()
 	{
